@@ -1,0 +1,53 @@
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Debug row for one weapon that shows its saved crystal and steps through the crystal list.
+/// </summary>
+public class DebugInventoryCrystalItem : MonoBehaviour
+{
+    private EquipmentData _equipment;
+    [SerializeField] private Text _name;
+    [SerializeField] private Text _crystal;
+
+    public void Setup(EquipmentData equipment)
+    {
+        _equipment = equipment;
+        Refresh();
+    }
+
+    private void Refresh()
+    {
+        _name.text = _equipment.Name;
+        var crystal = SaveManager.Instance.GameData.GetEquipmentCrystal(_equipment);
+        string s = "None";
+        if (crystal)
+        {
+            s = crystal.Name;
+        }
+        _crystal.text = s;
+    }
+
+    public void SwitchCrystal(int next)
+    {
+        // Steps from the current crystal's id by next, so +1 or -1 moves one place.
+        int curId = SaveManager.Instance.Database.GetCrystalId(SaveManager.Instance.GameData.GetEquipmentCrystal(_equipment));
+        curId += next;
+        ChangeCrystal(curId);
+    }
+
+    public void ChangeCrystal(int crystal)
+    {
+        // Any id outside 0..InventoryCrystals.Length-1 falls back to 0. With 5 crystals, 4+1 gives
+        // 0, and 0-1 also gives 0.
+        if (crystal > SaveManager.Instance.GameData.InventoryCrystals.Length - 1 || crystal < 0)
+        {
+            crystal = 0;
+        }
+
+        SaveManager.Instance.GameData.SetCrystalEquipment(_equipment, crystal);
+        SaveManager.Instance.Save(false);
+        Refresh();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Net.Sockets;
+using UnityEngine;
+
+public class LanDiscoveryClient : MonoBehaviour {
+    protected UdpClient receiver;
+    public int remotePort = 19784;
+
+    public void StartReceivingIP() {
+        try {
+            // Repeat calls do nothing, so only one socket binds remotePort and only one receive
+            // loop runs.
+            if (receiver == null) {
+                receiver = new UdpClient(remotePort);
+                AsyncCallback callBackData = new AsyncCallback(this.ReceiveData);
+                receiver.BeginReceive(callBackData, null);
+            }
+        }
+        catch (System.Net.Sockets.SocketException ex) {
+            // If binding fails, receiver stays null, so a later call can try again.
+            Debug.Log(ex.Message);
+        }
+    }
+    protected void ReceiveData(IAsyncResult result) {
+        if (receiver == null) {
+            return;
+        }
+        // Re-arms the receive so the next packet is also picked up.
+        AsyncCallback callBackData = new AsyncCallback(this.ReceiveData);
+        receiver.BeginReceive(callBackData, null);
+    }
+}

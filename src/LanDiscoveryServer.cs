@@ -1,0 +1,25 @@
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+public class LanDiscoveryServer : MonoBehaviour {
+    protected UdpClient sender;
+    public float timeBetweenBroadcasts = 5;
+    public int remotePort = 19784;
+    protected int localPort = 1234;
+
+    protected virtual void Start() {
+        sender = new UdpClient(localPort, AddressFamily.InterNetwork);
+        IPEndPoint remoteEnd = new IPEndPoint(IPAddress.Broadcast, remotePort);
+        // Sets the broadcast endpoint as the default, so Send needs no address.
+        sender.Connect(remoteEnd);
+
+        // The first packet goes out at once, then one every timeBetweenBroadcasts seconds.
+        InvokeRepeating("SendData", 0, timeBetweenBroadcasts);
+    }
+
+    protected virtual void SendData() {
+        byte[] data = new byte[0];
+        sender.Send(data, data.Length);
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Message for initializing client random number generator.
+/// </summary>
+public class RandomSeedSynchronizationMessage : NetworkMessage<int>
+{
+    public RandomSeedSynchronizationMessage(int playerIndex, long currentFrame, int randomSeed) : base(NetworkMessageType.RandomSeedSynchronization, playerIndex, currentFrame, randomSeed) {}
+    /// <summary>
+    /// Throws FormatException when the bytes carry another message type, so a different message is
+    /// never read as a seed.
+    /// </summary>
+    public RandomSeedSynchronizationMessage(byte[] serializedNetworkMessage) : base(serializedNetworkMessage)
+    {
+        if (MessageType != NetworkMessageType.RandomSeedSynchronization) throw new FormatException($"The message type was {MessageType}, but it should have been {NetworkMessageType.RandomSeedSynchronization}.");
+    }
+
+    protected override void AddToStream(BinaryWriter writer, int data)
+    {
+        // The seed is written as a 4-byte int and read back in the same order by ReadFromStream.
+        writer.Write(data);
+    }
+
+    protected override int ReadFromStream(BinaryReader reader)
+    {
+        return reader.ReadInt32();
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class YesNoBox : MonoBehaviour {
+
+    public Text text;
+    private Action<bool> onReply;
+
+    public void ShowTextBox(string message, Action<bool> onReply)
+    {
+        // Needs an Animator on this object.
+        GetComponent<Animator>().SetTrigger("Open");
+        text.text = message;
+        // Replaces any pending callback, so only the latest caller gets an answer.
+        this.onReply = onReply;
+    }
+
+
+    public void AnswerYes()
+    {
+        GetComponent<Animator>().ResetTrigger("Open");
+        if (onReply != null)
+        {
+            onReply(true);
+        }
+        // The callback is cleared so a second press does not answer twice.
+        onReply = null;
+    }
+
+    public void AnswerNo()
+    {
+        GetComponent<Animator>().ResetTrigger("Open");
+        if (onReply != null)
+        {
+            onReply(false);
+        }
+        onReply = null;
+    }
+}
