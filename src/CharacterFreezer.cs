@@ -1,5 +1,4 @@
 using UnityEngine;
-using Photon.Pun;
 
 /// <summary>
 /// Freezes whichever fighter is stunned when this object starts and holds it in that spot.

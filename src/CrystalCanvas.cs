@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using AppAdvisory.Ads;
 using UnityEngine;
 using UnityEngine.UI;
-using GameSetup;
+using static GameSetup;
 
 /// <summary>
 /// Crystal screen: choose a crystal type, choose an unlocked weapon without a built-in crystal,

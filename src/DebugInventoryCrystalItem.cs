@@ -1,4 +1,3 @@
-using Photon.Pun;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -39,9 +38,9 @@ public class DebugInventoryCrystalItem : MonoBehaviour
 
     public void ChangeCrystal(int crystal)
     {
-        // Any id outside 0..InventoryCrystals.Length-1 falls back to 0. With 5 crystals, 4+1 gives
-        // 0, and 0-1 also gives 0.
-        if (crystal > SaveManager.Instance.GameData.InventoryCrystals.Length - 1 || crystal < 0)
+        // Any id outside 0..Crystals.Length (0 = none, crystal ids are 1-based) falls back to 0.
+        // With 4 crystals, 4+1 gives 0, and 0-1 also gives 0.
+        if (crystal > SaveManager.Instance.Database.Crystals.Length || crystal < 0)
         {
             crystal = 0;
         }

@@ -27,10 +27,9 @@ public class LeaderboardUI : MonoBehaviour
 
     public Color otherPlayersColor = Color.white;
     /// <summary>
-    /// Color takes 0-1 floats, so components above 1 are clamped and this does not produce the
-    /// 89/46/0 byte colour.
+    /// The 89/46/0 byte colour, given as 0-1 floats.
     /// </summary>
-    public Color playerColor = new Color(89, 46, 0);
+    public Color playerColor = new Color(89/255f, 46/255f, 0f);
 
     private LeaderboardType leaderboardType;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Photon.MmoDemo;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
 

@@ -247,7 +247,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
             Inventory.Instance.SetEquipment(Inventory.inventoryGroup.Shield, bestEquip, true);
             SaveManager.Instance.GameData.LeftWeapon = bestEquip.Id;
         }
-        else if (bestEquip.Type == EquipmentData.type.Helm)
+        else if (bestEquip.Type == EquipmentData.type.Helmet)
         {
             Inventory.Instance.SetEquipment(Inventory.inventoryGroup.Helmet, bestEquip, true);
             SaveManager.Instance.GameData.Helmet = bestEquip.Id;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using IQ;
-using LoadEveryThing;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = System.Random;

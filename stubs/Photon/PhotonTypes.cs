@@ -1,0 +1,120 @@
+// Stand-in for Photon (classic PUN game server and client): players, rooms, lobbies and the option/enum types of the classic API.
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+public class PhotonPlayer
+{
+    internal PhotonPlayer(string userId, string nickName, Hashtable properties)
+    {
+        ID = -1;
+        UserId = userId;
+        NickName = nickName;
+        CustomProperties = new Hashtable();
+        PhotonNetwork.Merge(CustomProperties, properties);
+    }
+
+    /// <summary>Actor number in the current (or last) room; -1 before joining one.</summary>
+    public int ID { get; internal set; }
+    public string NickName { get; set; }
+    public string UserId { get; internal set; }
+    public Hashtable CustomProperties { get; private set; }
+
+    public override string ToString() { return "#" + ID + " '" + NickName + "'"; }
+}
+
+/// <summary>A room on the stand-in server; the local client and the peers in it share this object.</summary>
+public class Room
+{
+    private bool _isOpen = true;
+    private bool _isVisible = true;
+    private int _nextActor = 1;
+    internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
+    internal int MasterClientId;
+
+    internal Room(string name, string lobby, byte maxPlayers)
+    {
+        Name = name;
+        Lobby = lobby;
+        MaxPlayers = maxPlayers;
+        CustomProperties = new Hashtable();
+    }
+
+    public string Name { get; private set; }
+    /// <summary>Name of the lobby that lists the room ("" for the default lobby).</summary>
+    public string Lobby { get; private set; }
+    /// <summary>0 means no limit.</summary>
+    public byte MaxPlayers { get; private set; }
+    public int PlayerCount { get { return Players.Count; } }
+    public Hashtable CustomProperties { get; private set; }
+    public bool IsOpen { get { return _isOpen; } set { _isOpen = value; PhotonNetwork.RoomListChanged(this); } }
+    public bool IsVisible { get { return _isVisible; } set { _isVisible = value; PhotonNetwork.RoomListChanged(this); } }
+    internal bool CanJoin { get { return _isOpen && (MaxPlayers == 0 || Players.Count < MaxPlayers); } }
+
+    /// <summary>Merges the values (null removes a key); everyone in the room gets the change, the sender included.</summary>
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        PhotonNetwork.RoomPropertiesChanged(this, propertiesToSet);
+    }
+
+    /// <summary>The first player is master client.</summary>
+    internal void Add(PhotonPlayer player)
+    {
+        player.ID = _nextActor++;
+        Players.Add(player);
+        if (Players.Count == 1) MasterClientId = player.ID;
+    }
+
+    /// <summary>The lowest remaining actor becomes master client.</summary>
+    internal void Remove(PhotonPlayer player)
+    {
+        Players.Remove(player);
+        if (player.ID == MasterClientId && Players.Count > 0) MasterClientId = Players[0].ID;
+    }
+}
+
+public class RoomOptions
+{
+    public byte MaxPlayers;
+    public bool CleanupCacheOnLeave = true;
+    public int EmptyRoomTtl;
+    public int PlayerTtl;
+}
+
+public enum LobbyType { Default }
+
+public class TypedLobby
+{
+    public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
+
+    public string Name { get; private set; }
+    public LobbyType Type { get; private set; }
+}
+
+public enum ReceiverGroup { Others }
+
+public class RaiseEventOptions
+{
+    public ReceiverGroup Receivers;
+}
+
+public enum CustomAuthenticationType { Custom }
+
+public class AuthenticationValues
+{
+    public AuthenticationValues(string userId) { UserId = userId; }
+
+    public string UserId { get; set; }
+    public CustomAuthenticationType AuthType { get; set; }
+    /// <summary>The parameters as the query string the name server gets.</summary>
+    public string AuthGetParameters { get; private set; }
+
+    public void AddAuthParameter(string key, string value)
+    {
+        string pair = System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value ?? "");
+        AuthGetParameters = string.IsNullOrEmpty(AuthGetParameters) ? pair : AuthGetParameters + "&" + pair;
+    }
+}
+
+public enum ClientState { PeerCreated, ConnectingToMasterserver, ConnectedToMaster, JoinedLobby, Joined, Disconnecting, Disconnected }
+
+public enum DisconnectCause { ExceptionOnConnect = 1023 }

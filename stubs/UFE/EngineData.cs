@@ -1,0 +1,90 @@
+// Stand-in for UFE (Universal Fighting Engine): data assets and options (characters, config, stages, moves, hits, AI).
+using System;
+using UnityEngine;
+
+public class CharacterInfo : ScriptableObject
+{
+    public int playerNum;
+    public GameObject characterPrefab;
+}
+
+public class GlobalInfo : ScriptableObject
+{
+    public RoundOptions roundOptions = new RoundOptions();
+    public float gameSpeed = 1f;
+    public StageOptions[] stages = new StageOptions[0];
+    public GUIOptions gameGUI = new GUIOptions();
+}
+
+[Serializable]
+public class RoundOptions
+{
+    public int totalRounds = 3;
+}
+
+[Serializable]
+public class GUIOptions
+{
+    public Color screenFadeColor = Color.black;
+}
+
+[Serializable]
+public class StageOptions
+{
+    public string stageName;
+}
+
+public class MoveInfo : ScriptableObject
+{
+}
+
+[Serializable]
+public class Hit
+{
+}
+
+[Serializable]
+public class HitBox
+{
+}
+
+public class AIInstructionsSetExtended : ScriptableObject
+{
+}
+
+public class ProjectileMoveScript : MonoBehaviour
+{
+    /// <summary>The opponent of the fighter who cast the projectile.</summary>
+    public ControlsScript opControlsScript;
+}
+
+public enum SubStates
+{
+    Resting,
+    MovingForward,
+    MovingBack,
+    Blocking,
+    Stunned
+}
+
+public enum ButtonPress
+{
+    Forward,
+    Back,
+    Up,
+    Down
+}
+
+public enum GameMode
+{
+    None,
+    VersusMode,
+    NetworkGame
+}
+
+public enum AIEngine
+{
+    RandomAI,
+    FuzzyAI,
+    BananaAI
+}
