@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Unity's part of the game scene: the data assets with their fields set as the inspector would,
 /// and the scene's objects with the game's components. It holds no game logic.
 /// </summary>
-public class GameScene
+public partial class GameScene
 {
     public const string Name = "Game";
 
@@ -133,7 +133,27 @@ public class GameScene
             "_tips", new string[] { "Upgrade your equipment in the inventory.", "Attach crystals to your weapons." });
 
         MultiplayerSettings = Asset<MultiplayerSettings>("Multiplayer Settings");
+        CreateSavesAssets();
+        CreateMatchAssets();
+        CreateShopAssets();
+        CreateInventoryAssets();
+        CreateOnlineAssets();
+        CreateFightAssets();
     }
+
+    // Each part of the game adds its assets, scenes and scene objects in a file of its own.
+    partial void CreateSavesAssets();
+    partial void CreateMatchAssets();
+    partial void CreateShopAssets();
+    partial void CreateInventoryAssets();
+    partial void CreateOnlineAssets();
+    partial void CreateFightAssets();
+    partial void BuildSavesScreens(Canvas canvas);
+    partial void BuildMatchScreens(Canvas canvas);
+    partial void BuildShopScreens(Canvas canvas);
+    partial void BuildInventoryScreens(Canvas canvas);
+    partial void BuildOnlineScreens(Canvas canvas);
+    partial void BuildFightObjects(Canvas canvas);
 
     private EquipmentSet Set(EquipmentData.rank rank, bool shield)
     {
@@ -281,5 +301,12 @@ public class GameScene
         Inspector.Set(mapManager, "_levelUpPanel", Inspector.Add<LevelUpPanel>("LevelUpPanel", canvas.transform));
         Inspector.Set(mapManager, "_initialCameraPosition", new Vector3(0f, 0f, -10f));
         Inspector.Set(mapManager, "_initialCameraRotation", Quaternion.identity);
+
+        BuildSavesScreens(canvas);
+        BuildMatchScreens(canvas);
+        BuildShopScreens(canvas);
+        BuildInventoryScreens(canvas);
+        BuildOnlineScreens(canvas);
+        BuildFightObjects(canvas);
     }
 }
