@@ -54,7 +54,7 @@ public class AnimationReseter : MonoBehaviour
         // Runs on every enable, so a reactivated object starts the base animation over.
         Animator.Play(_animationName);
         _currentDelay = 0f;
-        _currentSequence = -1;
+        _currentSequence = 0;
         if (_animationsSequence.Length > 0)
         {
             _currentAnimationSequence = _animationsSequence[0];

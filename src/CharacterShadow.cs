@@ -14,6 +14,6 @@ public class CharacterShadow : MonoBehaviour
     {
         // Snaps back onto the parent every frame before the height is set to 0.
         _transform.localPosition = Vector3.zero;
-        _transform.position = new Vector3(_transform.position.x, 0, _transform.position.y);
+        _transform.position = new Vector3(_transform.position.x, 0, _transform.position.z);
     }
 }

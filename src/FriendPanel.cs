@@ -22,9 +22,8 @@ public class FriendPanel : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        // Start runs after Setup/SetOnline may already have run, so this only matters for a panel
-        // that was never marked online.
-        inviteButton.interactable = online;
+        // Start runs after Setup/SetOnline, so the button keeps the state they gave it.
+        SetButtonText();
     }
 
     public void Setup(string name, string photonID, bool accepted)

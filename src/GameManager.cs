@@ -54,6 +54,11 @@ public class GameManager : MonoBehaviour
     /// </summary>
     [SerializeField]
     private BoostPanel _boostPanel;
+    /// <summary>
+    /// Comic strip played over the result when the last map level is won.
+    /// </summary>
+    [SerializeField]
+    private ComicStripData _lastLevelComic;
 
     private MapPoint.MapPointInfo _currentLevel;
     public MapPoint.MapPointInfo CurrentLevel
@@ -435,6 +440,10 @@ public class GameManager : MonoBehaviour
         {
             CameraFade.StartAlphaFade(fadeColor, true, .3f);
         }
+        if (TutorialManager.Instance && _gameSetup.TutorialLevel && _currentLevel == _gameSetup.TutorialLevel.Info)
+        {
+            TutorialManager.Instance.StartTutorial(0);
+        }
 
         MapPoint.MapPointInfo.levelType type = _currentLevel.Type;
         bool boost = type == MapPoint.MapPointInfo.levelType.Normal || type == MapPoint.MapPointInfo.levelType.Boss || type == MapPoint.MapPointInfo.levelType.Infinite;
@@ -591,6 +600,11 @@ public class GameManager : MonoBehaviour
         save.Save();
 
         _winPanel.Win(win, experience, gold, gems, stars, levelUp, type);
+        if (win && _lastLevelComic && _currentLevel.LevelId >= _gameSetup.Database.Levels.Length - 1)
+        {
+            GameObject strip = (GameObject)Instantiate(_lastLevelComic.Strip.LoadAsset(), _winPanel.transform.parent);
+            strip.GetComponent<ComicStrip>().Setup(_lastLevelComic);
+        }
     }
 
     /// <summary>
@@ -647,6 +661,11 @@ public class GameManager : MonoBehaviour
     private void BackedToMap()
     {
         _gameLocation = GameSetup.levels.map;
+        // The map start runs the next story match (hopeless boss) or shows the map once the story is done.
+        if (SaveManager.Instance.GameData.HistoryPhase != historyPhase.Map)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
     }
     #endregion
 

@@ -538,8 +538,10 @@ public class Inventory : MonoBehaviour {
 				_pickerTarget = null;
 			}
 
-			_color2Slider.value = slider;
+			// The picker takes the slot's colour before the slider moves, as the slider reports its
+			// colour back to the slot.
 			_equipmentColorPicker.SetColor1 (color);
+			_color2Slider.value = slider;
 			_equipmentColorPicker.SetColor2 (slider);
 		}
 	}

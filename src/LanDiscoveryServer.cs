@@ -6,12 +6,14 @@ public class LanDiscoveryServer : MonoBehaviour {
     protected UdpClient sender;
     public float timeBetweenBroadcasts = 5;
     public int remotePort = 19784;
+    // Where the packets go: the whole local network by default.
+    public string address = IPAddress.Broadcast.ToString();
     protected int localPort = 1234;
 
     protected virtual void Start() {
         sender = new UdpClient(localPort, AddressFamily.InterNetwork);
-        IPEndPoint remoteEnd = new IPEndPoint(IPAddress.Broadcast, remotePort);
-        // Sets the broadcast endpoint as the default, so Send needs no address.
+        IPEndPoint remoteEnd = new IPEndPoint(IPAddress.Parse(address), remotePort);
+        // Sets the endpoint as the default, so Send needs no address.
         sender.Connect(remoteEnd);
 
         // The first packet goes out at once, then one every timeBetweenBroadcasts seconds.

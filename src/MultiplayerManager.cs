@@ -106,7 +106,7 @@ public class MultiplayerManager : MonoBehaviour {
 			// Null next rank means the top rank: full bar and no counter.
 			if (nextRank == null)
 			{
-				rankSlider.value = 1f;
+				rankSlider.value = 100f;
 				rankSliderText.text = string.Empty;
 			}
 			else

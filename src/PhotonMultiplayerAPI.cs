@@ -163,8 +163,9 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
             return;
         }
 
+        // Ranked rooms are created in this lobby (OnPhotonRandomJoinFailed), so they are searched there.
         TypedLobby lobby = new TypedLobby("Ranked", LobbyType.Default);
-        PhotonNetwork.JoinRandomRoom();
+        PhotonNetwork.JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, lobby, null);
     }
 
     public override bool Disconnect()

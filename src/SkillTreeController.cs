@@ -258,8 +258,9 @@ public class SkillTreeController : MonoBehaviour
         if (AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
         {
             UFE.StopMusic();
-            AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
+            // Set before showing: the ads service may report the result at once.
             _adRewardState = adRewardState.Showing;
+            AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
         }
     }
 

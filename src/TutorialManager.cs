@@ -372,9 +372,8 @@ public class TutorialManager : MonoBehaviour, IPointerClickHandler
 
 		public void AddNextStep(TargetType step)
 		{
-			// Inserts at the current index, so the new step lands before the shown one and that
-			// one is shown again on the next Next.
-			_targets.Insert(_targetsIndex, step);
+			// Inserts after the shown step, so the new step is the one the next Next shows.
+			_targets.Insert(_targetsIndex + 1, step);
 		}
 
 		public void AddLastStep(TargetType step)

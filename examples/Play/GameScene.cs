@@ -19,6 +19,9 @@ public partial class GameScene
     public Crystal[] Crystals;
     public Hair[] HairStyles;
     public MapPointLevel[] Levels;
+    // The scene's root managers while the scene is built (their Awake, which sets Instance, runs after the build).
+    public GameManager SceneGameManager;
+    public MapStageManager SceneMapStages;
 
     public static readonly GameSetup.characterClass AllClasses = GameSetup.characterClass.Sword | GameSetup.characterClass.SwordAndShield
         | GameSetup.characterClass.Archer | GameSetup.characterClass.Fighter | GameSetup.characterClass.Mage;
@@ -231,7 +234,7 @@ public partial class GameScene
         PlayFabManager playFab = Inspector.Add<PlayFabManager>("PlayFabManager");
         Inspector.Set(playFab, "_multiplayerSettings", MultiplayerSettings);
 
-        GameManager gameManager = Inspector.Add<GameManager>("GameManager");
+        GameManager gameManager = SceneGameManager = Inspector.Add<GameManager>("GameManager");
         Inspector.Set(gameManager, "_gameSetup", Setup);
         Inspector.Set(gameManager, "_camera", camera);
 
@@ -272,7 +275,7 @@ public partial class GameScene
         Inspector.Set(selector, "_itemAStats", Inspector.Add<EquipmentStatsDisplayer>("Item A", selector.transform));
         Inspector.Set(selector, "_itemBStats", Inspector.Add<EquipmentStatsDisplayer>("Item B", selector.transform));
 
-        MapStageManager stageManager = Inspector.Add<MapStageManager>("MapStageManager");
+        MapStageManager stageManager = SceneMapStages = Inspector.Add<MapStageManager>("MapStageManager");
         MapStageManager.Stage[] stages = new MapStageManager.Stage[2];
         for (int s = 0; s < stages.Length; s++)
         {

@@ -32,6 +32,7 @@ public static class PhotonNetwork
     static PhotonNetwork()
     {
         Host.Resetting += Reset;
+        Host.FrameStarting += DeliverArrivals;
     }
 
     public static bool connected
@@ -131,8 +132,14 @@ public static class PhotonNetwork
     /// <summary>First open, visible room with a free slot in the current lobby (else the default lobby).</summary>
     public static bool JoinRandomRoom()
     {
+        return JoinRandomRoom(null, 0, MatchmakingMode.FillRoom, null, null);
+    }
+
+    /// <summary>As JoinRandomRoom(), in the given lobby when one is given. Only the lobby is used here: the properties must be null, the player count 0 (any), no SQL filter.</summary>
+    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers, MatchmakingMode matchingType, TypedLobby typedLobby, string sqlLobbyFilter, string[] expectedUsers = null)
+    {
         if (!OnMasterServer("JoinRandomRoom()")) return false;
-        Room found = FindRandomRoom(_lobby ?? "");
+        Room found = FindRandomRoom(typedLobby != null ? LobbyName(typedLobby) : (_lobby ?? ""));
         if (found == null)
         {
             Send("OnPhotonRandomJoinFailed", new object[] { (short)32760, "No match found" });
@@ -229,14 +236,27 @@ public static class PhotonNetwork
     }
 
     /// <summary>Peers in the room record the change first; then the local client's callback (it may leave the room).</summary>
-    internal static void RoomPropertiesChanged(Room changed, Hashtable properties)
+    internal static void RoomPropertiesChanged(Room changed, Hashtable properties, bool fromLocal)
     {
         Merge(changed.CustomProperties, properties);
         foreach (PhotonRemotePeer peer in Peers.ToArray())
         {
             if (peer.Room == changed) peer.RoomPropertyChanges.Add(Copy(properties));
         }
-        if (_room == changed) Send("OnPhotonCustomRoomPropertiesChanged", Copy(properties));
+        Hashtable copy = Copy(properties);
+        Action deliver = () => { if (_room == changed) Send("OnPhotonCustomRoomPropertiesChanged", copy); };
+        if (fromLocal) Arrivals.Add(deliver);
+        else deliver();
+    }
+
+    /// <summary>Server answers to the local client's own operations, delivered at the next frame.</summary>
+    private static readonly List<Action> Arrivals = new List<Action>();
+
+    private static void DeliverArrivals()
+    {
+        Action[] arrived = Arrivals.ToArray();
+        Arrivals.Clear();
+        foreach (Action deliver in arrived) deliver();
     }
 
     /// <summary>A client sitting in the room's lobby gets OnReceivedRoomListUpdate.</summary>
@@ -304,6 +324,7 @@ public static class PhotonNetwork
 
     private static void Reset()
     {
+        Arrivals.Clear();
         Peers.ForEach(peer => peer.Room = null);
         Peers.Clear();
         Rooms.Clear();

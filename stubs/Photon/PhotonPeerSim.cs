@@ -58,7 +58,7 @@ public class PhotonRemotePeer
 
     public void SetRoomProperties(Hashtable props)
     {
-        if (Room != null) Room.SetCustomProperties(props);
+        if (Room != null) PhotonNetwork.RoomPropertiesChanged(Room, props, false);
     }
 
     public void Leave()

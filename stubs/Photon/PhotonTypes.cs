@@ -50,10 +50,11 @@ public class Room
     public bool IsVisible { get { return _isVisible; } set { _isVisible = value; PhotonNetwork.RoomListChanged(this); } }
     internal bool CanJoin { get { return _isOpen && (MaxPlayers == 0 || Players.Count < MaxPlayers); } }
 
-    /// <summary>Merges the values (null removes a key); everyone in the room gets the change, the sender included.</summary>
+    /// <summary>Merges the values (null removes a key); everyone in the room gets the change, the sender included:
+    /// the local client on the next frame, when the server's answer arrives.</summary>
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
-        PhotonNetwork.RoomPropertiesChanged(this, propertiesToSet);
+        PhotonNetwork.RoomPropertiesChanged(this, propertiesToSet, true);
     }
 
     /// <summary>The first player is master client.</summary>
@@ -81,6 +82,8 @@ public class RoomOptions
 }
 
 public enum LobbyType { Default }
+
+public enum MatchmakingMode { FillRoom }
 
 public class TypedLobby
 {

@@ -32,6 +32,8 @@ public class GUIOptions
 public class StageOptions
 {
     public string stageName;
+    /// <summary>The stage's scene objects, instantiated by StartGame.</summary>
+    public GameObject prefab;
 }
 
 public class MoveInfo : ScriptableObject

@@ -21,6 +21,7 @@ public static class UFE
     private static string _stageName;
     private static ControlsScript _controls1;
     private static ControlsScript _controls2;
+    private static GameObject _stage;
     private static RoundDriver _driver;
 
     static UFE()
@@ -82,13 +83,16 @@ public static class UFE
         _stageName = stageName;
     }
 
-    /// <summary>Creates both fighters and raises OnGameBegin. The flag is not used by the stand-in.</summary>
+    /// <summary>Creates the stage (its prefab) and both fighters and raises OnGameBegin. The flag is not used by the stand-in.</summary>
     public static void StartGame(bool fadeTime)
     {
         if (_player1 == null || _player2 == null)
             throw new System.InvalidOperationException("UFE.StartGame: SetPlayer1 and SetPlayer2 must be called first.");
 
         DestroyFighters();
+        StageOptions stageOptions = GetStage();
+        if (stageOptions != null && stageOptions.prefab != null)
+            _stage = Object.Instantiate(stageOptions.prefab);
         _controls1 = CreateFighter(1, _player1);
         _controls2 = CreateFighter(2, _player2);
         _controls1.OpControlsScript = _controls2;
@@ -125,7 +129,7 @@ public static class UFE
             OnGameEnds(winner.myInfo, loser.myInfo);
     }
 
-    /// <summary>Destroys the fighters and the round driver. The flag is not used by the stand-in.</summary>
+    /// <summary>Destroys the stage, the fighters and the round driver. The flag is not used by the stand-in.</summary>
     public static void EndGame(bool killEngine)
     {
         IsPlaying = false;
@@ -164,6 +168,9 @@ public static class UFE
 
     private static void DestroyFighters()
     {
+        if (_stage)
+            Object.Destroy(_stage);
+        _stage = null;
         if (_controls1)
             Object.Destroy(_controls1.gameObject);
         if (_controls2)
@@ -186,6 +193,7 @@ public static class UFE
         _stageName = null;
         _controls1 = null;
         _controls2 = null;
+        _stage = null;
         _driver = null;
         IsPlaying = false;
         IsMusicPlaying = false;

@@ -35,6 +35,9 @@ namespace UnityEngine
         /// <summary>Raised at the end of Reset so the other stand-ins clear their static state.</summary>
         public static event Action Resetting;
 
+        /// <summary>Raised at the start of each frame, before Start; network stand-ins deliver what arrived meanwhile.</summary>
+        public static event Action FrameStarting;
+
         /// <summary>
         /// One frame: time advances; Start for components not yet started; FixedUpdate; Update; coroutines;
         /// Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; pending Destroy; pending scene loads.
@@ -46,6 +49,7 @@ namespace UnityEngine
             s_InFrame = true;
             try
             {
+                if (FrameStarting != null) FrameStarting();
                 foreach (MonoBehaviour mb in Behaviours())
                 {
                     if (mb.IsRunnable && !mb.m_Started) CallStart(mb);

@@ -271,6 +271,10 @@ namespace UnityEngine
                 return map.TryGetValue(obj, out mapped) ? mapped : obj;
             }
             Type t = value.GetType();
+            // A listener set in the inspector on an object of the copy calls the copy, as Unity remaps it.
+            Delegate call = value as Delegate;
+            Object mappedTarget;
+            if (call != null && call.Target is Object && map.TryGetValue((Object)call.Target, out mappedTarget)) return Delegate.CreateDelegate(t, mappedTarget, call.Method);
             if (t.IsPrimitive || t.IsEnum || value is string || value is Delegate || depth >= MaxDepth) return value;
             if (t.IsValueType)
             {

@@ -1,0 +1,114 @@
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Unity's part of the fights: the fighters' shadow and ground effect on the character prefabs, a
+/// flying boss; the stages' backgrounds and lightning; the effect and projectile prefabs the
+/// engine spawns for moves; the main camera's depth texture; and the scene's weather, performance
+/// report and (inactive) CPU-versus-CPU fight reporter.
+/// </summary>
+public partial class GameScene
+{
+    /// <summary>A finishing move's effect: pins both fighters to its containers, a camera on the stunned one.</summary>
+    public GameObject FinisherCinematic;
+    /// <summary>A stun move's effect: freezes the stunned fighter.</summary>
+    public GameObject FreezeEffect;
+    public GameObject ChasingProjectile;
+    public GameObject HomingProjectile;
+    public FightReporter FightReporter;
+
+    partial void CreateFightAssets()
+    {
+        foreach (GameDatabase.CharacterClassSettings settings in Database.Classes)
+        {
+            FighterParts(settings.CharacterInfo.characterPrefab);
+        }
+        // A flying boss (no EquipmentBase: the inventory never previews it), flying on held Up/Down.
+        GameObject wraith = FighterParts(Host.CreatePrefab("Wraith Character"));
+        FightFields(wraith.AddComponent<FlyingCharacter>(), "_flySpeed", 3f, "_topLimit", 4f, "_bottomLimit", 0.5f,
+            "_minMoveFrequency", 1f, "_maxMoveFrequency", 2f, "_minMoveDuration", 0.5f, "_maxMoveDuration", 1.5f);
+        GameDatabase.BossSettings boss = FightFields(new GameDatabase.BossSettings(), "_character", Asset<CharacterInfo>("Wraith", "characterPrefab", wraith));
+        Inspector.Set(Database, "_bosses", new GameDatabase.BossSettings[] { boss });
+
+        foreach (StageOptions stage in Database.UfeConfig.stages)
+        {
+            stage.prefab = Host.CreatePrefab(stage.stageName + " Stage");
+            FightFields(FightChild(stage.prefab.transform, "Sky").AddComponent<StageBackground>(), "_movement", new Vector2(1f, 1f),
+                "_offset", new Vector2(0f, 8f), "_zOffset", 60f, "_lookAtCamera", true);
+            FightFields(FightChild(stage.prefab.transform, "Hills").AddComponent<StageBackground>(), "_movement", new Vector2(0.5f, 0.2f),
+                "_offset", new Vector2(0f, 2f), "_zOffset", 30f);
+            if (stage.stageName == "Forest")
+            {
+                FightFields(FightChild(stage.prefab.transform, "Lightning").AddComponent<LightningEffect>(), "_duration", 0.2f,
+                    "_minFrequency", 1f, "_maxFrequency", 3f, "_color", new Color(0.9f, 0.9f, 1f, 1f));
+            }
+        }
+
+        FinisherCinematic = Host.CreatePrefab("Finisher Cinematic");
+        FinisherCinematic.AddComponent<Animator>();
+        GameObject caster = FightChild(FinisherCinematic.transform, "Caster");
+        caster.transform.localPosition = new Vector3(-1.5f, 0f, 0f);
+        GameObject target = FightChild(FinisherCinematic.transform, "Target");
+        target.transform.localPosition = new Vector3(1.5f, 0f, 0f);
+        FightFields(FinisherCinematic.AddComponent<MoveCinematic>(), "_casterContainer", caster.transform, "_targetContainer", target.transform);
+        GameObject cinematicCamera = FightChild(FinisherCinematic.transform, "Cinematic Camera");
+        cinematicCamera.AddComponent<Camera>();
+        FightFields(cinematicCamera.AddComponent<CameraFollower>(), "_target", CameraFollower.playerType.Opponent, "_targetOffset", new Vector3(0f, 1.5f, -5f));
+
+        FreezeEffect = Host.CreatePrefab("Freeze Effect");
+        Inspector.Set(FreezeEffect.AddComponent<CharacterFreezer>(), "_target", CharacterFreezer.playerType.Opponent);
+
+        AnimationReseter.AnimationSequence[] flight = { new AnimationReseter.AnimationSequence(), new AnimationReseter.AnimationSequence() };
+        FightFields(flight[0], "_delay", 0.1f, "_animationName", "Fly");
+        FightFields(flight[1], "_delay", 1f, "_animationName", "Fade");
+        ChasingProjectile = Host.CreatePrefab("Chasing Arrow");
+        ChasingProjectile.AddComponent<ProjectileMoveScript>();
+        Inspector.Set(ChasingProjectile.AddComponent<ProjectileChaserB>(), "_speed", 6f);
+        ChasingProjectile.AddComponent<Animator>();
+        FightFields(ChasingProjectile.AddComponent<AnimationReseter>(), "_animationName", "Spawn", "_animationsSequence", flight);
+        HomingProjectile = Host.CreatePrefab("Homing Orb");
+        HomingProjectile.AddComponent<ProjectileMoveScript>();
+        HomingProjectile.AddComponent<ProjectileChaser>();
+    }
+
+    partial void BuildFightObjects(Canvas canvas)
+    {
+        SceneGameManager.Camera.gameObject.AddComponent<TCP2_CameraDepth>();
+        new GameObject("WeatherManager").AddComponent<WeatherManager>();
+        new GameObject("PerformanceReport").AddComponent<PerformanceReport>();
+
+        GameObject reporter = new GameObject("FightReporter");
+        reporter.SetActive(false);
+        FightReporter = FightFields(reporter.AddComponent<FightReporter>(), "_player1", ReporterFighter(GameSetup.characterClass.Sword),
+            "_player2", ReporterFighter(GameSetup.characterClass.Archer), "_stage", "Castle",
+            "_reportOutputPath", Application.persistentDataPath + Path.DirectorySeparatorChar);
+    }
+
+    private FightReporter.PlayerData ReporterFighter(GameSetup.characterClass value)
+    {
+        return FightFields(new FightReporter.PlayerData(), "_playerClass", value, "_equipment", Database.GetClassData(value).DefaultEquipment);
+    }
+
+    private static GameObject FighterParts(GameObject character)
+    {
+        FightChild(character.transform, "Shadow").AddComponent<CharacterShadow>();
+        Inspector.Set(FightChild(character.transform, "Ground Dust").AddComponent<ForceGround>(), "_verticalOffset", 0.05f);
+        return character;
+    }
+
+    private static GameObject FightChild(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent);
+        return child;
+    }
+
+    private static T FightFields<T>(T target, params object[] fields)
+    {
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            Inspector.Set(target, (string)fields[i], fields[i + 1]);
+        }
+        return target;
+    }
+}

@@ -1,0 +1,373 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MatchTests : GameTest
+{
+    private static WinPanel Win { get { return (WinPanel)Inspector.Get(UIManager.Instance, "_winPanel"); } }
+    private static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
+
+    /// <summary>
+    /// Starts with the tutorial and the hopeless boss passed, as the game stores it, and waits for the map.
+    /// </summary>
+    private void StartOnMap()
+    {
+        PlayerPrefs.SetInt("TutorialPassedT", 1);
+        PlayerPrefs.SetInt("HopelessBossPassed", 1);
+        Scene = GameScene.Register();
+        SceneManager.LoadScene(GameScene.Name);
+        RunUntil(() => MapManager.Instance && MapManager.Instance.CurrentStage.Container.activeSelf);
+        Host.Run(10);
+    }
+
+    private static void Click(string path)
+    {
+        GameObject target = GameObject.Find(path);
+        Assert.True(target, path + " not shown");
+        Assert.True(ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler));
+    }
+
+    private static void Touch(TouchPhase phase, Vector2 at)
+    {
+        Input.mousePosition = at;
+        Input.touches = new Touch[] { new Touch { phase = phase, position = at } };
+        Host.Step(1f / 60f);
+        Input.touches = new Touch[0];
+    }
+
+    private static MapPoint Point(int index)
+    {
+        return MapStageManager.Instance.Stages[index / 3].MapPoints[index % 3];
+    }
+
+    /// <summary>
+    /// Taps the map point (the ray hits its collider) and plays it from the level info popup.
+    /// </summary>
+    private static void PlayLevel(int index, bool skipBoost = true)
+    {
+        Vector2 at = Camera.main.WorldToScreenPoint(Point(index).transform.position);
+        Touch(TouchPhase.Began, at);
+        Physics.NextHit = new RaycastHit { collider = Point(index).GetComponent<Collider>() };
+        Touch(TouchPhase.Ended, at);
+        Click("Canvas/MapInfoDisplayer/Play");
+        RunUntil(() => UFE.IsPlaying);
+        if (skipBoost)
+        {
+            Click("Canvas/BoostPanel/Skip");
+            Host.Step(1f / 60f);
+        }
+    }
+
+    private static void EndFight(int winner)
+    {
+        UFE.EndRound(winner);
+        Host.Step(1f / 60f);
+    }
+
+    private static string Title { get { return ((Text)Inspector.Get(Win, "_titleMessage")).text; } }
+
+    [Fact]
+    public void TappingAMapPointAndDraggingThenPlayStartsThatLevel()
+    {
+        StartOnMap();
+        Vector2 at = Camera.main.WorldToScreenPoint(Point(0).transform.position);
+        Touch(TouchPhase.Began, at);
+        Physics.NextHit = new RaycastHit { collider = Point(0).GetComponent<Collider>() };
+        Touch(TouchPhase.Ended, at);
+        Assert.Equal("Level 1", ((Text)Inspector.Get(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>(), "_nameText")).text);
+
+        Touch(TouchPhase.Began, new Vector2(500, 500));
+        Input.mousePosition = new Vector2(900, 500);
+        Touch(TouchPhase.Moved, new Vector2(900, 500));
+        Touch(TouchPhase.Ended, new Vector2(900, 500));
+        Assert.Equal(10f - 5f * 16f / 9f, Camera.main.transform.position.x, 3);
+
+        Click("Canvas/MapInfoDisplayer/Play");
+        RunUntil(() => UFE.IsPlaying);
+        Assert.Equal("Level 1", GameManager.Instance.CurrentLevel.Name);
+        Assert.Equal(GameSetup.levels.fight, GameManager.Instance.GameLocation);
+    }
+
+    [Fact]
+    public void InfiniteModeWinRaisesItsLevelAndContinueStartsTheNextFight()
+    {
+        StartOnMap();
+        Click("Canvas/Infinite Mode");
+        RunUntil(() => UFE.IsPlaying);
+        Click("Canvas/BoostPanel/Skip");
+        EndFight(1);
+
+        Assert.Equal(1, Data.InfiniteLevel);
+        Assert.False(GameObject.Find("Canvas/WinPanel/Win Options/Next Level"));
+        Click("Canvas/WinPanel/Continue");
+        RunUntil(() => UFE.IsPlaying);
+        Assert.Equal(MapPoint.MapPointInfo.levelType.Infinite, GameManager.Instance.CurrentLevel.Type);
+    }
+
+    [Fact]
+    public void WinPanelShowsTheResultAndNextLevelReplayContinueDoWhatTheySay()
+    {
+        StartOnMap();
+        PlayLevel(0);
+        EndFight(1);
+        Assert.Equal("YOU WIN", Title);
+        Assert.Equal(1, Data.MapLevel);
+        Assert.True(Data.LevelsData[0].Stars > 0);
+
+        Click("Canvas/WinPanel/Win Options/Next Level");
+        RunUntil(() => UFE.IsPlaying);
+        Assert.Equal("Level 2", GameManager.Instance.CurrentLevel.Name);
+        Click("Canvas/BoostPanel/Skip");
+        EndFight(2);
+        Assert.Equal("YOU LOSE", Title);
+        Assert.Equal(1, Data.MapLevel);
+
+        Click("Canvas/WinPanel/Replay");
+        RunUntil(() => UFE.IsPlaying);
+        Assert.Equal("Level 2", GameManager.Instance.CurrentLevel.Name);
+        Click("Canvas/BoostPanel/Skip");
+        EndFight(1);
+        Click("Canvas/WinPanel/Continue");
+        Host.Run(10);
+
+        Assert.False(Win.gameObject.activeSelf);
+        Assert.False(UFE.IsPlaying);
+        Assert.Equal(2, Data.MapLevel);
+        Assert.True(MapManager.Instance.LevelUnlocker.gameObject.activeSelf);
+        Assert.False(((GameObject)Inspector.Get(Point(2), "_lockedDisplay")).activeSelf);
+    }
+
+    [Fact]
+    public void DoubleRewardPaysTheMatchGoldAgainAfterAnAdAndStartsItsCooldown()
+    {
+        StartOnMap();
+        PlayLevel(0);
+        EndFight(1);
+        int gold = Data.Gold;
+        int won = (int)Inspector.Get(Win, "_lastGoldReward");
+
+        Click("Canvas/WinPanel/_rewardButton");
+        Host.Step(1f / 60f);
+
+        Assert.Equal(gold + won, Data.Gold);
+        Assert.True(GameManager.Instance.VideoDoubleRewardTimeLeft > 590);
+        Assert.False(((CanvasGroup)Inspector.Get(Win, "_rewardButton")).interactable);
+    }
+
+    [Fact]
+    public void BoostBoughtBeforeTheFightAddsBonusDamage()
+    {
+        StartOnMap();
+        Data.Gold = 150;
+        PlayLevel(0, false);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("+25%", ((Text)Inspector.Get(GameObject.Find("Canvas/BoostPanel/Boost 1").GetComponent<BoostOption>(), "_boostAmountText")).text);
+
+        Click("Canvas/BoostPanel/Boost 1/Buy");
+        Click("Canvas/BoostPanel/Boost 2/Watch Ad");
+        Host.Run(2);
+
+        Assert.Equal(50, Data.Gold);
+        Assert.Equal(0.25f, UFE.GetPlayer1ControlsScript().OpControlsScript.BonusDamagePercent);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(GameObject.Find("Canvas/BoostPanel"));
+    }
+
+    [Fact]
+    public void VideoRewardButtonPaysAfterAnAdAndCountsDown()
+    {
+        StartOnMap();
+        int gold = Data.Gold;
+        Click("Canvas/Video Reward");
+        Host.Run(2);
+
+        Assert.Equal(gold + 200, Data.Gold);
+        Assert.False(GameObject.Find("Canvas/Video Reward").GetComponent<Button>().interactable);
+        Assert.Equal("29:59", ((Text)Inspector.Get(GameObject.Find("Canvas/Video Reward").GetComponent<VideoRewardButton>(), "_counter")).text);
+    }
+
+    [Theory]
+    [InlineData(1700, false)]
+    [InlineData(1801, true)]
+    public void VideoRewardWaitsForItsTimerToReachZero(int secondsAgo, bool pays)
+    {
+        StartOnMap();
+        Data.LastRewardAd = DateTime.Now.AddSeconds(-secondsAgo);
+        int gold = Data.Gold;
+        Host.Step(1f / 60f);
+        Assert.Equal(pays, GameObject.Find("Canvas/Video Reward").GetComponent<Button>().interactable);
+
+        GameManager.Instance.DisplayRewardAd();
+        Host.Step(1f / 60f);
+        Assert.Equal(pays ? gold + 200 : gold, Data.Gold);
+    }
+
+    [Fact]
+    public void EndingComicPlaysItsPanelsAfterTheLastLevelAndGoesBackToTheMap()
+    {
+        StartOnMap();
+        Data.MapLevel = 5;
+        Click("Canvas/MapManager/_lastLevelButton");
+        Host.Run(60);
+        Assert.True(MapStageManager.Instance.Stages[1].Container.activeSelf);
+        PlayLevel(5);
+        EndFight(1);
+
+        ComicStrip strip = UnityEngine.Object.FindObjectOfType<ComicStrip>();
+        TMPro.TextMeshProUGUI text = (TMPro.TextMeshProUGUI)Inspector.Get(strip, "_text");
+        Host.Run(30);
+        Assert.Equal("The last guardian falls.", text.text);
+        Click("Canvas/Comic Strip(Clone)/Panels/Panel(Clone)");
+        Assert.Equal("The kingdom is free.", text.text);
+        Click("Canvas/Comic Strip(Clone)/Panels/Panel(Clone)");
+        Host.Run(60);
+        Assert.Equal("Your journey ends here.", text.text);
+        Click("Canvas/Comic Strip(Clone)/Panels/Panel(Clone)");
+        Host.Run(60);
+
+        Assert.False(strip);
+        Assert.False(Win.gameObject.activeSelf);
+        Assert.Equal(GameSetup.levels.map, GameManager.Instance.GameLocation);
+    }
+
+    [Fact]
+    public void TutorialStepsThroughItsTargetsDuringTheTutorialFight()
+    {
+        StartGame();
+        TutorialManager.Tutorial tutorial = TutorialManager.Instance.CurrentTutorial;
+        Text description = (Text)Inspector.Get(TutorialManager.Instance, "_description");
+        Assert.Equal("Defeat the enemy! Tap to start.", description.text);
+        Click("Canvas/Tutorial");
+        Assert.Equal("Tap to attack", description.text);
+        Host.Run(90);
+
+        EndFight(1);
+        Click("Canvas/Tutorial/Indicator");
+        Assert.Equal("Tap Continue", description.text);
+        Host.Run(90);
+        Click("Canvas/Tutorial/Indicator");
+
+        Assert.Equal(2, tutorial.CurrentStep);
+        RunUntil(() => UFE.IsPlaying);
+        Assert.Equal("Hopeless Boss", GameManager.Instance.CurrentLevel.Name);
+    }
+
+    [Fact]
+    public void StageArrowsStopAtTheEndsOfTheMap()
+    {
+        StartOnMap();
+        Assert.False(GameObject.Find("Canvas/UIManager/_previousStageButton"));
+        MapManager.Instance.MoveToPreviousStage();
+        Click("Canvas/UIManager/_nextStageButton");
+        Host.Run(60);
+
+        Assert.Same(MapStageManager.Instance.Stages[1], MapManager.Instance.CurrentStage);
+        Assert.False(MapStageManager.Instance.Stages[0].Container.activeSelf);
+        Assert.False(GameObject.Find("Canvas/UIManager/_nextStageButton"));
+        MapManager.Instance.MoveToNextStage();
+        Host.Run(60);
+        Assert.Same(MapStageManager.Instance.Stages[1], MapManager.Instance.CurrentStage);
+    }
+
+    [Theory]
+    [InlineData(3, "Map Point 4")]
+    [InlineData(99, "Map Point 6")]
+    public void LastLevelIsTheSavedLevelsPointElseTheLastPoint(int mapLevel, string point)
+    {
+        StartOnMap();
+        Data.MapLevel = mapLevel;
+        Assert.Equal(point, MapManager.Instance.LastLevel.name);
+    }
+
+    [Fact]
+    public void OfferShowsOnceEveryDisplayOfferFrequencyMatches()
+    {
+        StartOnMap();
+        GameObject offer = (GameObject)Inspector.Get(UnityEngine.Object.FindObjectOfType<OfferPanel>(), "_panel");
+        MapManager.Instance.IncreaseOfferFrequency();
+        MapManager.Instance.IncreaseOfferFrequency();
+        UIManager.Instance.BackToMap();
+        Assert.False(offer.activeSelf);
+
+        MapManager.Instance.IncreaseOfferFrequency();
+        UIManager.Instance.BackToMap();
+        Assert.True(offer.activeSelf);
+        Click("Canvas/OfferPanel/_panel/Close");
+        UIManager.Instance.BackToMap();
+        Assert.False(offer.activeSelf);
+    }
+
+    [Fact]
+    public void StarsFollowTheFightTimeAndEachPlaysOneSound()
+    {
+        StartOnMap();
+        PlayLevel(0);
+        Host.Run(45, 1f);
+        EndFight(1);
+        GameObject[] stars = (GameObject[])Inspector.Get(Win, "_stars");
+        Assert.Equal(new[] { true, true, false }, Array.ConvertAll(stars, star => star.activeSelf));
+
+        int played = GameManager.Instance.GameSetup.StarSound.Played;
+        Win.StarSound();
+        Win.StarSound();
+        Win.StarSound();
+        Assert.Equal(played + 2, GameManager.Instance.GameSetup.StarSound.Played);
+        Click("Canvas/WinPanel/Continue");
+        Assert.Equal(new[] { true, true, false }, Array.ConvertAll((GameObject[])Inspector.Get(Point(0), "_stars"), star => star.activeSelf));
+    }
+
+    [Fact]
+    public void ATipShowsOnEveryThirdLossInARowAndAWinHidesIt()
+    {
+        StartOnMap();
+        GameObject tip = (GameObject)Inspector.Get(Win, "_tipContainer");
+        PlayLevel(0);
+        for (int loss = 1; loss <= 3; loss++)
+        {
+            EndFight(2);
+            Assert.Equal(loss == 3, tip.activeSelf);
+            Click("Canvas/WinPanel/Replay");
+            RunUntil(() => UFE.IsPlaying);
+            Click("Canvas/BoostPanel/Skip");
+        }
+        Assert.Contains(((Text)Inspector.Get(Win, "_tipText")).text, GameManager.Instance.GameSetup.Tips);
+        EndFight(1);
+        Assert.False(tip.activeSelf);
+    }
+
+    [Fact]
+    public void TheWinPanelTakesOneOptionOnly()
+    {
+        StartOnMap();
+        PlayLevel(0);
+        EndFight(1);
+        Win.Continue();
+        Win.NextLevel();
+        Host.Run(60);
+
+        Assert.False(UFE.IsPlaying);
+        Assert.Equal(GameSetup.levels.map, GameManager.Instance.GameLocation);
+    }
+
+    [Fact]
+    public void AnInsertedNextStepShowsBeforeTheCurrentOneAndTheTutorialFinishesOnTheLast()
+    {
+        StartGame();
+        TutorialManager manager = TutorialManager.Instance;
+        TutorialManager.Tutorial tutorial = manager.CurrentTutorial;
+        int finished = 0;
+        ((TutorialManager.Tutorial.TutorialEvent)Inspector.Get(tutorial, "_onFinish")).AddListener(t => finished++);
+        Click("Canvas/Tutorial");
+        tutorial.AddNextStep(new TutorialManager.Tutorial.TargetType(null, 1f, "Block!", TutorialManager.Tutorial.TargetType.descriptionPosition.Top, false));
+
+        tutorial.Next();
+        Assert.Equal("Block!", ((Text)Inspector.Get(manager, "_description")).text);
+        tutorial.Next();
+        Assert.Equal(1, finished);
+        Assert.Equal(2, tutorial.CurrentStep);
+        Assert.False(manager.Activated);
+    }
+}

@@ -1,0 +1,397 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using ExitGames.Client.Photon;
+using PlayFab;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class OnlineTests : GameTest
+{
+    private static readonly TypedLobby Ranked = new TypedLobby("Ranked", LobbyType.Default);
+
+    private MultiplayerManager Lobby { get { return Scene.Lobby; } }
+    private string MyId { get { return PlayFabManager.Instance.PlayFabID; } }
+
+    private static void Click(Button button)
+    {
+        Assert.True(button.IsActive() && button.IsInteractable(), button.name + " is not clickable");
+        button.onClick.Invoke();
+    }
+
+    private void OpenLobby(string nickname = "Hero")
+    {
+        StartGame();
+        Click(Scene.LobbyButton);
+        if (nickname != null)
+        {
+            Click(Lobby.nicknameDisplay.GetComponent<Button>());
+            Lobby.displayNameInputField.text = nickname;
+            Click(Lobby.displayNameOKButton);
+        }
+    }
+
+    private Button Answer(bool yes)
+    {
+        return Lobby.yesNoBox.GetComponentsInChildren<Button>().Single(button => button.name == (yes ? "Yes" : "No"));
+    }
+
+    private FriendPanel Row(string id)
+    {
+        return Lobby.friendListViewer.GetComponentsInChildren<FriendPanel>().Single(row => row && row.PhotonID == id);
+    }
+
+    /// <summary>A second player whose properties are what the game publishes, as an Archer in epic armour.</summary>
+    private PhotonRemotePeer Rival(string id = "RIVAL", float[] colors = null, string drop = null)
+    {
+        PlayFabServer.AddPlayer(id, "Rival");
+        Hashtable props = new Hashtable();
+        foreach (var entry in PhotonNetwork.player.CustomProperties) props[entry.Key] = entry.Value;
+        props["class"] = GameSetup.characterClass.Archer;
+        props["armor"] = Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).Id;
+        props["skinColor"] = new Vector3(0.5f, 0.25f, 0f);
+        props["points"] = 500;
+        props["equipmentColor"] = colors ?? Enumerable.Repeat(new[] { 0f, 0.5f, 1f }, SaveManager.Instance.GameData.EquipmentColor.Length).SelectMany(c => c).ToArray();
+        if (drop != null) props[drop] = "wrong";
+        return PhotonNetwork.AddRemotePeer(id, "Rival", props);
+    }
+
+    private static EquipmentBase Fighter(int player)
+    {
+        return (player == 1 ? UFE.GetPlayer1ControlsScript() : UFE.GetPlayer2ControlsScript()).GetComponentInChildren<EquipmentBase>();
+    }
+
+    private static bool MultiplayerStarted()
+    {
+        return UFE.IsPlaying && GameManager.Instance.CurrentLevel.Type == MapPoint.MapPointInfo.levelType.Multiplayer;
+    }
+
+    private PhotonRemotePeer RankedMatch()
+    {
+        OpenLobby();
+        PhotonRemotePeer rival = Rival();
+        rival.CreateRoom(null, Ranked, new Hashtable { { "stage", 1 } });
+        Click(Lobby.matchmakingButton);
+        RunUntil(MultiplayerStarted);
+        return rival;
+    }
+
+    // Job 17: the lobby charges an abandoned match, shows the record, rank and stats, signs in, then connects.
+    [Fact]
+    public void OpeningTheLobbyChargesAnAbandonSignsInAndConnects()
+    {
+        PlayFabServer.LoginFails = true;
+        StartGame();
+        PlayFabServer.LoginFails = false;
+        Assert.False(PlayFabManager.Instance.IsLoggedInPlayfab);
+        SaveManager.Instance.GameData.MultiplayerGameInProgress = true;
+        SaveManager.Instance.GameData.MultiplayerXP = 160;
+        SaveManager.Instance.GameData.Wins = 3;
+        SaveManager.Instance.GameData.Losses = 1;
+
+        Click(Scene.LobbyButton);
+
+        Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", MessagesManager.Instance.CurrentMessage);
+        Assert.False(SaveManager.Instance.GameData.MultiplayerGameInProgress);
+        Assert.Equal("LOSSES" + Environment.NewLine + "2", Lobby.losses.text);
+        Assert.Equal("WINRATE" + Environment.NewLine + "60%", Lobby.winLossRatio.text);
+        Assert.Equal("WINSTREAK" + Environment.NewLine + "0", Lobby.winstreak.text);
+        Assert.Equal(("Silver", "Gold", "55/200", 27.5f), (Lobby.currentRankText.text, Lobby.nextRankText.text, Lobby.rankSliderText.text, Lobby.rankSlider.value));
+        Assert.Equal("Silver", Lobby.currentRankIcon.sprite.name);
+        Assert.StartsWith("HP" + Environment.NewLine, Lobby.hpDisplay.text);
+        Assert.True(PlayFabManager.Instance.IsLoggedInPlayfab);
+        Assert.True(PhotonNetwork.connected);
+        Assert.Equal(MyId, PhotonNetwork.player.UserId);
+        Assert.Equal(("CONNECTED", Color.green), (Lobby.statusText.text, Lobby.statusImage.color));
+        Assert.True(Lobby.matchmakingButton.interactable);
+    }
+
+    [Theory]
+    [InlineData(0, 0, 0, "WINRATE\n0%", "Bronze", "0/100", 0f)]
+    [InlineData(2, 1, 700, "WINRATE\n67%", "Diamond", "", 100f)]
+    public void WinRateAndRankProgress(int wins, int losses, int xp, string winRate, string rank, string progress, float slider)
+    {
+        StartGame();
+        SaveManager.Instance.GameData.Wins = wins;
+        SaveManager.Instance.GameData.Losses = losses;
+        SaveManager.Instance.GameData.MultiplayerXP = xp;
+
+        Click(Scene.LobbyButton);
+
+        Assert.Equal(winRate.Replace("\n", Environment.NewLine), Lobby.winLossRatio.text);
+        Assert.Equal((rank, progress, slider), (Lobby.currentRankText.text, Lobby.rankSliderText.text, Lobby.rankSlider.value));
+    }
+
+    // Job 17: matchmaking needs a name; an empty one is refused with the server's text.
+    [Fact]
+    public void NicknameIsAskedForSetAndAnEmptyOneRefused()
+    {
+        OpenLobby(null);
+        Click(Lobby.matchmakingButton);
+        Assert.Contains("Open", Lobby.displayNamePanel.GetComponent<Animator>().Triggers);
+        Assert.False(PhotonMultiplayerAPI.Instance.IsMatchmaking);
+
+        Lobby.displayNameInputField.text = "";
+        Click(Lobby.displayNameOKButton);
+        Assert.True(Lobby.displayNameErrorText.gameObject.activeSelf);
+        Assert.Contains("between 3 and 25 characters", Lobby.displayNameErrorText.text);
+
+        Lobby.displayNameInputField.text = "Hero";
+        Click(Lobby.displayNameOKButton);
+        Assert.False(Lobby.displayNamePanel.activeSelf);
+        Assert.Equal("Hero", Lobby.nicknameDisplay.text);
+        Assert.Equal("Hero", PlayFabManager.Instance.Nickname);
+    }
+
+    // Jobs 17 and 18: Find Opponent joins a ranked player's room and sets the match up from the opponent's properties.
+    [Fact]
+    public void FindOpponentJoinsARankedPlayerAndSetsUpTheMatch()
+    {
+        RankedMatch();
+
+        Assert.Equal("Castle", UFE.GetStage().stageName);
+        Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+        Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic), Fighter(1).Armor.EquipmentData);
+        Assert.Equal(new Color(0f, 0.5f, 1f), Fighter(1).Armor.Color);
+        Assert.Equal(new Color(0.5f, 0.25f, 0f), Fighter(1).SkinColor);
+        Assert.Equal(SaveManager.Instance.GameData.Class, Fighter(2).Class);
+        Assert.True(SaveManager.Instance.GameData.MultiplayerGameInProgress);
+    }
+
+    // Job 17: with no room waiting the player hosts one; Cancel leaves it.
+    [Fact]
+    public void CancelStopsTheSearch()
+    {
+        OpenLobby();
+        Click(Lobby.matchmakingButton);
+        Assert.Equal("CANCEL", Lobby.matchmakingButtonText.text);
+        Assert.True(Lobby.findingOpponentText.gameObject.activeSelf);
+        Assert.True(PhotonNetwork.inRoom);
+
+        Click(Lobby.matchmakingButton);
+
+        Assert.Equal("FIND OPPONENT!", Lobby.matchmakingButtonText.text);
+        Assert.False(Lobby.findingOpponentText.gameObject.activeSelf);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.False(Rival().JoinRandomRoom(Ranked));
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("class")]
+    [InlineData("helmet")]
+    [InlineData("hairColor")]
+    [InlineData("points")]
+    public void AHostedMatchStartsOnlyWithWellFormedOpponentProperties(string broken)
+    {
+        OpenLobby();
+        Click(Lobby.matchmakingButton);
+        Assert.True(PhotonNetwork.room.CustomProperties["stage"] is int);
+
+        Assert.True(Rival(drop: broken).JoinRandomRoom(Ranked));
+        Host.Run(5);
+
+        Assert.Equal(broken == null, MultiplayerStarted());
+        if (broken == null)
+        {
+            Assert.Equal(GameSetup.characterClass.Archer, Fighter(2).Class);
+        }
+    }
+
+    [Theory]
+    [InlineData(4)]
+    [InlineData(3)]
+    public void ColourTriplesOfAnotherCountGiveDefaultColours(int floats)
+    {
+        OpenLobby();
+        Rival(colors: new float[floats]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
+        Click(Lobby.matchmakingButton);
+        RunUntil(MultiplayerStarted);
+
+        Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Fighter(1).Armor.Color);
+    }
+
+    // Job 17: a friend request is answered from the lobby; the list is polled and the row follows.
+    [Fact]
+    public void FriendRequestIsAnsweredAndTheListPolled()
+    {
+        StartGame();
+        PlayFabServer.AddPlayer("FRIEND", "Buddy");
+        PlayFabServer.SendFriendRequest("FRIEND", MyId);
+        Click(Scene.LobbyButton);
+        Host.Run(3);
+
+        Assert.Equal("Buddy wants to add you as a friend", Lobby.yesNoBox.text.text);
+        Assert.Equal(("REQUESTED", false), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
+
+        Click(Answer(true));
+        Assert.Equal(new[] { "Accepted" }, PlayFabServer.Tags(MyId, "FRIEND"));
+        Assert.Equal(new[] { "NewAccepted" }, PlayFabServer.Tags("FRIEND", MyId));
+        Host.Run(150);
+
+        Assert.Equal(("INVITE", true), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
+    }
+
+    private void AcceptRequestFrom(string id)
+    {
+        PlayFabServer.AddPlayer(id, "Buddy " + id);
+        PlayFabServer.SendFriendRequest(id, MyId);
+        Host.Run(150);
+        Click(Answer(true));
+        Host.Run(150);
+    }
+
+    // Job 17: the player invites a friend; the friend's refusal frees the invite buttons.
+    [Fact]
+    public void InvitedFriendRefusesAndTheInviterIsTold()
+    {
+        OpenLobby();
+        AcceptRequestFrom("F1");
+        AcceptRequestFrom("F2");
+        PhotonRemotePeer friend = Rival("F1");
+
+        Click(Row("F1").inviteButton);
+        Assert.Equal(("INVITED", false), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
+        Assert.Equal(("INVITE", false), (Row("F2").inviteButtonText.text, Row("F2").inviteButton.interactable));
+        Assert.True(friend.JoinRandomRoom(new TypedLobby("F1", LobbyType.Default)));
+
+        friend.SetRoomProperties(new Hashtable { { "Invite", false } });
+
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(("INVITE", true), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
+        Assert.True(Row("F2").inviteButton.interactable);
+        Assert.False(MultiplayerStarted());
+    }
+
+    // Job 17: an invite arrives in the player's own lobby and is answered.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ReceivedInviteIsAnswered(bool accept)
+    {
+        OpenLobby();
+        PhotonRemotePeer friend = Rival("F1");
+        friend.CreateRoom(null, new TypedLobby(MyId, LobbyType.Default), new Hashtable { { "stage", 0 } });
+
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.Equal("Rival challenged you to a match!", Lobby.yesNoBox.text.text);
+        Click(Answer(accept));
+        Host.Run(5);
+
+        Assert.Equal(accept, friend.RoomPropertyChanges.Last()["Invite"]);
+        Assert.Equal(accept, MultiplayerStarted());
+        Assert.Equal(accept, PhotonNetwork.inRoom);
+    }
+
+    // Jobs 18 and 19: messages travel with their send time; the lag is averaged; a lost opponent disconnects, reopening reconnects.
+    [Fact]
+    public void MessagesTravelWithTimestampsAndTheLobbyReconnects()
+    {
+        PhotonRemotePeer rival = RankedMatch();
+        byte[] received = null;
+        UFE.multiplayerAPI.OnMessageReceived += (bytes, info) => received = bytes;
+
+        int before = PhotonNetwork.ServerTimestamp;
+        Assert.True(UFE.multiplayerAPI.SendNetworkMessage(new HitDataMessage(2, 40, new HitDataMessage.RemoteHitData { msg = "hit" })));
+        PhotonMultiplayerAPI.PNetworkMessage sent = (PhotonMultiplayerAPI.PNetworkMessage)rival.Received.Single().Content;
+        Assert.Equal((byte)NetworkMessageType.HitData, rival.Received.Single().Code);
+        Assert.InRange(sent.timestamp, before, PhotonNetwork.ServerTimestamp);
+        HitDataMessage hit = new HitDataMessage(sent.message);
+        Assert.Equal((2, 40L, "hit"), (hit.PlayerIndex, hit.CurrentFrame, hit.Data.msg));
+
+        byte[] seed = new RandomSeedSynchronizationMessage(1, 41, 1234).Serialize();
+        int most = SendWithLag(rival, seed, 100);
+        int first = UFE.multiplayerAPI.GetLastPing();
+        Assert.InRange(first, 100, most);
+        Assert.Equal(1234, new RandomSeedSynchronizationMessage(received).Data);
+        most = SendWithLag(rival, seed, 200);
+        Assert.InRange(UFE.multiplayerAPI.GetLastPing(), (3 * first + 200) / 4, (3 * first + most) / 4);
+
+        rival.Leave();
+        Assert.False(PhotonNetwork.connected);
+        Click(Lobby.GetComponentsInChildren<Button>().Single(button => button.name == "Close"));
+        Click(Scene.LobbyButton);
+        Assert.True(PhotonNetwork.connected);
+        Assert.Equal("CONNECTED", Lobby.statusText.text);
+        Assert.Equal(1, SaveManager.Instance.GameData.Losses);
+    }
+
+    /// <summary>The rival sends a message stamped lag ms ago; gives the largest lag it can have had.</summary>
+    private static int SendWithLag(PhotonRemotePeer rival, byte[] message, int lag)
+    {
+        int start = PhotonNetwork.ServerTimestamp;
+        rival.RaiseEvent(message[0], new PhotonMultiplayerAPI.PNetworkMessage { message = message, timestamp = start - lag });
+        return lag + PhotonNetwork.ServerTimestamp - start;
+    }
+
+    [Fact]
+    public void AMessageOfAnotherTypeIsRefused()
+    {
+        byte[] seed = new RandomSeedSynchronizationMessage(1, 5, 7).Serialize();
+        byte[] synced = new RandomSeedSynchronizedMessage(2, 6, 7).Serialize();
+
+        Assert.Throws<FormatException>(() => new HitDataMessage(seed));
+        Assert.Throws<FormatException>(() => new RandomSeedSynchronizedMessage(seed));
+        Assert.Throws<FormatException>(() => new RandomSeedSynchronizationMessage(synced));
+        Assert.Equal((2, 6L, 7), (new RandomSeedSynchronizedMessage(synced).PlayerIndex, new RandomSeedSynchronizedMessage(synced).CurrentFrame, new RandomSeedSynchronizedMessage(synced).Data));
+    }
+
+    // Job 20: both lists, the player's row in the player colour and scrolled into view.
+    [Fact]
+    public void LeaderboardShowsBothListsWithThePlayersRowHighlighted()
+    {
+        StartGame();
+        for (int i = 0; i < 30; i++)
+        {
+            PlayFabServer.AddPlayer("P" + i, "Player " + i);
+            PlayFabServer.SetStatistic("P" + i, "Points", 1000 - 10 * i);
+        }
+        PlayFabServer.SetStatistic(MyId, "Points", 795);
+
+        Click(Scene.LeaderboardButton);
+        Host.Run(2);
+
+        LeaderboardEntry[] rows = Scene.Leaderboard.contentPanel.GetComponentsInChildren<LeaderboardEntry>().Where(e => e.gameObject.activeSelf).ToArray();
+        Assert.Equal(31, rows.Length);
+        Assert.Equal(("1. Player 0", "1000"), (rows[0].nameText.text, rows[0].scoreText.text));
+        Assert.Equal(new Color(89 / 255f, 46 / 255f, 0f), rows[21].scoreText.color);
+        Assert.Equal(Color.white, rows[20].nameText.color);
+        Assert.Equal(1f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition);
+
+        Scene.AroundPlayerToggle.isOn = true;
+
+        Assert.Equal("795", rows[21].scoreText.text);
+        Assert.Equal(new Color(89 / 255f, 46 / 255f, 0f), rows[21].nameText.color);
+        Assert.Equal(1f - 17.5f / 23f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition, 4);
+    }
+
+    // Job 21: the LAN server sends to its address every few seconds; the client receives the packets.
+    [Fact]
+    public void LanServerPacketsReachTheClient()
+    {
+        StartGame();
+        Scene.LanClient.StartReceivingIP();
+        Scene.LanServer.gameObject.SetActive(true);
+        Host.Step(1f / 60f);
+
+        WaitForPacket();
+        Assert.Equal(new IPEndPoint(IPAddress.Loopback, 1234), Scene.LanClient.serverEndPoint);
+
+        Scene.LanClient.serverEndPoint = null;
+        Host.Run(60, 1f / 20f);
+        Assert.Null(Scene.LanClient.serverEndPoint);
+        Host.Run(50, 1f / 20f);
+        WaitForPacket();
+    }
+
+    private void WaitForPacket()
+    {
+        for (int i = 0; i < 200 && Scene.LanClient.serverEndPoint == null; i++)
+        {
+            Thread.Sleep(10);
+        }
+        Assert.NotNull(Scene.LanClient.serverEndPoint);
+    }
+}
