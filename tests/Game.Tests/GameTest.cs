@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -20,6 +21,24 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         Host.Reset();
         Host.Exceptions.Clear();
+        FreshAppLaunch();
+    }
+
+    /// <summary>
+    /// The game's static state as a new run of the app has it (statics outlive Host.Reset).
+    /// </summary>
+    protected static void FreshAppLaunch()
+    {
+        SaveManager.SaveFileId = 0;
+        WelcomeScreen.Welcomed = false;
+        WelcomeScreen.FileChosen = false;
+        WelcomeScreen.GamePlayed = false;
+        WelcomeScreen.AutoStartNewGame = false;
+        WelcomeScreen.SetFileIndex = -1;
+        foreach (string field in new[] { "_storeController", "_storeExtension" })
+        {
+            typeof(ShopManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
     }
 
     /// <summary>
@@ -46,6 +65,7 @@ public abstract class GameTest : IDisposable
     {
         Assert.Empty(Host.Exceptions);
         Host.Reset();
+        FreshAppLaunch();
         if (Directory.Exists(DataPath))
         {
             Directory.Delete(DataPath, true);

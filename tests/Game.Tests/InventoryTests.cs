@@ -340,10 +340,4 @@ public class InventoryTests : GameTest
         Assert.Equal(expected, Data.InventoryCrystals[sword.Id]);
         Assert.Equal(label, Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", sword.Name), "_crystal").text);
     }
-
-    public override void Dispose()
-    {
-        WelcomeScreen.Welcomed = WelcomeScreen.GamePlayed = false;
-        base.Dispose();
-    }
 }

@@ -283,6 +283,11 @@ public class OnlineTests : GameTest
         Assert.Equal(accept, friend.RoomPropertyChanges.Last()["Invite"]);
         Assert.Equal(accept, MultiplayerStarted());
         Assert.Equal(accept, PhotonNetwork.inRoom);
+        if (accept)
+        {
+            // The invited player joined the inviter's room, so it plays as player 2.
+            Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+        }
     }
 
     // Jobs 18 and 19: messages travel with their send time; the lag is averaged; a lost opponent disconnects, reopening reconnects.

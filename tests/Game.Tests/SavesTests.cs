@@ -12,30 +12,6 @@ using Xunit;
 /// </summary>
 public class SavesTests : GameTest
 {
-    public SavesTests()
-    {
-        ResetStatics();
-    }
-
-    public override void Dispose()
-    {
-        ResetStatics();
-        base.Dispose();
-    }
-
-    /// <summary>
-    /// What a new process starts with: the game's static state.
-    /// </summary>
-    private static void ResetStatics()
-    {
-        SaveManager.SaveFileId = 0;
-        WelcomeScreen.Welcomed = false;
-        WelcomeScreen.FileChosen = false;
-        WelcomeScreen.GamePlayed = false;
-        WelcomeScreen.AutoStartNewGame = false;
-        WelcomeScreen.SetFileIndex = -1;
-    }
-
     /// <summary>
     /// Quits the game and starts it again on the same data folder, at the welcome scene.
     /// </summary>
@@ -43,7 +19,7 @@ public class SavesTests : GameTest
     {
         Host.Quit();
         Host.Reset();
-        ResetStatics();
+        FreshAppLaunch();
         OpenWelcome();
     }
 

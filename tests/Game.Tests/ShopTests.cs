@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -8,29 +7,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    public ShopTests()
-    {
-        FreshAppLaunch();
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        FreshAppLaunch();
-    }
-
-    /// <summary>
-    /// Statics start empty in a new run of the app; ShopManager's store connection would otherwise
-    /// still point at the shop of an earlier test.
-    /// </summary>
-    private static void FreshAppLaunch()
-    {
-        foreach (string field in new[] { "_storeController", "_storeExtension" })
-        {
-            typeof(ShopManager).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        }
-    }
-
     private static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
 
     private static ShopManager Shop { get { return ShopManager.Instance; } }
