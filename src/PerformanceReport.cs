@@ -240,11 +240,6 @@ public class PerformanceReport : MonoBehaviour
 
         foreach (KeyValuePair<string, ReportData> report in _reports)
         {
-            // A report with no sample yet (its average is 0) would set the groups' bottom to 0.
-            if (report.Value.FpsData.AverageFps == 0)
-            {
-                continue;
-            }
             FpsGroup qualityGroup = null;
             FpsGroup specialGroup = null;
 

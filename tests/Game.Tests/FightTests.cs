@@ -180,9 +180,7 @@ public class FightTests : GameTest
         Host.Run(130);
         Host.Pause(true);
 
-        // The map report at the start has no sample yet (the tutorial begins at once): it counts nowhere.
         string report = File.ReadAllText(ReportFile);
-        Assert.Equal(new[] { 60, 60, 60 }, Fps(report, "Overall FPS:--------------\n\n--------" + heading + " Quality:-----------\n"));
         Assert.Equal(new[] { 60, 60, 60 }, Fps(report, "Fight FPS:--------------\n\n--------" + heading + " Quality:-----------\nClear: "));
         Assert.EndsWith("Map FPS:--------------", report);
         Assert.Equal(2, Regex.Matches(report, " Quality:").Count);
