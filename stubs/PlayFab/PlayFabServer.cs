@@ -47,12 +47,6 @@ namespace PlayFab
             return entry == null ? null : new List<string>(entry.Tags);
         }
 
-        /// <summary>The player's user data (written by UpdateUserData).</summary>
-        public static Dictionary<string, string> UserData(string playFabId)
-        {
-            return new Dictionary<string, string>(Get(playFabId).Data);
-        }
-
         internal static Account Find(string playFabId)
         {
             return Accounts.Find(a => a.Id == playFabId);

@@ -32,9 +32,6 @@ public static class UFE
     /// <summary>True from StartGame until the round ends (EndRound) or the game ends (EndGame).</summary>
     public static bool IsPlaying { get; private set; }
 
-    /// <summary>True from StartGame (stage music starts with the battle) until StopMusic or EndGame.</summary>
-    public static bool IsMusicPlaying { get; private set; }
-
     public static MultiplayerAPI multiplayerAPI
     {
         get { return Object.FindObjectOfType<MultiplayerAPI>(); }
@@ -106,7 +103,6 @@ public static class UFE
         }
         _driver.Elapsed = 0f;
         IsPlaying = true;
-        IsMusicPlaying = true;
 
         if (OnGameBegin != null)
             OnGameBegin(_controls1.myInfo, _controls2.myInfo, GetStage());
@@ -133,16 +129,16 @@ public static class UFE
     public static void EndGame(bool killEngine)
     {
         IsPlaying = false;
-        IsMusicPlaying = false;
         DestroyFighters();
         if (_driver)
             Object.Destroy(_driver.gameObject);
         _driver = null;
     }
 
+    /// <summary>The stand-in plays no music.</summary>
+    /// <summary>The stand-in plays no music.</summary>
     public static void StopMusic()
     {
-        IsMusicPlaying = false;
     }
 
     private static ControlsScript CreateFighter(int playerNum, CharacterInfo asset)
@@ -196,7 +192,6 @@ public static class UFE
         _stage = null;
         _driver = null;
         IsPlaying = false;
-        IsMusicPlaying = false;
     }
 
     /// <summary>Ends a CPU-versus-CPU round after RoundDuration seconds, the winner drawn at random.</summary>
