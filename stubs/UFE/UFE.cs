@@ -136,7 +136,6 @@ public static class UFE
     }
 
     /// <summary>The stand-in plays no music.</summary>
-    /// <summary>The stand-in plays no music.</summary>
     public static void StopMusic()
     {
     }
