@@ -1,4 +1,5 @@
-// Stand-in for PlayFab (sign-in, leaderboards, friends service): the client calls, answered at once by the in-process PlayFabServer.
+// Stand-in for PlayFab (sign-in, leaderboards, friends service): the client calls, served by the in-process PlayFabServer,
+// whose answers arrive at the next frame as a server's would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +9,7 @@ using Account = PlayFab.PlayFabServer.Account;
 namespace PlayFab
 {
     /// <summary>
-    /// Each call answers synchronously through onSuccess or onError. Every call but LoginWithCustomID needs a signed-in
+    /// Each call is served at once and answers at the start of the next frame through onSuccess or onError. Every call but LoginWithCustomID needs a signed-in
     /// player (NotAuthenticated otherwise); the signed-in player is the one of the last successful login.
     /// </summary>
     public static class PlayFabClientAPI
@@ -233,13 +234,24 @@ namespace PlayFab
             }
             catch (Failure failure)
             {
-                if (errorCallback != null)
-                {
-                    errorCallback(new PlayFabError { ApiEndpoint = "/Client/" + api, Error = failure.Code, ErrorMessage = failure.Message });
-                }
+                PlayFabError error = new PlayFabError { ApiEndpoint = "/Client/" + api, Error = failure.Code, ErrorMessage = failure.Message };
+                if (errorCallback != null) Answers.Add(() => errorCallback(error));
                 return;
             }
-            if (resultCallback != null) resultCallback(result);
+            if (resultCallback != null) Answers.Add(() => resultCallback(result));
+        }
+
+        private static readonly List<Action> Answers = new List<Action>();
+
+        static PlayFabClientAPI()
+        {
+            UnityEngine.Host.FrameStarting += () =>
+            {
+                Action[] arrived = Answers.ToArray();
+                Answers.Clear();
+                foreach (Action answer in arrived) answer();
+            };
+            UnityEngine.Host.Resetting += Answers.Clear;
         }
 
         private class Failure : Exception

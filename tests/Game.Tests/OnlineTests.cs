@@ -25,11 +25,13 @@ public class OnlineTests : GameTest
     {
         StartGame();
         Click(Scene.LobbyButton);
+        RunUntil(() => PhotonNetwork.connected);
         if (nickname != null)
         {
             Click(Lobby.nicknameDisplay.GetComponent<Button>());
             Lobby.displayNameInputField.text = nickname;
             Click(Lobby.displayNameOKButton);
+            Host.Run(2);
         }
     }
 
@@ -101,6 +103,7 @@ public class OnlineTests : GameTest
         Assert.Equal(("Silver", "Gold", "55/200", 27.5f), (Lobby.currentRankText.text, Lobby.nextRankText.text, Lobby.rankSliderText.text, Lobby.rankSlider.value));
         Assert.Equal("Silver", Lobby.currentRankIcon.sprite.name);
         Assert.StartsWith("HP" + Environment.NewLine, Lobby.hpDisplay.text);
+        RunUntil(() => PhotonNetwork.connected);
         Assert.True(PlayFabManager.Instance.IsLoggedInPlayfab);
         Assert.True(PhotonNetwork.connected);
         Assert.Equal(MyId, PhotonNetwork.player.UserId);
@@ -135,11 +138,13 @@ public class OnlineTests : GameTest
 
         Lobby.displayNameInputField.text = "";
         Click(Lobby.displayNameOKButton);
+        Host.Run(2);
         Assert.True(Lobby.displayNameErrorText.gameObject.activeSelf);
         Assert.Contains("between 3 and 25 characters", Lobby.displayNameErrorText.text);
 
         Lobby.displayNameInputField.text = "Hero";
         Click(Lobby.displayNameOKButton);
+        Host.Run(2);
         Assert.False(Lobby.displayNamePanel.activeSelf);
         Assert.Equal("Hero", Lobby.nicknameDisplay.text);
         Assert.Equal("Hero", PlayFabManager.Instance.Nickname);
@@ -318,7 +323,7 @@ public class OnlineTests : GameTest
         Assert.False(PhotonNetwork.connected);
         Click(Lobby.GetComponentsInChildren<Button>().Single(button => button.name == "Close"));
         Click(Scene.LobbyButton);
-        Assert.True(PhotonNetwork.connected);
+        RunUntil(() => PhotonNetwork.connected);
         Assert.Equal("CONNECTED", Lobby.statusText.text);
         Assert.Equal(1, SaveManager.Instance.GameData.Losses);
     }

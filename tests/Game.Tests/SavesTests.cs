@@ -63,9 +63,15 @@ public class SavesTests : GameTest
     [Fact]
     public void WelcomeScreenStartsANewGameInTheGameScene()
     {
-        OpenWelcome();
+        Scene = GameScene.Register();
+        SceneManager.LoadScene(GameScene.WelcomeScene);
+        Host.Step(1f / 60f);
+        Assert.True(PlayFabManager.Instance.IsLoggingInPlayfab);
+        Assert.False(GameObject.Find("_selectionSection"));
+        RunUntil(() => WelcomeScreen.Welcomed);
 
         Assert.True(PlayFabManager.Instance.IsLoggedInPlayfab);
+        Assert.True(GameObject.Find("_selectionSection"));
         CanvasGroup continueButton = GameObject.Find("_continueButton").GetComponent<CanvasGroup>();
         Assert.Equal(0.25f, continueButton.alpha);
         Assert.False(continueButton.interactable);
