@@ -294,6 +294,11 @@ public class GameManager : MonoBehaviour
 
         _player1Info = _gameSetup.Database.GetClassData(playerClass).CharacterInfo;
         _player2Info = _gameSetup.Database.GetClassData(level.CpuClass).CharacterInfo;
+        // A boss level fights the fixed opponent its avatar id picks from the database's bosses.
+        if (level.Type == MapPoint.MapPointInfo.levelType.Boss && level.AvatarId < _gameSetup.Database.Bosses.Length)
+        {
+            _player2Info = _gameSetup.Database.Bosses[level.AvatarId].Character;
+        }
         _player2Cpu = true;
         _stageName = null;
         if (UFE.config.stages.Length > 0)

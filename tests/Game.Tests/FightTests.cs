@@ -22,13 +22,13 @@ public class FightTests : GameTest
     [Fact]
     public void FightBehavioursMoveTheFightersTheStageAndTheCameraFrameByFrame()
     {
+        // After the tutorial, the game starts the hopeless boss fight: the flying boss on the Forest stage.
+        PlayerPrefs.SetInt("TutorialPassedT", 1);
         StartGame();
         Camera camera = GameManager.Instance.Camera;
         Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
-        // The engine starts a fight against the flying boss on the tutorial's stage (Forest).
-        UFE.SetPlayer2(Scene.Database.Bosses[0].Character);
-        UFE.StartGame(false);
         ControlsScript boss = P2;
+        Assert.Same(Scene.Database.Bosses[0].Character.characterPrefab, boss.myInfo.characterPrefab);
 
         // Backgrounds take the camera's place 2 s in, then follow it by their parallax factors.
         Color ambient = RenderSettings.ambientLight;
