@@ -193,7 +193,7 @@ public static class UFE
         IsPlaying = false;
     }
 
-    /// <summary>Ends a CPU-versus-CPU round after RoundDuration seconds, the winner drawn at random.</summary>
+    /// <summary>Ends a CPU-versus-CPU round after RoundDuration seconds of fight time (scaled time times config.gameSpeed), the winner drawn at random.</summary>
     private class RoundDriver : MonoBehaviour
     {
         public float Elapsed;
@@ -202,7 +202,8 @@ public static class UFE
         {
             if (!IsPlaying || !_cpu[1] || !_cpu[2])
                 return;
-            Elapsed += Time.deltaTime;
+            // The engine's game speed runs the fight that much faster.
+            Elapsed += Time.deltaTime * (config != null ? config.gameSpeed : 1f);
             if (Elapsed >= RoundDuration)
                 EndRound(Random.Range(1, 3));
         }
