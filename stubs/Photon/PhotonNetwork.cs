@@ -32,7 +32,6 @@ public static class PhotonNetwork
     static PhotonNetwork()
     {
         Host.Resetting += Reset;
-        Host.FrameStarting += DeliverArrivals;
     }
 
     public static bool connected
@@ -245,18 +244,8 @@ public static class PhotonNetwork
         }
         Hashtable copy = Copy(properties);
         Action deliver = () => { if (_room == changed) Send("OnPhotonCustomRoomPropertiesChanged", copy); };
-        if (fromLocal) Arrivals.Add(deliver);
+        if (fromLocal) Host.NextFrame(deliver);
         else deliver();
-    }
-
-    /// <summary>Server answers to the local client's own operations, delivered at the next frame.</summary>
-    private static readonly List<Action> Arrivals = new List<Action>();
-
-    private static void DeliverArrivals()
-    {
-        Action[] arrived = Arrivals.ToArray();
-        Arrivals.Clear();
-        foreach (Action deliver in arrived) deliver();
     }
 
     /// <summary>A client sitting in the room's lobby gets OnReceivedRoomListUpdate.</summary>
@@ -324,7 +313,6 @@ public static class PhotonNetwork
 
     private static void Reset()
     {
-        Arrivals.Clear();
         Peers.ForEach(peer => peer.Room = null);
         Peers.Clear();
         Rooms.Clear();

@@ -235,23 +235,10 @@ namespace PlayFab
             catch (Failure failure)
             {
                 PlayFabError error = new PlayFabError { ApiEndpoint = "/Client/" + api, Error = failure.Code, ErrorMessage = failure.Message };
-                if (errorCallback != null) Answers.Add(() => errorCallback(error));
+                if (errorCallback != null) UnityEngine.Host.NextFrame(() => errorCallback(error));
                 return;
             }
-            if (resultCallback != null) Answers.Add(() => resultCallback(result));
-        }
-
-        private static readonly List<Action> Answers = new List<Action>();
-
-        static PlayFabClientAPI()
-        {
-            UnityEngine.Host.FrameStarting += () =>
-            {
-                Action[] arrived = Answers.ToArray();
-                Answers.Clear();
-                foreach (Action answer in arrived) answer();
-            };
-            UnityEngine.Host.Resetting += Answers.Clear;
+            if (resultCallback != null) UnityEngine.Host.NextFrame(() => resultCallback(result));
         }
 
         private class Failure : Exception

@@ -35,8 +35,14 @@ namespace UnityEngine
         /// <summary>Raised at the end of Reset so the other stand-ins clear their static state.</summary>
         public static event Action Resetting;
 
-        /// <summary>Raised at the start of each frame, before Start; network stand-ins deliver what arrived meanwhile.</summary>
-        public static event Action FrameStarting;
+        private static readonly List<Action> s_NextFrame = new List<Action>();
+
+        /// <summary>Runs the action at the start of the next frame, before Start: network stand-ins deliver a server's
+        /// answers with it.</summary>
+        public static void NextFrame(Action action)
+        {
+            s_NextFrame.Add(action);
+        }
 
         /// <summary>
         /// One frame: time advances; Start for components not yet started; FixedUpdate; Update; coroutines;
@@ -49,7 +55,9 @@ namespace UnityEngine
             s_InFrame = true;
             try
             {
-                if (FrameStarting != null) FrameStarting();
+                Action[] arrived = s_NextFrame.ToArray();
+                s_NextFrame.Clear();
+                foreach (Action action in arrived) action();
                 foreach (MonoBehaviour mb in Behaviours())
                 {
                     if (mb.IsRunnable && !mb.m_Started) CallStart(mb);
@@ -111,6 +119,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
+            s_NextFrame.Clear();
             foreach (GameObject go in s_Objects.ToArray())
             {
                 if (!go.m_Destroyed && go.transform.parent == null) DestroyGameObject(go, false);
