@@ -669,8 +669,20 @@ public class GameManager : MonoBehaviour
         // The map start runs the next story match (hopeless boss) or shows the map once the story is done.
         if (SaveManager.Instance.GameData.HistoryPhase != historyPhase.Map)
         {
-            UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            StartCoroutine(reloadAfterLevelUp());
         }
+    }
+
+    /// <summary>
+    /// Reloads the scene once the level-up summary the return to the map shows is closed.
+    /// </summary>
+    private IEnumerator reloadAfterLevelUp()
+    {
+        while (MapManager.Instance.LevelUpPanel.gameObject.activeSelf)
+        {
+            yield return null;
+        }
+        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
     #endregion
 

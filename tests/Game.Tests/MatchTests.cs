@@ -234,7 +234,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void TutorialStepsThroughItsTargetsDuringTheTutorialFight()
+    public void TutorialFightStepsThroughItsTargetsAndItsLevelUpShowsBeforeTheHopelessBoss()
     {
         StartGame();
         TutorialManager.Tutorial tutorial = TutorialManager.Instance.CurrentTutorial;
@@ -251,6 +251,12 @@ public class MatchTests : GameTest
         Click("Canvas/Tutorial/Indicator");
 
         Assert.Equal(2, tutorial.CurrentStep);
+        // Back on the map, the tutorial's level-up shows; the hopeless boss fight waits until it is closed.
+        Host.Run(30);
+        LevelUpPanel levelUp = MapManager.Instance.LevelUpPanel;
+        Assert.Equal(new[] { "1", "2", "100" }, Array.ConvertAll(new[] { "_fromLevelText", "_toLevelText", "_goldText" }, field => ((Text)Inspector.Get(levelUp, field)).text));
+        Assert.False(UFE.IsPlaying);
+        Click("Canvas/LevelUpPanel/Close");
         RunUntil(() => UFE.IsPlaying);
         Assert.Equal("Hopeless Boss", GameManager.Instance.CurrentLevel.Name);
     }
