@@ -3,31 +3,27 @@ using UnityEngine;
 
 /// <summary>
 /// Unity's part of the fights: the fighters' shadow and ground effect on the character prefabs, a
-/// flying boss; the stages' backgrounds and lightning; the effect and projectile prefabs the
-/// engine spawns for moves; the main camera's depth texture; and the scene's weather, performance
-/// report and (inactive) CPU-versus-CPU fight reporter.
+/// flying boss; the stages' backgrounds and lightning; the fighters' moves with the effect and
+/// projectile prefabs the engine spawns for them; the main camera's depth texture; and the scene's
+/// weather, performance report and (inactive) CPU-versus-CPU fight reporter.
 /// </summary>
 public partial class GameScene
 {
-    /// <summary>A finishing move's effect: pins both fighters to its containers, a camera on the stunned one.</summary>
-    public GameObject FinisherCinematic;
-    /// <summary>A stun move's effect: freezes the stunned fighter.</summary>
-    public GameObject FreezeEffect;
-    public GameObject ChasingProjectile;
-    public GameObject HomingProjectile;
     public FightReporter FightReporter;
 
     partial void CreateFightAssets()
     {
+        MoveInfo[] moves = CreateMoves();
         foreach (GameDatabase.CharacterClassSettings settings in Database.Classes)
         {
             FighterParts(settings.CharacterInfo.characterPrefab);
+            settings.CharacterInfo.moves = moves;
         }
-        // A flying boss (no EquipmentBase: the inventory never previews it), flying on held Up/Down.
+        // A flying boss (no EquipmentBase: the inventory never previews it), a CPU that flies by itself.
         GameObject wraith = FighterParts(Host.CreatePrefab("Wraith Character"));
-        FightFields(wraith.AddComponent<FlyingCharacter>(), "_flySpeed", 3f, "_topLimit", 4f, "_bottomLimit", 0.5f,
+        FightFields(wraith.AddComponent<FlyingCharacter>(), "_flySpeed", 3f, "_topLimit", 4f, "_bottomLimit", 0.5f, "_autoControl", true,
             "_minMoveFrequency", 1f, "_maxMoveFrequency", 2f, "_minMoveDuration", 0.5f, "_maxMoveDuration", 1.5f);
-        GameDatabase.BossSettings boss = FightFields(new GameDatabase.BossSettings(), "_character", Asset<CharacterInfo>("Wraith", "characterPrefab", wraith));
+        GameDatabase.BossSettings boss = FightFields(new GameDatabase.BossSettings(), "_character", Asset<CharacterInfo>("Wraith", "characterPrefab", wraith, "moves", moves));
         Inspector.Set(Database, "_bosses", new GameDatabase.BossSettings[] { boss });
 
         foreach (StageOptions stage in Database.UfeConfig.stages)
@@ -43,32 +39,44 @@ public partial class GameScene
                     "_minFrequency", 1f, "_maxFrequency", 3f, "_color", new Color(0.9f, 0.9f, 1f, 1f));
             }
         }
+    }
 
-        FinisherCinematic = Host.CreatePrefab("Finisher Cinematic");
-        FinisherCinematic.AddComponent<Animator>();
-        GameObject caster = FightChild(FinisherCinematic.transform, "Caster");
+    /// <summary>
+    /// Every fighter's moves: a finisher's cinematic (both fighters pinned, a camera on the stunned
+    /// one), a freeze on the stunned fighter, and an arrow and an orb cast at the opponent.
+    /// </summary>
+    private static MoveInfo[] CreateMoves()
+    {
+        GameObject finisher = Host.CreatePrefab("Finisher Cinematic");
+        finisher.AddComponent<Animator>();
+        GameObject caster = FightChild(finisher.transform, "Caster");
         caster.transform.localPosition = new Vector3(-1.5f, 0f, 0f);
-        GameObject target = FightChild(FinisherCinematic.transform, "Target");
+        GameObject target = FightChild(finisher.transform, "Target");
         target.transform.localPosition = new Vector3(1.5f, 0f, 0f);
-        FightFields(FinisherCinematic.AddComponent<MoveCinematic>(), "_casterContainer", caster.transform, "_targetContainer", target.transform);
-        GameObject cinematicCamera = FightChild(FinisherCinematic.transform, "Cinematic Camera");
+        FightFields(finisher.AddComponent<MoveCinematic>(), "_casterContainer", caster.transform, "_targetContainer", target.transform);
+        GameObject cinematicCamera = FightChild(finisher.transform, "Cinematic Camera");
         cinematicCamera.AddComponent<Camera>();
         FightFields(cinematicCamera.AddComponent<CameraFollower>(), "_target", CameraFollower.playerType.Opponent, "_targetOffset", new Vector3(0f, 1.5f, -5f));
 
-        FreezeEffect = Host.CreatePrefab("Freeze Effect");
-        Inspector.Set(FreezeEffect.AddComponent<CharacterFreezer>(), "_target", CharacterFreezer.playerType.Opponent);
+        GameObject freeze = Host.CreatePrefab("Freeze Effect");
+        Inspector.Set(freeze.AddComponent<CharacterFreezer>(), "_target", CharacterFreezer.playerType.Opponent);
 
         AnimationReseter.AnimationSequence[] flight = { new AnimationReseter.AnimationSequence(), new AnimationReseter.AnimationSequence() };
         FightFields(flight[0], "_delay", 0.1f, "_animationName", "Fly");
         FightFields(flight[1], "_delay", 1f, "_animationName", "Fade");
-        ChasingProjectile = Host.CreatePrefab("Chasing Arrow");
-        ChasingProjectile.AddComponent<ProjectileMoveScript>();
-        Inspector.Set(ChasingProjectile.AddComponent<ProjectileChaserB>(), "_speed", 6f);
-        ChasingProjectile.AddComponent<Animator>();
-        FightFields(ChasingProjectile.AddComponent<AnimationReseter>(), "_animationName", "Spawn", "_animationsSequence", flight);
-        HomingProjectile = Host.CreatePrefab("Homing Orb");
-        HomingProjectile.AddComponent<ProjectileMoveScript>();
-        HomingProjectile.AddComponent<ProjectileChaser>();
+        GameObject arrow = Host.CreatePrefab("Chasing Arrow");
+        Inspector.Set(arrow.AddComponent<ProjectileChaserB>(), "_speed", 6f);
+        arrow.AddComponent<Animator>();
+        FightFields(arrow.AddComponent<AnimationReseter>(), "_animationName", "Spawn", "_animationsSequence", flight);
+        GameObject orb = Host.CreatePrefab("Homing Orb");
+        orb.AddComponent<ProjectileChaser>();
+        return new MoveInfo[]
+        {
+            Asset<MoveInfo>("Finisher", "moveName", "Finisher", "totalFrames", 120, "particleEffects", new[] { finisher }),
+            Asset<MoveInfo>("Freeze", "moveName", "Freeze", "totalFrames", 60, "particleEffects", new[] { freeze }),
+            Asset<MoveInfo>("Arrow", "moveName", "Arrow", "totalFrames", 150, "projectiles", new[] { arrow }),
+            Asset<MoveInfo>("Orb", "moveName", "Orb", "totalFrames", 60, "projectiles", new[] { orb }),
+        };
     }
 
     partial void BuildFightObjects(Canvas canvas)

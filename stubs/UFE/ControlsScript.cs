@@ -17,4 +17,49 @@ public class ControlsScript : MonoBehaviour
     public ControlsScript OpControlsScript { get; set; }
     /// <summary>Extra damage as a fraction (0.1 = +10%).</summary>
     public float BonusDamagePercent { get; set; }
+
+    private float _moveTimeLeft;
+    private readonly List<GameObject> _moveObjects = new List<GameObject>();
+
+    /// <summary>The engine's side of UFE.PlayMove: the move's effects and projectiles last while it plays.</summary>
+    internal void PlayMove(MoveInfo move)
+    {
+        EndMove();
+        currentMove = move;
+        _moveTimeLeft = move.totalFrames / 60f;
+        foreach (GameObject effect in move.particleEffects)
+        {
+            _moveObjects.Add(Instantiate(effect));
+        }
+        foreach (GameObject prefab in move.projectiles)
+        {
+            GameObject projectile = (GameObject)Instantiate(prefab, transform.position, Quaternion.identity);
+            projectile.AddComponent<ProjectileMoveScript>().opControlsScript = OpControlsScript;
+            _moveObjects.Add(projectile);
+        }
+    }
+
+    private void Update()
+    {
+        if (currentMove == null)
+            return;
+        _moveTimeLeft -= Time.deltaTime;
+        if (_moveTimeLeft <= 0f)
+            EndMove();
+    }
+
+    private void OnDestroy()
+    {
+        EndMove();
+    }
+
+    private void EndMove()
+    {
+        currentMove = null;
+        foreach (GameObject moveObject in _moveObjects)
+        {
+            Destroy(moveObject);
+        }
+        _moveObjects.Clear();
+    }
 }

@@ -6,6 +6,8 @@ public class CharacterInfo : ScriptableObject
 {
     public int playerNum;
     public GameObject characterPrefab;
+    /// <summary>The moves the fighter plays (UFE.PlayMove).</summary>
+    public MoveInfo[] moves = new MoveInfo[0];
 }
 
 public class GlobalInfo : ScriptableObject
@@ -38,6 +40,13 @@ public class StageOptions
 
 public class MoveInfo : ScriptableObject
 {
+    public string moveName;
+    /// <summary>How long the move plays, in frames of the engine's 60 a second.</summary>
+    public int totalFrames;
+    /// <summary>Effect prefabs (a cinematic, a freeze) created when the move plays.</summary>
+    public GameObject[] particleEffects = new GameObject[0];
+    /// <summary>Projectile prefabs cast from the fighter at the opponent when the move plays.</summary>
+    public GameObject[] projectiles = new GameObject[0];
 }
 
 [Serializable]

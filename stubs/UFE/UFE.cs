@@ -125,6 +125,17 @@ public static class UFE
             OnGameEnds(winner.myInfo, loser.myInfo);
     }
 
+    /// <summary>Host/test side: the fighter (1 or 2) plays its move of that name, as on its input: currentMove is set while
+    /// the move plays, its effects are created and its projectiles fly at the opponent.</summary>
+    public static void PlayMove(int player, string moveName)
+    {
+        ControlsScript fighter = player == 1 ? _controls1 : _controls2;
+        MoveInfo move = System.Array.Find(fighter.myInfo.moves, known => known.moveName == moveName);
+        if (move == null)
+            throw new System.ArgumentException(fighter.myInfo.name + " has no move " + moveName, "moveName");
+        fighter.PlayMove(move);
+    }
+
     /// <summary>Destroys the stage, the fighters and the round driver. The flag is not used by the stand-in.</summary>
     public static void EndGame(bool killEngine)
     {

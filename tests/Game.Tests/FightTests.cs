@@ -19,21 +19,24 @@ public class FightTests : GameTest
         Assert.True((expected - actual).magnitude < 0.01f, "expected " + expected + ", was " + actual);
     }
 
-    [Fact]
-    public void FightBehavioursMoveTheFightersTheStageAndTheCameraFrameByFrame()
+    /// <summary>After the tutorial, the game starts the hopeless boss fight: the flying boss (player 2) on the Forest stage.</summary>
+    private ControlsScript StartBossFight()
     {
-        // After the tutorial, the game starts the hopeless boss fight: the flying boss on the Forest stage.
         PlayerPrefs.SetInt("TutorialPassedT", 1);
         StartGame();
-        Camera camera = GameManager.Instance.Camera;
-        Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
-        ControlsScript boss = P2;
-        Assert.Same(Scene.Database.Bosses[0].Character.characterPrefab, boss.myInfo.characterPrefab);
+        Assert.Same(Scene.Database.Bosses[0].Character.characterPrefab, P2.myInfo.characterPrefab);
+        return P2;
+    }
+
+    [Fact]
+    public void TheStageBackgroundsFollowTheCameraAndLightningFlashes()
+    {
+        StartBossFight();
+        Color ambient = RenderSettings.ambientLight;
 
         // Backgrounds take the camera's place 2 s in, then follow it by their parallax factors.
-        Color ambient = RenderSettings.ambientLight;
         Host.Run(130);
-        camera.transform.position += new Vector3(4f, 1f, 0f);
+        GameManager.Instance.Camera.transform.position += new Vector3(4f, 1f, 0f);
         Host.Step(1f / 60f);
         AssertNear(new Vector3(4f, 9f, 60f), GameObject.Find("Forest Stage(Clone)/Sky").transform.position);
         AssertNear(new Vector3(2f, 2.2f, 30f), GameObject.Find("Forest Stage(Clone)/Hills").transform.position);
@@ -43,91 +46,105 @@ public class FightTests : GameTest
         Assert.Equal(new Color(0.9f, 0.9f, 1f, 1f), RenderSettings.ambientLight);
         Host.Run(13);
         Assert.Equal(ambient, RenderSettings.ambientLight);
+    }
 
-        // A pooled arrow cast at the boss flies toward its side, replaying its animations on each use.
-        GameObject arrow = UnityEngine.Object.Instantiate(Scene.ChasingProjectile);
-        arrow.GetComponent<ProjectileMoveScript>().opControlsScript = boss;
-        Host.Run(61);
-        Assert.InRange(arrow.transform.position.x, 5.8f, 6f);
-        Assert.Equal(new[] { "Play:Spawn", "CrossFade:Fly" }, arrow.GetComponent<Animator>().Calls);
-        Host.Run(60);
-        Assert.Equal("CrossFade:Fade", arrow.GetComponent<Animator>().Calls.Last());
-        arrow.SetActive(false);
-        arrow.SetActive(true);
-        Host.Run(31);
-        Assert.InRange(arrow.transform.position.x, 8.9f, 9.5f);
-        Assert.Equal("Play:Spawn", arrow.GetComponent<Animator>().Calls[3]);
-        // The homing orb's chaser only takes its target (its FixedUpdate is empty in the game): it stays put.
-        GameObject orb = UnityEngine.Object.Instantiate(Scene.HomingProjectile);
-        orb.GetComponent<ProjectileMoveScript>().opControlsScript = boss;
-        orb.SetActive(false);
-        orb.SetActive(true);
-        Host.Run(2);
-        AssertNear(Vector3.zero, orb.transform.position);
+    [Fact]
+    public void TheFightCameraRendersDepthUntilItsComponentIsReEnabledWithout()
+    {
+        StartGame();
+        Camera camera = GameManager.Instance.Camera;
+        Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
 
-        // The boss stuns the player: the freeze effect holds the player where it stood.
-        P1.currentSubState = SubStates.Stunned;
-        GameObject freeze = UnityEngine.Object.Instantiate(Scene.FreezeEffect);
-        Host.Step(1f / 60f);
-        Vector3 frozenAt = P1.transform.position;
-        P1.transform.position += Vector3.right;
-        Host.Step(1f / 60f);
-        Assert.True(P1.Physics.freeze);
-        AssertNear(frozenAt, P1.transform.position);
-        UnityEngine.Object.Destroy(freeze);
-
-        // The finisher pins the player and the boss to its containers, its camera on the player.
-        MoveCinematic cinematic = UnityEngine.Object.Instantiate(Scene.FinisherCinematic).GetComponent<MoveCinematic>();
-        Host.Step(1f / 60f);
-        AssertNear(new Vector3(1.5f, 0f, 0f), P1.transform.position);
-        AssertNear(new Vector3(-1.5f, 0f, 0f), boss.transform.position);
-        ((Transform)Inspector.Get(cinematic, "_targetContainer")).localPosition = new Vector3(2f, 1f, 0f);
-        Host.Step(1f / 60f);
-        Transform follower = cinematic.GetComponentInChildren<CameraFollower>().transform;
-        AssertNear(new Vector3(2f, 2.5f, -5f), follower.position);
-        AssertNear(new Vector3(0f, -1.5f, 5f).normalized, follower.forward);
-        cinematic.Finish();
-        Host.Step(1f / 60f);
-        Assert.False(cinematic);
-
-        // The boss flies up on held Up to its top limit, its shadow and dust staying on the ground.
-        boss.inputHeldDown[ButtonPress.Up] = 1f;
-        Host.Run(120);
-        Assert.InRange(boss.transform.position.y, 4f, 4.06f);
-        Assert.True(boss.Physics.ForceGroundState);
-        AssertNear(new Vector3(-1.5f, 0f, 0f), boss.GetComponentInChildren<CharacterShadow>().transform.position);
-        AssertNear(new Vector3(-1.5f, 0.05f, 0f), boss.GetComponentInChildren<ForceGround>().transform.position);
-        boss.inputHeldDown[ButtonPress.Up] = 0f;
-        boss.inputHeldDown[ButtonPress.Down] = 1f;
-        Host.Run(120);
-        Assert.InRange(boss.transform.position.y, 0.44f, 0.5f);
-
-        // With auto control ticked, random bursts move it within its limits.
-        boss.inputHeldDown[ButtonPress.Down] = 0f;
-        UnityEngine.Random.InitState(5);
-        Inspector.Set(boss.GetComponentInChildren<FlyingCharacter>(), "_autoControl", true);
-        float low = 10f, high = -10f;
-        for (int frame = 0; frame < 600; frame++)
-        {
-            Host.Step(1f / 60f);
-            low = Math.Min(low, boss.transform.position.y);
-            high = Math.Max(high, boss.transform.position.y);
-        }
-        Assert.True(high - low > 0.5f, "no burst moved the boss: " + low + ".." + high);
-        Assert.InRange(low, -0.06f, 4.06f);
-        Assert.InRange(high, -0.06f, 4.06f);
-
-        boss.isDead = true;
-        Host.Step(1f / 60f);
-        Assert.False(boss.Physics.ForceGroundState);
-
-        // The depth texture flag is cleared again when the camera's component is re-enabled without it.
         camera.depthTextureMode |= DepthTextureMode.MotionVectors;
         TCP2_CameraDepth depth = camera.GetComponent<TCP2_CameraDepth>();
         depth.RenderDepth = false;
         depth.enabled = false;
         depth.enabled = true;
         Assert.Equal(DepthTextureMode.MotionVectors, camera.depthTextureMode);
+    }
+
+    // The boss is a CPU: it rises and falls by itself within its limits, its shadow and dust on the
+    // ground; it holds its height while it plays a move and lands when it loses.
+    [Fact]
+    public void TheHopelessBossFliesByItselfAndHoldsStillWhileItPlaysAMove()
+    {
+        ControlsScript boss = StartBossFight();
+        UnityEngine.Random.InitState(5);
+        float low = 10f, high = -10f;
+        for (int frame = 0; frame < 600; frame++)
+        {
+            Host.Step(1f / 60f);
+            low = Math.Min(low, boss.transform.position.y);
+            high = Math.Max(high, boss.transform.position.y);
+            Assert.Equal(0f, boss.GetComponentInChildren<CharacterShadow>().transform.position.y, 3);
+            Assert.Equal(0.05f, boss.GetComponentInChildren<ForceGround>().transform.position.y, 3);
+        }
+        Assert.True(high - low > 0.5f, "the boss did not fly: " + low + ".." + high);
+        Assert.InRange(low, -0.06f, 4.06f);
+        Assert.InRange(high, -0.06f, 4.06f);
+
+        RunUntil(() => boss.transform.position.y > 0.6f, 1200);
+        Assert.True(boss.Physics.ForceGroundState);
+        UFE.PlayMove(2, "Orb");
+        float height = boss.transform.position.y;
+        Host.Run(59);
+        Assert.Equal(height, boss.transform.position.y);
+
+        UFE.EndRound(1);
+        Host.Step(1f / 60f);
+        Assert.False(boss.Physics.ForceGroundState);
+    }
+
+    [Fact]
+    public void AnArrowFliesTowardTheOpponentAndPlaysItsAnimations()
+    {
+        StartBossFight();
+        UFE.PlayMove(2, "Arrow");
+        Animator arrow = GameObject.Find("Chasing Arrow(Clone)").GetComponent<Animator>();
+
+        Host.Run(61);
+        Assert.InRange(arrow.transform.position.x, -4.05f, -3.95f);
+        Assert.Equal(new[] { "Play:Spawn", "CrossFade:Fly" }, arrow.Calls);
+        Host.Run(60);
+        Assert.Equal("CrossFade:Fade", arrow.Calls.Last());
+    }
+
+    [Fact]
+    public void AFreezeHoldsTheStunnedFighterWhereItStood()
+    {
+        StartBossFight();
+        P1.currentSubState = SubStates.Stunned;
+        UFE.PlayMove(2, "Freeze");
+        Host.Step(1f / 60f);
+        Vector3 frozenAt = P1.transform.position;
+        P1.transform.position += Vector3.right;
+        Host.Step(1f / 60f);
+
+        Assert.True(P1.Physics.freeze);
+        AssertNear(frozenAt, P1.transform.position);
+    }
+
+    // The finisher pins the stunned player and the boss to its containers as its animation moves
+    // them, its camera on the player, and ends with the move.
+    [Fact]
+    public void AFinisherPinsBothFightersWithItsCameraOnTheStunnedOne()
+    {
+        ControlsScript boss = StartBossFight();
+        P1.currentSubState = SubStates.Stunned;
+        UFE.PlayMove(2, "Finisher");
+        MoveCinematic cinematic = UnityEngine.Object.FindObjectOfType<MoveCinematic>();
+        Host.Step(1f / 60f);
+        AssertNear(new Vector3(1.5f, 0f, 0f), P1.transform.position);
+        AssertNear(new Vector3(-1.5f, 0f, 0f), boss.transform.position);
+
+        ((Transform)Inspector.Get(cinematic, "_targetContainer")).localPosition = new Vector3(2f, 1f, 0f);
+        Host.Step(1f / 60f);
+        Transform follower = cinematic.GetComponentInChildren<CameraFollower>().transform;
+        AssertNear(new Vector3(2f, 2.5f, -5f), follower.position);
+        AssertNear(new Vector3(0f, -1.5f, 5f).normalized, follower.forward);
+        Host.Run(120);
+        Assert.False(cinematic);
+        Assert.Null(boss.currentMove);
     }
 
     /// <summary>A player past the story (tutorial and hopeless boss): the game starts on the map.</summary>
