@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class ControlsScript : MonoBehaviour
 {
-    public int playerNum;
     public CharacterInfo myInfo;
     public SubStates currentSubState = SubStates.Resting;
     /// <summary>The move being played; null while idle.</summary>

@@ -72,30 +72,22 @@ public class ProjectileMoveScript : MonoBehaviour
 public enum SubStates
 {
     Resting,
-    MovingForward,
-    MovingBack,
-    Blocking,
     Stunned
 }
 
 public enum ButtonPress
 {
-    Forward,
-    Back,
     Up,
     Down
 }
 
 public enum GameMode
 {
-    None,
-    VersusMode,
-    NetworkGame
+    None
 }
 
 public enum AIEngine
 {
-    RandomAI,
     FuzzyAI,
     BananaAI
 }

@@ -12,8 +12,8 @@ public static class UFE
     public static GlobalInfo config;
     public static GameMode gameMode;
 
-    /// <summary>Seconds of scaled time after which a CPU-versus-CPU round ends by itself.</summary>
-    public static float RoundDuration = 3f;
+    /// <summary>Seconds of fight time after which a CPU-versus-CPU round ends by itself.</summary>
+    private const float RoundDuration = 3f;
 
     private static CharacterInfo _player1;
     private static CharacterInfo _player2;
@@ -162,7 +162,6 @@ public static class UFE
         root.transform.position = new Vector3(playerNum == 1 ? -2f : 2f, 0f, 0f);
         PhysicsScript physics = root.AddComponent<PhysicsScript>();
         ControlsScript controls = root.AddComponent<ControlsScript>();
-        controls.playerNum = playerNum;
         controls.myInfo = info;
         controls.Physics = physics;
 
@@ -191,7 +190,6 @@ public static class UFE
         OnGameEnds = null;
         config = null;
         gameMode = GameMode.None;
-        RoundDuration = 3f;
         _player1 = null;
         _player2 = null;
         _cpu[1] = false;

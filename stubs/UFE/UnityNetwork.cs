@@ -2,7 +2,6 @@
 
 public enum NetworkConnectionError
 {
-    NoError = 0,
     ConnectionFailed = 15
 }
 

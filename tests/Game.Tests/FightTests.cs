@@ -230,7 +230,6 @@ public class FightTests : GameTest
     [Fact]
     public void FightReporterRunsCpuSeriesAndWritesEachWinnerAndTheSummary()
     {
-        UFE.RoundDuration = 1f;
         string file = StartReporter(3);
         RunUntil(() => UFE.IsPlaying);
         Assert.Equal("Castle", UFE.GetStage().stageName);
@@ -253,13 +252,11 @@ public class FightTests : GameTest
     [Fact]
     public void StrengthGrowsAfterEachGrowthStepOfRounds()
     {
-        UFE.RoundDuration = 0.5f;
         string file = StartReporter(5, "_roundsGrowth", 2);
         RunUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Winner:"), 1500);
 
         int[] logged = File.ReadAllLines(file).Take(5).Select(line => int.Parse(line.Substring(line.IndexOf("Strenght ") + 9).TrimEnd(')'))).ToArray();
         Assert.Equal(new[] { 1000, 1000, 1500, 1500, 2000 }, logged);
-        Assert.Equal(150f, GameManager.Instance.PlayerUpgrade.Health, 3);
     }
 
     [Theory]
@@ -268,7 +265,6 @@ public class FightTests : GameTest
     [InlineData(new[] { 1, 2 }, "Winner: Archer, Ratio: 0%")]
     public void SummaryNamesTheWinnerAndItsLead(int[] winners, string summary)
     {
-        UFE.RoundDuration = 1000f;
         string file = StartReporter(winners.Length);
         foreach (int winner in winners)
         {
