@@ -101,26 +101,13 @@ public class GameManager : MonoBehaviour
 
     private StatsUpgrade _customUpgrade;
     /// <summary>
-    /// Stats forced on the player for the next match; SetupMatch uses it once and clears it.
+    /// Stats forced on the player for the next match; SetupMatch clears it, so it holds for one match.
     /// </summary>
     public StatsUpgrade CustomUpgrade
     {
         set
         {
             _customUpgrade = value;
-        }
-    }
-
-    private StatsUpgrade _playerUpgrade;
-    /// <summary>
-    /// Stats the player fights with in the prepared match: CustomUpgrade when one was set, else
-    /// the saved upgrades. The engine stand-in has no stats, so only this keeps them.
-    /// </summary>
-    public StatsUpgrade PlayerUpgrade
-    {
-        get
-        {
-            return _playerUpgrade;
         }
     }
 
@@ -274,7 +261,6 @@ public class GameManager : MonoBehaviour
             hair = _gameSetup.Database.HairStyles[data.Hair];
         }
         _player1Outfit = CreateOutfit(items, colors, hair, data.HairColor.Color, data.Skin.Color);
-        _playerUpgrade = _customUpgrade != null ? _customUpgrade : data.Upgrade;
         _customEquipment = null;
         _customUpgrade = null;
 

@@ -50,18 +50,15 @@ public class MapPoint : MonoBehaviour, IInteractable
 
         [SerializeField]
         private ResourceAsset _hudFile;
-        public ResourceAsset HudFile { get { return _hudFile; } }
 
         /// <summary>
         /// Lowest and highest level of the CPU's equipment.
         /// </summary>
         [SerializeField]
         private int _minLevel;
-        public int MinLevel { get { return _minLevel; } }
 
         [SerializeField]
         private int _maxLevel;
-        public int MaxLevel { get { return _maxLevel; } }
 
         [SerializeField]
         private Color _clothingColor;
@@ -96,11 +93,9 @@ public class MapPoint : MonoBehaviour, IInteractable
 
         [SerializeField]
         private StatsUpgrade _cpuUpgrades;
-        public StatsUpgrade CpuUpgrades { get { return _cpuUpgrades; } }
 
         [SerializeField]
         private int _cpuIntelligence;
-        public int CpuIntelligence { get { return _cpuIntelligence; } }
 
         [SerializeField]
         private Hair _hair;
@@ -112,11 +107,9 @@ public class MapPoint : MonoBehaviour, IInteractable
 
         [SerializeField]
         private string _skinId;
-        public string SkinId { get { return _skinId; } }
 
         [SerializeField]
         private AIEngine _aiEngine;
-        public AIEngine AiEngine { get { return _aiEngine; } }
 
         /// <summary>
         /// Builds a level that is not on the map (the fight test harness). LevelId stays 0 and Name

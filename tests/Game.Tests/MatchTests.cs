@@ -115,7 +115,7 @@ public class MatchTests : GameTest
         EndFight(1);
         Assert.Equal("YOU WIN", Title);
         Assert.Equal(1, Data.MapLevel);
-        Assert.True(Data.LevelsData[0].Stars > 0);
+        Assert.Equal(3, Data.LevelsData[0].Stars);
 
         Click("Canvas/WinPanel/Win Options/Next Level");
         RunUntil(() => UFE.IsPlaying);
