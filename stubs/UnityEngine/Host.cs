@@ -45,13 +45,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: time advances; Start for components not yet started; FixedUpdate; Update; coroutines;
-        /// Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; pending Destroy; pending scene loads.
+        /// One frame: time advances; what was destroyed between frames goes (a scene loaded between frames included),
+        /// so it gets no Start; Start for components not yet started; FixedUpdate; Update; coroutines; Invoke timers;
+        /// LateUpdate; WaitForEndOfFrame coroutines; pending Destroy; pending scene loads.
         /// </summary>
         public static void Step(float deltaTime)
         {
             if (s_InFrame) throw new InvalidOperationException("Host.Step cannot run inside a frame.");
             Time.Advance(deltaTime);
+            ProcessDestroy();
             s_InFrame = true;
             try
             {

@@ -149,8 +149,9 @@ public class InventoryTests : GameTest
         Assert.Equal("Fire Crystal", Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon"), "_crystal").text);
         Assert.NotNull(Preview.RightWeapon.Attachment);
         Menu.SwitchFps();
-        // Back to the map: the story is not over, so the map start runs again in a new scene.
-        Menu.AddExperience(50);
+        // Back to the map: the story is not over, so the map start runs again in a new scene. The level-up is
+        // paid once: the reloaded scene's SaveManager copy destroys itself before its Start loads the slot.
+        Menu.AddExperience(100);
         Host.Step(1f / 60f);
 
         Part<Dropdown>(Menu, "_classesDropdown").value = 1;
@@ -160,8 +161,8 @@ public class InventoryTests : GameTest
         Assert.Equal(GameSetup.characterClass.SwordAndShield, Data.Class);
         Assert.True(Part<GameObject>(Menu, "_fpsCounter").activeSelf);
         Assert.True(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
-        Assert.Equal(new[] { 500, 20, 3, 1, 1, 50 }, new[] { Data.Gold, Data.Gems, Data.InfiniteLevel, Data.MapLevel,
-            Data.GetEquipmetLevel(Scene.Find(Type.Weapon, Rank.Rare)), Data.Experience });
+        Assert.Equal(new[] { 600, 25, 1, 3, 1, 1, 100 }, new[] { Data.Gold, Data.Gems, Data.SkillPoints, Data.InfiniteLevel,
+            Data.MapLevel, Data.GetEquipmetLevel(Scene.Find(Type.Weapon, Rank.Rare)), Data.Experience });
         Assert.Equal((int)GameSetup.characterClass.SwordAndShield, Saved<int>("Class"));
         Assert.Equal(1, Saved<int[]>("InventoryCrystal")[Scene.Find(Type.Weapon, Rank.Standard).Id]);
     }
