@@ -62,12 +62,15 @@ public partial class GameScene
     {
         MapManager map = canvas.GetComponentInChildren<MapManager>();
         Inspector.Set(map, "_dragSpeed", 2f);
-        Inspector.Set(map, "_mapPointMask", (LayerMask)1);
+        // Taps hit the map points' box colliders on their own layer, the one the map's mask names.
+        const int mapPointLayer = 8;
+        Inspector.Set(map, "_mapPointMask", (LayerMask)(1 << mapPointLayer));
         foreach (MapStageManager.Stage stage in SceneMapStages.Stages)
         {
             foreach (MapPoint point in stage.MapPoints)
             {
-                point.gameObject.AddComponent<Collider>();
+                point.gameObject.AddComponent<BoxCollider>();
+                point.gameObject.layer = mapPointLayer;
                 Inspector.Set(point, "_stars", Children(point.transform, "Star", 3));
             }
         }

@@ -135,7 +135,15 @@ namespace UnityEngine
     {
     }
 
-    public class Collider : Component
+    /// <summary>Physics.Raycast meets a collider within its bounds.</summary>
+    public abstract class Collider : Component
     {
+        public abstract Bounds bounds { get; }
+    }
+
+    /// <summary>A box of Unity's default size (1, 1, 1) around its object, scaled with it (rotation left out).</summary>
+    public class BoxCollider : Collider
+    {
+        public override Bounds bounds { get { return new Bounds(transform.position, transform.LossyScale); } }
     }
 }

@@ -51,6 +51,7 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
+        public int layer { get; set; }
 
         public bool activeInHierarchy
         {

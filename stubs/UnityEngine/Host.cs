@@ -138,7 +138,6 @@ namespace UnityEngine
             PlayerPrefs.DropCache();
             Random.InitState(Environment.TickCount);
             Input.ResetAll();
-            Physics.NextHit = null;
             RenderSettings.ambientLight = new Color(0.212f, 0.227f, 0.259f, 1f);
             Action handler = Resetting;
             if (handler != null) handler();

@@ -294,8 +294,35 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider { get; set; }
-        public Vector3 point { get; set; }
+        public Collider collider { get; internal set; }
+    }
+
+    /// <summary>An axis-aligned box.</summary>
+    public struct Bounds
+    {
+        private readonly Vector3 m_Min;
+        private readonly Vector3 m_Max;
+
+        public Bounds(Vector3 center, Vector3 size) { m_Min = center - size / 2f; m_Max = center + size / 2f; }
+
+        /// <summary>Whether the ray meets the box, and how far along it (0 from inside).</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float far = float.PositiveInfinity;
+            distance = 0f;
+            return Slab(ray.origin.x, ray.direction.x, m_Min.x, m_Max.x, ref distance, ref far)
+                && Slab(ray.origin.y, ray.direction.y, m_Min.y, m_Max.y, ref distance, ref far)
+                && Slab(ray.origin.z, ray.direction.z, m_Min.z, m_Max.z, ref distance, ref far);
+        }
+
+        private static bool Slab(float origin, float direction, float min, float max, ref float near, ref float far)
+        {
+            if (direction == 0f) return origin >= min && origin <= max;
+            float a = (min - origin) / direction, b = (max - origin) / direction;
+            near = Math.Max(near, Math.Min(a, b));
+            far = Math.Min(far, Math.Max(a, b));
+            return near <= far;
+        }
     }
 
     public struct Touch

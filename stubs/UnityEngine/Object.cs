@@ -214,6 +214,7 @@ namespace UnityEngine
             var copy = new GameObject(src.name, src.transform.GetType(), false);
             created.Add(copy);
             copy.m_ActiveSelf = src.m_ActiveSelf;
+            copy.layer = src.layer;
             map[src] = copy;
             map[src.transform] = copy.transform;
             src.transform.CopyLocalTo(copy.transform);

@@ -173,21 +173,24 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No physics scene here: Raycast reports the hit a test put in NextHit (once), else nothing.</summary>
+    /// <summary>Raycast tests the ray against the bounds of the active colliders on the mask's layers (no collider
+    /// here is a trigger): the nearest within the distance is hit.</summary>
     public static class Physics
     {
-        public static RaycastHit? NextHit;
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            if (NextHit.HasValue)
-            {
-                hitInfo = NextHit.Value;
-                NextHit = null;
-                return true;
-            }
             hitInfo = default(RaycastHit);
-            return false;
+            float nearest = maxDistance;
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                float distance;
+                if ((layerMask & (1 << collider.gameObject.layer)) != 0 && collider.bounds.IntersectRay(ray, out distance) && distance <= nearest)
+                {
+                    nearest = distance;
+                    hitInfo.collider = collider;
+                }
+            }
+            return hitInfo.collider != null;
         }
     }
 

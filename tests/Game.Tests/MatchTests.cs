@@ -38,6 +38,12 @@ public class MatchTests : GameTest
         Input.touches = new Touch[0];
     }
 
+    private static void Tap(Vector2 at)
+    {
+        Touch(TouchPhase.Began, at);
+        Touch(TouchPhase.Ended, at);
+    }
+
     private static MapPoint Point(int index)
     {
         return MapStageManager.Instance.Stages[index / 3].MapPoints[index % 3];
@@ -48,10 +54,7 @@ public class MatchTests : GameTest
     /// </summary>
     private static void PlayLevel(int index, bool skipBoost = true)
     {
-        Vector2 at = Camera.main.WorldToScreenPoint(Point(index).transform.position);
-        Touch(TouchPhase.Began, at);
-        Physics.NextHit = new RaycastHit { collider = Point(index).GetComponent<Collider>() };
-        Touch(TouchPhase.Ended, at);
+        Tap(Camera.main.WorldToScreenPoint(Point(index).transform.position));
         Click("Canvas/MapInfoDisplayer/Play");
         RunUntil(() => UFE.IsPlaying);
         if (skipBoost)
@@ -74,9 +77,9 @@ public class MatchTests : GameTest
     {
         StartOnMap();
         Vector2 at = Camera.main.WorldToScreenPoint(Point(0).transform.position);
-        Touch(TouchPhase.Began, at);
-        Physics.NextHit = new RaycastHit { collider = Point(0).GetComponent<Collider>() };
-        Touch(TouchPhase.Ended, at);
+        Tap(at + new Vector2(120f, 0f));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>());
+        Tap(at);
         Assert.Equal("Level 1", ((Text)Inspector.Get(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>(), "_nameText")).text);
 
         Touch(TouchPhase.Began, new Vector2(500, 500));
