@@ -36,17 +36,17 @@ public class GameSetup : ScriptableObject
     public enum levels { map, fight }
 
     /// <summary>
-    /// A UI sound. There is no audio device here, so Play only counts the plays.
+    /// A sound: its clip, played through the engine.
     /// </summary>
     [Serializable]
     public class AudioAsset
     {
-        private int _played;
-        public int Played { get { return _played; } }
+        [SerializeField]
+        private AudioClip _clip;
 
         public void Play()
         {
-            _played++;
+            AudioSource.PlayClipAtPoint(_clip, Vector3.zero);
         }
     }
 

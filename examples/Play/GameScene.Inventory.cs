@@ -22,8 +22,8 @@ public partial class GameScene
         Inspector.Set(preview, "_slots", Array.ConvertAll(Children(preview.transform, "Preview Slot", 2), slot => slot.transform));
 
         Inventory inventory = canvas.GetComponentInChildren<Inventory>();
-        Inspector.Set(inventory, "_selectItem", new GameSetup.AudioAsset());
-        Inspector.Set(inventory, "_selectCategory", new GameSetup.AudioAsset());
+        Inspector.Set(inventory, "_selectItem", Sound("Select Item"));
+        Inspector.Set(inventory, "_selectCategory", Sound("Select Category"));
         Inspector.Set(inventory, "_cannotUpgradeMessage", "Not enough gems to upgrade this item.");
         GameObject[] categories = (GameObject[])Inspector.Get(inventory, "_categoryButtons");
         for (int i = 0; i < categories.Length; i++)
@@ -43,7 +43,7 @@ public partial class GameScene
 
         Button inventoryButton = Inspector.Add<Button>("Inventory Button", canvas.transform);
         inventoryButton.onClick.AddListener(() => inventory.Open(true));
-        Inspector.Set(inventoryButton.gameObject.AddComponent<UISound>(), "_sound", new GameSetup.AudioAsset());
+        Inspector.Set(inventoryButton.gameObject.AddComponent<UISound>(), "_sound", Sound("Click"));
 
         GameObject debugObject = new GameObject("Debugger");
         debugObject.transform.SetParent(canvas.transform);

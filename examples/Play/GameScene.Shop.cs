@@ -73,11 +73,6 @@ public partial class GameScene
         return button;
     }
 
-    private static GameSetup.AudioAsset ShopSound()
-    {
-        return new GameSetup.AudioAsset();
-    }
-
     partial void BuildShopScreens(Canvas canvas)
     {
         BuildShop(canvas);
@@ -158,7 +153,7 @@ public partial class GameScene
         foreach (string sound in new string[] { "lowCrystalsSound", "chooseCrystalSound", "chooseWeaponSound", "addCrystalSound", "removeCrystalSound",
             "openWindowSound", "closeWindowSound" })
         {
-            Inspector.Set(crystals, sound, ShopSound());
+            Inspector.Set(crystals, sound, Sound(sound));
         }
 
         string[] buttons = { "fire", "ice", "poison", "light" };
@@ -201,9 +196,9 @@ public partial class GameScene
         group.alpha = 0;
         group.interactable = false;
         group.blocksRaycasts = false;
-        tree.boughtSound = ShopSound();
-        tree.revertSound = ShopSound();
-        tree.lowPointsSound = ShopSound();
+        tree.boughtSound = Sound("Bought");
+        tree.revertSound = Sound("Revert");
+        tree.lowPointsSound = Sound("Low Points");
         tree.lowPointsWarning.alpha = 0;
         tree.rewardedAdWindow.SetActive(false);
         SkillController controller = tree.gameObject.AddComponent<SkillController>();

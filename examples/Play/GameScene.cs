@@ -48,6 +48,12 @@ public partial class GameScene
         return asset;
     }
 
+    /// <summary>A sound asset holding a (blank) clip of that name.</summary>
+    private static GameSetup.AudioAsset Sound(string clip)
+    {
+        return Inspector.Set(new GameSetup.AudioAsset(), "_clip", new AudioClip { name = clip });
+    }
+
     private static StatsUpgrade Stats(float health, float damage, float armor)
     {
         StatsUpgrade stats = new StatsUpgrade();
@@ -133,7 +139,8 @@ public partial class GameScene
             "_boostOptions", new GameSetup.BoostOption[] { Boost(0.25f, GameSetup.currency.Gold, 100), Boost(0.5f, GameSetup.currency.Gem, 5) },
             "_colorPickerColors", new Color[] { Color.white, Color.red, Color.green, Color.blue, Color.yellow, Color.black },
             "_colorPickerSkinColors", new Color[] { new Color(1f, 0.87f, 0.77f), new Color(0.87f, 0.67f, 0.5f), new Color(0.55f, 0.38f, 0.26f) },
-            "_tips", new string[] { "Upgrade your equipment in the inventory.", "Attach crystals to your weapons." });
+            "_tips", new string[] { "Upgrade your equipment in the inventory.", "Attach crystals to your weapons." },
+            "_chestFall", Sound("Chest Fall"), "_chestOpen", Sound("Chest Open"), "_starSound", Sound("Star"));
 
         MultiplayerSettings = Asset<MultiplayerSettings>("Multiplayer Settings");
         CreateSavesAssets();

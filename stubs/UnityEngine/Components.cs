@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine): built-in components (Camera, Animator, Canvas, CanvasGroup, renderers, ...).
+// Stand-in for UnityEngine (Unity engine): built-in components (Camera, Animator, AudioSource, Canvas, CanvasGroup, renderers, ...).
 using System;
 using System.Collections.Generic;
 
@@ -99,6 +99,22 @@ namespace UnityEngine
             Triggers.Clear();
             Bools.Clear();
             Calls.Add("Rebind");
+        }
+    }
+
+    /// <summary>An audio source holds the clip it plays; nothing is heard here.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+
+        /// <summary>As in Unity: a "One shot audio" object whose source plays the clip, destroyed when the clip ends
+        /// (clips here are blank, so at the end of the frame).</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            GameObject gameObject = new GameObject("One shot audio");
+            gameObject.transform.position = position;
+            gameObject.AddComponent<AudioSource>().clip = clip;
+            Destroy(gameObject);
         }
     }
 

@@ -148,6 +148,10 @@ namespace UnityEngine
     {
     }
 
+    public class AudioClip : Object
+    {
+    }
+
     public class RuntimeAnimatorController : Object
     {
     }

@@ -184,7 +184,7 @@ public class InventoryTests : GameTest
 
         Click(GameObject.Find("Inventory Button"));
         Assert.True(UIManager.Instance.PanelOpen);
-        Assert.Equal(1, Part<GameSetup.AudioAsset>(GameObject.Find("Inventory Button").GetComponent<UISound>(), "_sound").Played);
+        Assert.Equal(new[] { "Click" }, Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), source => source.clip.name));
         Inv.Open(false);
         Assert.False(UIManager.Instance.PanelOpen);
 

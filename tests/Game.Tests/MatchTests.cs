@@ -313,11 +313,10 @@ public class MatchTests : GameTest
         GameObject[] stars = (GameObject[])Inspector.Get(Win, "_stars");
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll(stars, star => star.activeSelf));
 
-        int played = GameManager.Instance.GameSetup.StarSound.Played;
         Win.StarSound();
         Win.StarSound();
         Win.StarSound();
-        Assert.Equal(played + 2, GameManager.Instance.GameSetup.StarSound.Played);
+        Assert.Equal(new[] { "Star", "Star" }, Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), source => source.clip.name));
         Click("Canvas/WinPanel/Continue");
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll((GameObject[])Inspector.Get(Point(0), "_stars"), star => star.activeSelf));
     }
