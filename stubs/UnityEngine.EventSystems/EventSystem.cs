@@ -13,17 +13,13 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        private readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        /// <summary>Screen position of the pointer.</summary>
-        public Vector2 position { get; set; }
         /// <summary>Pointer movement since the last event.</summary>
         public Vector2 delta { get; set; }
     }

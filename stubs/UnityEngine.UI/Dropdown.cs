@@ -12,10 +12,9 @@ namespace UnityEngine.UI
         {
             [SerializeField] private string m_Text;
 
-            public OptionData() { }
             public OptionData(string text) { m_Text = text; }
 
-            public string text { get { return m_Text; } set { m_Text = value; } }
+            public string text { get { return m_Text; } }
         }
 
         [Serializable]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity UI): Slider keeps a value clamped to [minValue, maxValue] and fires onValueChanged.
+// Stand-in for UnityEngine.UI (Unity UI): Slider keeps a value clamped to [0, maxValue] and fires onValueChanged.
 using System;
 using UnityEngine.Events;
 
@@ -9,20 +9,18 @@ namespace UnityEngine.UI
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue = 0f;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
 
         private void Set(float input)
         {
-            float newValue = Math.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
+            float newValue = Math.Clamp(input, Math.Min(0f, m_MaxValue), Math.Max(0f, m_MaxValue));
             if (m_Value == newValue)
                 return;
             m_Value = newValue;

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (Unity engine): Component and Behaviour.
-using System;
 
 namespace UnityEngine
 {
@@ -19,13 +18,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return Transform.InChildren<T>(m_GameObject); }
         public T[] GetComponentsInChildren<T>() { return Transform.AllInChildren<T>(m_GameObject); }
         public T GetComponentInParent<T>() { return Transform.InParent<T>(m_GameObject); }
-
-        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component

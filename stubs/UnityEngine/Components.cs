@@ -62,42 +62,24 @@ namespace UnityEngine
     /// <summary>An animator that records what the game asked of it, so tests can read it back.</summary>
     public class Animator : Behaviour
     {
-        /// <summary>The state of the last Play or CrossFade.</summary>
-        public string LastPlayed { get; private set; }
-        public float LastCrossFadeDuration { get; private set; }
         /// <summary>Triggers set and not yet reset.</summary>
         [NonSerialized]
         public readonly HashSet<string> Triggers = new HashSet<string>();
-        [NonSerialized]
-        public readonly Dictionary<string, bool> Bools = new Dictionary<string, bool>();
         /// <summary>Every call in order, e.g. "Play:Idle", "SetTrigger:Open", "SetBool:Run=True", "Rebind".</summary>
         [NonSerialized]
         public readonly List<string> Calls = new List<string>();
 
         public void SetTrigger(string name) { Triggers.Add(name); Calls.Add("SetTrigger:" + name); }
         public void ResetTrigger(string name) { Triggers.Remove(name); Calls.Add("ResetTrigger:" + name); }
-        public void SetBool(string name, bool value) { Bools[name] = value; Calls.Add("SetBool:" + name + "=" + value); }
+        public void SetBool(string name, bool value) { Calls.Add("SetBool:" + name + "=" + value); }
 
-        public void Play(string stateName)
-        {
-            LastPlayed = stateName;
-            LastCrossFadeDuration = 0f;
-            Calls.Add("Play:" + stateName);
-        }
+        public void Play(string stateName) { Calls.Add("Play:" + stateName); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Calls.Add("CrossFade:" + stateName); }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration)
-        {
-            LastPlayed = stateName;
-            LastCrossFadeDuration = normalizedTransitionDuration;
-            Calls.Add("CrossFade:" + stateName);
-        }
-
-        /// <summary>Back to the default state: parameters cleared.</summary>
+        /// <summary>Back to the default state: triggers cleared.</summary>
         public void Rebind()
         {
-            LastPlayed = null;
             Triggers.Clear();
-            Bools.Clear();
             Calls.Add("Rebind");
         }
     }

@@ -16,20 +16,8 @@ namespace UnityEngine
         internal bool m_Loading;
         internal string m_Scene;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, typeof(Transform), true)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, HasRect(components) ? typeof(RectTransform) : typeof(Transform), true)
-        {
-            foreach (Type t in components)
-            {
-                if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
-            }
         }
 
         internal GameObject(string name, Type transformType, bool register)
@@ -41,15 +29,9 @@ namespace UnityEngine
             if (register) Host.Register(this);
         }
 
-        private static bool HasRect(Type[] components)
-        {
-            return Array.IndexOf(components, typeof(RectTransform)) >= 0;
-        }
-
         internal bool IsLive { get { return !m_IsAsset && !m_Loading && !m_Destroyed; } }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public int layer { get; set; }
 
@@ -174,19 +156,9 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return Transform.InChildren<T>(this);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return Transform.AllInChildren<T>(this);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return Transform.InParent<T>(this);
         }
 
         /// <summary>Finds an active GameObject by name (a path "a/b" is matched from the root).</summary>

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public static float deltaTime { get { return s_DeltaTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-        public static float time { get { return (float)s_Time; } }
         public static float unscaledTime { get { return (float)s_Unscaled; } }
         public static int frameCount { get { return s_FrameCount; } }
         public static float timeScale { get; set; } = 1f;
@@ -285,25 +284,16 @@ namespace UnityEngine
         public GradientColorKey(Color col, float time) { color = col; this.time = time; }
     }
 
-    public struct GradientAlphaKey
-    {
-        public float alpha;
-        public float time;
-
-        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
-    }
-
-    /// <summary>Colour keys and alpha keys blended linearly, as Unity's Gradient in blend mode.</summary>
+    /// <summary>Colour keys blended linearly, as Unity's Gradient in blend mode; opaque, as its default alpha keys.</summary>
     [Serializable]
     public class Gradient
     {
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
         public Color Evaluate(float time)
         {
             Color c = Blend(colorKeys, time, k => k.time, k => k.color, (a, b, t) => Color.Lerp(a, b, t), Color.white);
-            c.a = Blend(alphaKeys, time, k => k.time, k => k.alpha, (a, b, t) => a + (b - a) * t, 1f);
+            c.a = 1f;
             return c;
         }
 

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal Vector3 m_LocalScale = Vector3.one;
 
         public Transform parent { get { return m_Parent; } }
-        public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
         internal Transform Root

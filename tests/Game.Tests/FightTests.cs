@@ -70,7 +70,7 @@ public class FightTests : GameTest
         GameObject freeze = UnityEngine.Object.Instantiate(Scene.FreezeEffect);
         Host.Step(1f / 60f);
         Vector3 frozenAt = P1.transform.position;
-        P1.transform.position += Vector3.right;
+        P1.transform.position += Vector3.left;
         Host.Step(1f / 60f);
         Assert.True(P1.Physics.freeze);
         AssertNear(frozenAt, P1.transform.position);
@@ -122,12 +122,12 @@ public class FightTests : GameTest
         Assert.False(boss.Physics.ForceGroundState);
 
         // The depth texture flag is cleared again when the camera's component is re-enabled without it.
-        camera.depthTextureMode |= DepthTextureMode.MotionVectors;
+        Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
         TCP2_CameraDepth depth = camera.GetComponent<TCP2_CameraDepth>();
         depth.RenderDepth = false;
         depth.enabled = false;
         depth.enabled = true;
-        Assert.Equal(DepthTextureMode.MotionVectors, camera.depthTextureMode);
+        Assert.Equal(default(DepthTextureMode), camera.depthTextureMode);
     }
 
     /// <summary>A player past the story (tutorial and hopeless boss): the game starts on the map.</summary>

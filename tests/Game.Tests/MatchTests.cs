@@ -77,14 +77,14 @@ public class MatchTests : GameTest
     {
         StartOnMap();
         Vector2 at = Camera.main.WorldToScreenPoint(Point(0).transform.position);
-        Tap(at + new Vector2(120f, 0f));
+        Tap(new Vector2(at.x + 120f, at.y));
         Assert.Null(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>());
         Tap(at);
         Assert.Equal("Level 1", ((Text)Inspector.Get(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>(), "_nameText")).text);
 
         Touch(TouchPhase.Began, new Vector2(500, 500));
         Input.mousePosition = new Vector2(900, 500);
-        Touch(TouchPhase.Moved, new Vector2(900, 500));
+        Host.Step(1f / 60f);
         Touch(TouchPhase.Ended, new Vector2(900, 500));
         Assert.Equal(10f - 5f * 16f / 9f, Camera.main.transform.position.x, 3);
 
