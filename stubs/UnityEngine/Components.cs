@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine): built-in components (Camera, Animator, Canvas, CanvasGroup, renderers, ...).
+// Stand-in for UnityEngine (Unity engine): built-in components (Camera, Animator, AudioSource, Canvas, CanvasGroup, renderers, ...).
 using System;
 using System.Collections.Generic;
 
@@ -62,43 +62,41 @@ namespace UnityEngine
     /// <summary>An animator that records what the game asked of it, so tests can read it back.</summary>
     public class Animator : Behaviour
     {
-        /// <summary>The state of the last Play or CrossFade.</summary>
-        public string LastPlayed { get; private set; }
-        public float LastCrossFadeDuration { get; private set; }
         /// <summary>Triggers set and not yet reset.</summary>
         [NonSerialized]
         public readonly HashSet<string> Triggers = new HashSet<string>();
-        [NonSerialized]
-        public readonly Dictionary<string, bool> Bools = new Dictionary<string, bool>();
         /// <summary>Every call in order, e.g. "Play:Idle", "SetTrigger:Open", "SetBool:Run=True", "Rebind".</summary>
         [NonSerialized]
         public readonly List<string> Calls = new List<string>();
 
         public void SetTrigger(string name) { Triggers.Add(name); Calls.Add("SetTrigger:" + name); }
         public void ResetTrigger(string name) { Triggers.Remove(name); Calls.Add("ResetTrigger:" + name); }
-        public void SetBool(string name, bool value) { Bools[name] = value; Calls.Add("SetBool:" + name + "=" + value); }
+        public void SetBool(string name, bool value) { Calls.Add("SetBool:" + name + "=" + value); }
 
-        public void Play(string stateName)
-        {
-            LastPlayed = stateName;
-            LastCrossFadeDuration = 0f;
-            Calls.Add("Play:" + stateName);
-        }
+        public void Play(string stateName) { Calls.Add("Play:" + stateName); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Calls.Add("CrossFade:" + stateName); }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration)
-        {
-            LastPlayed = stateName;
-            LastCrossFadeDuration = normalizedTransitionDuration;
-            Calls.Add("CrossFade:" + stateName);
-        }
-
-        /// <summary>Back to the default state: parameters cleared.</summary>
+        /// <summary>Back to the default state: triggers cleared.</summary>
         public void Rebind()
         {
-            LastPlayed = null;
             Triggers.Clear();
-            Bools.Clear();
             Calls.Add("Rebind");
+        }
+    }
+
+    /// <summary>An audio source holds the clip it plays; nothing is heard here.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+
+        /// <summary>As in Unity: a "One shot audio" object whose source plays the clip, destroyed when the clip ends
+        /// (clips here are blank, so at the end of the frame).</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            GameObject gameObject = new GameObject("One shot audio");
+            gameObject.transform.position = position;
+            gameObject.AddComponent<AudioSource>().clip = clip;
+            Destroy(gameObject);
         }
     }
 
@@ -135,7 +133,15 @@ namespace UnityEngine
     {
     }
 
-    public class Collider : Component
+    /// <summary>Physics.Raycast meets a collider within its bounds.</summary>
+    public abstract class Collider : Component
     {
+        public abstract Bounds bounds { get; }
+    }
+
+    /// <summary>A box of Unity's default size (1, 1, 1) around its object, scaled with it (rotation left out).</summary>
+    public class BoxCollider : Collider
+    {
+        public override Bounds bounds { get { return new Bounds(transform.position, transform.LossyScale); } }
     }
 }

@@ -148,6 +148,10 @@ namespace UnityEngine
     {
     }
 
+    public class AudioClip : Object
+    {
+    }
+
     public class RuntimeAnimatorController : Object
     {
     }
@@ -214,6 +218,7 @@ namespace UnityEngine
             var copy = new GameObject(src.name, src.transform.GetType(), false);
             created.Add(copy);
             copy.m_ActiveSelf = src.m_ActiveSelf;
+            copy.layer = src.layer;
             map[src] = copy;
             map[src.transform] = copy.transform;
             src.transform.CopyLocalTo(copy.transform);

@@ -55,12 +55,11 @@ public class FightTests : GameTest
         Camera camera = GameManager.Instance.Camera;
         Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
 
-        camera.depthTextureMode |= DepthTextureMode.MotionVectors;
         TCP2_CameraDepth depth = camera.GetComponent<TCP2_CameraDepth>();
         depth.RenderDepth = false;
         depth.enabled = false;
         depth.enabled = true;
-        Assert.Equal(DepthTextureMode.MotionVectors, camera.depthTextureMode);
+        Assert.Equal(default(DepthTextureMode), camera.depthTextureMode);
     }
 
     // The boss is a CPU: it rises and falls by itself within its limits, its shadow and dust on the
@@ -117,7 +116,7 @@ public class FightTests : GameTest
         UFE.PlayMove(2, "Freeze");
         Host.Step(1f / 60f);
         Vector3 frozenAt = P1.transform.position;
-        P1.transform.position += Vector3.right;
+        P1.transform.position += Vector3.left;
         Host.Step(1f / 60f);
 
         Assert.True(P1.Physics.freeze);

@@ -38,6 +38,12 @@ public class MatchTests : GameTest
         Input.touches = new Touch[0];
     }
 
+    private static void Tap(Vector2 at)
+    {
+        Touch(TouchPhase.Began, at);
+        Touch(TouchPhase.Ended, at);
+    }
+
     private static MapPoint Point(int index)
     {
         return MapStageManager.Instance.Stages[index / 3].MapPoints[index % 3];
@@ -48,10 +54,7 @@ public class MatchTests : GameTest
     /// </summary>
     private static void PlayLevel(int index, bool skipBoost = true)
     {
-        Vector2 at = Camera.main.WorldToScreenPoint(Point(index).transform.position);
-        Touch(TouchPhase.Began, at);
-        Physics.NextHit = new RaycastHit { collider = Point(index).GetComponent<Collider>() };
-        Touch(TouchPhase.Ended, at);
+        Tap(Camera.main.WorldToScreenPoint(Point(index).transform.position));
         Click("Canvas/MapInfoDisplayer/Play");
         RunUntil(() => UFE.IsPlaying);
         if (skipBoost)
@@ -74,14 +77,14 @@ public class MatchTests : GameTest
     {
         StartOnMap();
         Vector2 at = Camera.main.WorldToScreenPoint(Point(0).transform.position);
-        Touch(TouchPhase.Began, at);
-        Physics.NextHit = new RaycastHit { collider = Point(0).GetComponent<Collider>() };
-        Touch(TouchPhase.Ended, at);
+        Tap(new Vector2(at.x + 120f, at.y));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>());
+        Tap(at);
         Assert.Equal("Level 1", ((Text)Inspector.Get(UnityEngine.Object.FindObjectOfType<MapInfoDisplayer>(), "_nameText")).text);
 
         Touch(TouchPhase.Began, new Vector2(500, 500));
         Input.mousePosition = new Vector2(900, 500);
-        Touch(TouchPhase.Moved, new Vector2(900, 500));
+        Host.Step(1f / 60f);
         Touch(TouchPhase.Ended, new Vector2(900, 500));
         Assert.Equal(10f - 5f * 16f / 9f, Camera.main.transform.position.x, 3);
 
@@ -316,11 +319,10 @@ public class MatchTests : GameTest
         GameObject[] stars = (GameObject[])Inspector.Get(Win, "_stars");
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll(stars, star => star.activeSelf));
 
-        int played = GameManager.Instance.GameSetup.StarSound.Played;
         Win.StarSound();
         Win.StarSound();
         Win.StarSound();
-        Assert.Equal(played + 2, GameManager.Instance.GameSetup.StarSound.Played);
+        Assert.Equal(new[] { "Star", "Star" }, Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), source => source.clip.name));
         Click("Canvas/WinPanel/Continue");
         Assert.Equal(new[] { true, true, false }, Array.ConvertAll((GameObject[])Inspector.Get(Point(0), "_stars"), star => star.activeSelf));
     }
