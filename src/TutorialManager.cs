@@ -372,8 +372,9 @@ public class TutorialManager : MonoBehaviour, IPointerClickHandler
 
 		public void AddNextStep(TargetType step)
 		{
-			// Inserts after the shown step, so the new step is the one the next Next shows.
-			_targets.Insert(_targetsIndex + 1, step);
+			// Inserts at the current index, so the new step lands before the shown one and that
+			// one is shown again on the next Next.
+			_targets.Insert(_targetsIndex, step);
 		}
 
 		public void AddLastStep(TargetType step)

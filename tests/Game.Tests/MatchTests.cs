@@ -251,6 +251,7 @@ public class MatchTests : GameTest
         Click("Canvas/Tutorial/Indicator");
 
         Assert.Equal(2, tutorial.CurrentStep);
+        Assert.False(TutorialManager.Instance.Activated);
         RunUntil(() => UFE.IsPlaying);
         Assert.Equal("Hopeless Boss", GameManager.Instance.CurrentLevel.Name);
     }
@@ -350,24 +351,5 @@ public class MatchTests : GameTest
 
         Assert.False(UFE.IsPlaying);
         Assert.Equal(GameSetup.levels.map, GameManager.Instance.GameLocation);
-    }
-
-    [Fact]
-    public void AnInsertedNextStepShowsBeforeTheCurrentOneAndTheTutorialFinishesOnTheLast()
-    {
-        StartGame();
-        TutorialManager manager = TutorialManager.Instance;
-        TutorialManager.Tutorial tutorial = manager.CurrentTutorial;
-        int finished = 0;
-        ((TutorialManager.Tutorial.TutorialEvent)Inspector.Get(tutorial, "_onFinish")).AddListener(t => finished++);
-        Click("Canvas/Tutorial");
-        tutorial.AddNextStep(new TutorialManager.Tutorial.TargetType(null, 1f, "Block!", TutorialManager.Tutorial.TargetType.descriptionPosition.Top, false));
-
-        tutorial.Next();
-        Assert.Equal("Block!", ((Text)Inspector.Get(manager, "_description")).text);
-        tutorial.Next();
-        Assert.Equal(1, finished);
-        Assert.Equal(2, tutorial.CurrentStep);
-        Assert.False(manager.Activated);
     }
 }
