@@ -3,16 +3,21 @@ using UnityEngine;
 /// <summary>
 /// Custom colour picker: a base colour (a palette block, or the hue of slider 1) shaded by
 /// slider 2, from black at 0 through the base colour at 0.5 to white at 1. SetColor1/SetColor2
-/// only set the picker (Inventory does this when opening it); the Pick/OnSlider methods come from
-/// the user and report the slider value and the picked colour to Inventory, to the skin colour
-/// members when skin is on.
+/// only set the picker (Inventory does this when opening it, after moving the slider to the
+/// slot's value); the Pick/OnSlider methods come from the user and report the slider value and
+/// the picked colour to Inventory, to the skin colour members when skin is on. A block pick is
+/// reported at once, a slider move at the next Update, unless SetColor1/SetColor2 came in between:
+/// then the move was Inventory's own and nothing is reported.
 /// </summary>
 public class ColorPicker : MonoBehaviour
 {
     [SerializeField] private bool _skin;
 
     private Color _color1 = Color.white;
+    private float _value1;
     private float _value2 = 0.5f;
+    private bool _slider1Moved;
+    private bool _slider2Moved;
 
     /// <summary>
     /// The picked colour: the base colour shaded by the slider 2 value.
@@ -30,11 +35,13 @@ public class ColorPicker : MonoBehaviour
     public void SetColor1(Color color)
     {
         _color1 = color;
+        _slider1Moved = _slider2Moved = false;
     }
 
     public void SetColor2(float value)
     {
         _value2 = value;
+        _slider1Moved = _slider2Moved = false;
     }
 
     /// <summary>
@@ -51,26 +58,44 @@ public class ColorPicker : MonoBehaviour
     /// </summary>
     public void OnSlider1(float value)
     {
-        SetColor1(Hue(value));
-        if (_skin)
-            Inventory.Instance.SetSkinColorSlider1(value);
-        else
-            Inventory.Instance.SetColorSlider1(value);
-        ReportColor();
+        _value1 = value;
+        _color1 = Hue(value);
+        _slider1Moved = true;
     }
 
     /// <summary>
-    /// Slider 2 (0..1) shades the base colour. The value is reported after the colour, because
-    /// it is the value's setter that refreshes the preview.
+    /// Slider 2 (0..1) shades the base colour.
     /// </summary>
     public void OnSlider2(float value)
     {
-        SetColor2(value);
+        _value2 = value;
+        _slider2Moved = true;
+    }
+
+    /// <summary>
+    /// Reports the user's slider moves: the colour first, then the values, because it is the
+    /// slider 2 value's setter that refreshes the preview.
+    /// </summary>
+    void Update()
+    {
+        if (!_slider1Moved && !_slider2Moved)
+            return;
         ReportColor();
-        if (_skin)
-            Inventory.Instance.SetSkinColorSlider2(value);
-        else
-            Inventory.Instance.SetColorSlider2(value);
+        if (_slider1Moved)
+        {
+            if (_skin)
+                Inventory.Instance.SetSkinColorSlider1(_value1);
+            else
+                Inventory.Instance.SetColorSlider1(_value1);
+        }
+        if (_slider2Moved)
+        {
+            if (_skin)
+                Inventory.Instance.SetSkinColorSlider2(_value2);
+            else
+                Inventory.Instance.SetColorSlider2(_value2);
+        }
+        _slider1Moved = _slider2Moved = false;
     }
 
     private void ReportColor()

@@ -538,10 +538,8 @@ public class Inventory : MonoBehaviour {
 				_pickerTarget = null;
 			}
 
-			// The picker takes the slot's colour before the slider moves, as the slider reports its
-			// colour back to the slot.
-			_equipmentColorPicker.SetColor1 (color);
 			_color2Slider.value = slider;
+			_equipmentColorPicker.SetColor1 (color);
 			_equipmentColorPicker.SetColor2 (slider);
 		}
 	}

@@ -39,7 +39,10 @@ public partial class GameScene
         ((Slider)Inspector.Get(inventory, "_color2Slider")).onValueChanged.AddListener(equipmentPicker.OnSlider2);
         ((Slider)Inspector.Get(inventory, "_skinColorSlider")).onValueChanged.AddListener(skinPicker.OnSlider2);
         // While shown, the inventory is an open panel for the UI manager.
-        ((GameObject)Inspector.Get(inventory, "_container")).AddComponent<UIPanel>();
+        GameObject container = (GameObject)Inspector.Get(inventory, "_container");
+        container.AddComponent<UIPanel>();
+        AddButton("Colour", container.transform, () => inventory.OpenEquipmentColorPicker(true));
+        AddButton("Skin Colour", container.transform, () => inventory.OpenSkinColorPicker(true));
 
         Button inventoryButton = Inspector.Add<Button>("Inventory Button", canvas.transform);
         inventoryButton.onClick.AddListener(() => inventory.Open(true));

@@ -105,7 +105,7 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { 2, 5 }, new[] { Data.GetEquipmetLevel(rare), Data.Gems });
 
         Category(2);
-        Inv.OpenEquipmentColorPicker(true);
+        Click(GameObject.Find("Colour"));
         ColorBlock("_equipmentColorBlocks", 1);
         Assert.Equal(Color.red, Preview.Helmet.Color);
         Category(5);
@@ -280,7 +280,7 @@ public class InventoryTests : GameTest
     {
         OpenInventory();
         Part<Toggle>(Inv, "_skinModeToggle").isOn = skinMode;
-        Inv.OpenSkinColorPicker(true);
+        Click(GameObject.Find("Skin Colour"));
 
         ColorBlock("_skinColorBlocks", 2);
 
@@ -288,21 +288,30 @@ public class InventoryTests : GameTest
         Assert.Equal(new object[] { skinMode, 2, expected, expected }, new object[] { Data.SkinColorMode, Data.Skin.ColorIndex, Data.Skin.Color, Preview.SkinColor });
     }
 
+    // Opening a slot's picker moves its slider to the slot's value and sets the picker from the
+    // slot; that writes no colour into the slot.
     [Fact]
     public void OpeningTheColourPickerKeepsTheSlotsSavedColour()
     {
         OpenInventory();
         Category(2);
-        Inv.OpenEquipmentColorPicker(true);
+        Click(GameObject.Find("Colour"));
         ColorBlock("_equipmentColorBlocks", 1);
         Part<Slider>(Inv, "_color2Slider").value = 0.25f;
-        Assert.Equal(new Color(0.5f, 0f, 0f), Data.EquipmentColor[0].Color);
+        Host.Step(1f / 60f);
+        Color helmet = new Color(0.5f, 0f, 0f);
+        Assert.Equal(helmet, Data.EquipmentColor[0].Color);
 
         Category(3);
-        Inv.OpenEquipmentColorPicker(true);
-
+        Click(GameObject.Find("Colour"));
+        Host.Step(1f / 60f);
         Assert.Equal(Color.white, Data.EquipmentColor[3].Color);
-        Assert.Equal(Color.white, Preview.Armor.Color);
+        Category(2);
+        Click(GameObject.Find("Colour"));
+        Host.Step(1f / 60f);
+
+        Assert.Equal(new object[] { 0.25f, helmet, helmet, Color.white }, new object[] { Part<Slider>(Inv, "_color2Slider").value,
+            Data.EquipmentColor[0].Color, Preview.Helmet.Color, Preview.Armor.Color });
     }
 
     [Fact]
