@@ -1823,9 +1823,9 @@ public class SaveManager : MonoBehaviour
         {
             // Hair is stored as its index in HairStyles. A null style or one not found there is
             // stored as -1.
-            for (int i = 0; i < Database.HairStyles.Length; i++)
+            for (int i = 0; i < GameManager.Instance.GameSetup.Database.HairStyles.Length; i++)
             {
-                Hair dataHair = Database.HairStyles[i];
+                Hair dataHair = GameManager.Instance.GameSetup.Database.HairStyles[i];
                 if (dataHair == hair)
                 {
                     hairId = i;

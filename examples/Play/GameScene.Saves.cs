@@ -59,6 +59,8 @@ public partial class GameScene
     private void BuildFileSelection()
     {
         IdleSaveManager();
+        // Creating a slot reads the hair styles through the GameManager's setup.
+        Inspector.Set(Inspector.Add<GameManager>("GameManager"), "_gameSetup", Setup);
 
         Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
         canvas.gameObject.AddComponent<GraphicRaycaster>();
