@@ -26,18 +26,6 @@ public class MessagesManager : MonoBehaviour
     [SerializeField]
     private Text _actionButtonText;
 
-    private string _currentMessage;
-    /// <summary>
-    /// The message on screen; null when the box is closed.
-    /// </summary>
-    public string CurrentMessage
-    {
-        get
-        {
-            return _currentMessage;
-        }
-    }
-
     private Action _onButton;
 
     void Awake()
@@ -56,7 +44,6 @@ public class MessagesManager : MonoBehaviour
     /// </summary>
     public void ShowMessage(string text, Action onButton, string buttonText)
     {
-        _currentMessage = text;
         _onButton = onButton;
         _messageText.text = text;
         if (_actionButton)
@@ -85,7 +72,6 @@ public class MessagesManager : MonoBehaviour
 
     public void Close()
     {
-        _currentMessage = null;
         _onButton = null;
         _panel.SetActive(false);
     }

@@ -255,7 +255,16 @@ public partial class GameScene
         Inspector.Set(gameManager, "_winPanel", winPanel);
 
         Inspector.Set(Inspector.Add<UIManager>("UIManager", canvas.transform), "_winPanel", winPanel);
-        Inspector.Add<MessagesManager>("MessagesManager", canvas.transform);
+        // The message box: its text and buttons on its panel, hidden until a message shows.
+        MessagesManager messages = Inspector.Add<MessagesManager>("MessagesManager", canvas.transform);
+        Transform messagePanel = ((GameObject)Inspector.Get(messages, "_panel")).transform;
+        Button messageAction = (Button)Inspector.Get(messages, "_actionButton");
+        ((Text)Inspector.Get(messages, "_messageText")).transform.SetParent(messagePanel);
+        messageAction.transform.SetParent(messagePanel);
+        ((Text)Inspector.Get(messages, "_actionButtonText")).transform.SetParent(messageAction.transform);
+        messageAction.onClick.AddListener(messages.PressButton);
+        AddButton("Close", messagePanel, messages.Close);
+        messagePanel.gameObject.SetActive(false);
         Inventory inventory = Inspector.Add<Inventory>("Inventory", canvas.transform, true);
         foreach (string template in new string[] { "_groupTemplate", "_itemTemplate", "_hairItemTemplate", "_emptyItem", "_emptyHairItem" })
         {

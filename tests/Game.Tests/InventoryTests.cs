@@ -94,9 +94,11 @@ public class InventoryTests : GameTest
         Inv.OpenUpgradePanel(true);
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
         Inv.UpgradeItem();
-        Assert.Equal("Not enough gems to upgrade this item.", MessagesManager.Instance.CurrentMessage);
-        MessagesManager.Instance.PressButton();
+        Assert.Equal("Not enough gems to upgrade this item.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("Buy Gems", GameObject.Find("MessagesManager/_panel/_actionButton/_actionButtonText").GetComponent<Text>().text);
+        Click(GameObject.Find("MessagesManager/_panel/_actionButton"));
         Assert.False(Inv.Opened);
+        Assert.True(Part<GameObject>(ShopManager.Instance, "_iapPanel").activeInHierarchy);
         // Gems bought in the shop's gems tab; back to the inventory.
         Data.Gems = 15;
         Click(GameObject.Find("Inventory Button"));

@@ -95,7 +95,9 @@ public class OnlineTests : GameTest
 
         Click(Scene.LobbyButton);
 
-        Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", MessagesManager.Instance.CurrentMessage);
+        Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Click(GameObject.Find("MessagesManager/_panel/Close").GetComponent<Button>());
+        Assert.False(GameObject.Find("MessagesManager/_panel"));
         Assert.False(SaveManager.Instance.GameData.MultiplayerGameInProgress);
         Assert.Equal("LOSSES" + Environment.NewLine + "2", Lobby.losses.text);
         Assert.Equal("WINRATE" + Environment.NewLine + "60%", Lobby.winLossRatio.text);

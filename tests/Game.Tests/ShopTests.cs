@@ -145,8 +145,8 @@ public class ShopTests : GameTest
         Click(Shop.ChestButtons[0], "Buy Gem");
 
         Assert.Equal(9, Data.Gems);
-        Assert.Equal("You don't have enough to buy this chest.", MessagesManager.Instance.CurrentMessage);
-        MessagesManager.Instance.PressButton();
+        Assert.Equal("You don't have enough to buy this chest.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Click(MessagesManager.Instance, "_actionButton");
         Assert.True(((GameObject)Inspector.Get(Shop, "_iapPanel")).activeInHierarchy);
     }
 
@@ -213,7 +213,7 @@ public class ShopTests : GameTest
 
         UnityPurchasing.MarkPaid("gems_100");
         Click(gems, gems.name);
-        Assert.Equal("You got 100 Gems!", MessagesManager.Instance.CurrentMessage);
+        Assert.Equal("You got 100 Gems!", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
         UnityPurchasing.MarkPaid("starter_offer");
         Shop.BuyProductID("starter_offer");
         Assert.NotEqual(string.Empty, Shown(RewardDisplay, "_name"));
