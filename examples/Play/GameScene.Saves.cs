@@ -89,6 +89,20 @@ public partial class GameScene
             int hairIndex = i;
             AddButton(HairStyles[i].name, creation, () => files.SelectHair(hairIndex));
         }
+        // The palettes: hair and equipment colours from the colour palette, skin colours from the
+        // palette of the skin mode.
+        for (int i = 0; i < Setup.ColorPickerColors.Length; i++)
+        {
+            int colorIndex = i;
+            AddButton("Hair Colour " + (i + 1), creation, () => files.SetHairColor(colorIndex));
+            AddButton("Equipment Colour " + (i + 1), creation, () => files.SetEquipmentColor(colorIndex));
+        }
+        Inspector.Add<Toggle>("Skin Mode", creation).onValueChanged.AddListener(files.SetSkinColorMode);
+        for (int i = 0; i < Setup.ColorPickerSkinColors.Length; i++)
+        {
+            int colorIndex = i;
+            AddButton("Skin Colour " + (i + 1), creation, () => files.SetSkinColor(colorIndex));
+        }
         AddButton("Create", creation, files.CreateCharacter);
         AddButton("Cancel", creation, files.CancelCreation);
         creation.gameObject.SetActive(false);

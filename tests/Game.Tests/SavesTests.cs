@@ -110,11 +110,18 @@ public class SavesTests : GameTest
         Click("Slot 2");
         Click("_creationPanel/Archer");
         Click("_creationPanel/Hair 2");
+        Click("Hair Colour 4");
+        Click("Equipment Colour 2");
+        Click("Skin Mode");
+        Click("Skin Colour 3");
         Click("Create");
         UntilPlaying();
+        SaveManager.Data second = SaveManager.Instance.GameData;
         Assert.Equal(1, SaveManager.SaveFileId);
-        Assert.Equal(0, SaveManager.Instance.GameData.Gold);
-        Assert.Equal(1, SaveManager.Instance.GameData.Hair);
+        Assert.Equal(0, second.Gold);
+        Assert.Equal(1, second.Hair);
+        Assert.Equal(new object[] { Color.blue, 3, Color.red, 1, true, Color.green, 2 }, new object[] { second.HairColor.Color, second.HairColor.ColorIndex,
+            second.EquipmentColor[4].Color, second.EquipmentColor[0].ColorIndex, second.SkinColorMode, second.Skin.Color, second.Skin.ColorIndex });
 
         Restart();
         Assert.Equal(1, SaveManager.SaveFileId);
