@@ -89,7 +89,7 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { standard, rare, rare }, new[] { compare.ItemA, compare.ItemB, compare.BestItem });
         Inv.EquipItem(2);
         Assert.Equal(rare, Preview.RightWeapon.EquipmentData);
-        Assert.True(Row(rare).Toggle.isOn);
+        Assert.Equal(new[] { true, false }, new[] { Row(rare).Toggle.isOn, Row(standard).Toggle.isOn });
 
         Inv.OpenUpgradePanel(true);
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
@@ -240,6 +240,8 @@ public class InventoryTests : GameTest
         Assert.Equal(Scene.Find(Type.Weapon, Rank.Standard).Id, Data.RightWeapon);
         Assert.Equal(Scene.Find(Type.Armor, Rank.Rare).Id, Data.Armor);
         Assert.True(SaveManager.Instance.GlobalData.BestAllCategories);
+        Click(Part<Toggle>(Inv, "_bestAllCategoriesToggle").gameObject);
+        Assert.False(SaveManager.Instance.GlobalData.BestAllCategories);
     }
 
     [Fact]
@@ -275,13 +277,18 @@ public class InventoryTests : GameTest
         Assert.Equal(cost, Part<Text>(Inv, "_upgradeCostText").text);
     }
 
+    // The skin mode toggle: one click picks the colour palette, a second one the skin palette again.
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void SkinBlocksFollowTheSkinMode(bool skinMode)
+    [InlineData(1)]
+    [InlineData(2)]
+    public void SkinBlocksFollowTheSkinMode(int clicks)
     {
         OpenInventory();
-        Part<Toggle>(Inv, "_skinModeToggle").isOn = skinMode;
+        for (int click = 0; click < clicks; click++)
+        {
+            Click(Part<Toggle>(Inv, "_skinModeToggle").gameObject);
+        }
+        bool skinMode = clicks == 1;
         Click(GameObject.Find("Skin Colour"));
 
         ColorBlock("_skinColorBlocks", 2);
