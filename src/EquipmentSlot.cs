@@ -12,20 +12,12 @@ public class EquipmentSlot : MonoBehaviour
 
     private EquipmentData _equipmentData;
     private Color _color = Color.white;
-    private bool _trailEnabled;
-    private bool _inverted;
     private GameObject _attachment;
     private Vector3 _baseScale = Vector3.one;
 
     public EquipmentData EquipmentData { get { return _equipmentData; } }
 
     public Color Color { get { return _color; } }
-
-    public bool TrailEnabled { get { return _trailEnabled; } }
-
-    public bool Inverted { get { return _inverted; } }
-
-    public GameObject Attachment { get { return _attachment; } }
 
     /// <summary>
     /// Called by EquipmentBase.SetupSlots after the character is instantiated: the current scale
@@ -34,7 +26,6 @@ public class EquipmentSlot : MonoBehaviour
     public void Setup()
     {
         _baseScale = transform.localScale;
-        _inverted = false;
         Unequip();
     }
 
@@ -67,7 +58,6 @@ public class EquipmentSlot : MonoBehaviour
 
     public void EnableTrail(bool enable)
     {
-        _trailEnabled = enable;
         if (_trail)
             _trail.SetActive(enable);
     }
@@ -77,7 +67,6 @@ public class EquipmentSlot : MonoBehaviour
     /// </summary>
     public void Invert(bool invert)
     {
-        _inverted = invert;
         var scale = _baseScale;
         if (invert)
             scale.x = -scale.x;

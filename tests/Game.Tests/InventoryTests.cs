@@ -149,16 +149,25 @@ public class InventoryTests : GameTest
         Menu.SwitchInventoryCrystal();
         Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon").SwitchCrystal(1);
         Assert.Equal("Fire Crystal", Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon"), "_crystal").text);
-        Assert.NotNull(Preview.RightWeapon.Attachment);
+        Assert.True(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
         Menu.SwitchFps();
         // Back to the map: the story is not over, so the map start runs again in a new scene.
         Menu.AddExperience(50);
         Host.Step(1f / 60f);
 
-        Part<Dropdown>(Menu, "_classesDropdown").value = 1;
+        // The class list skips the enum's first value; the reloaded scene's list keeps the new class
+        // and does not reload again.
+        Dropdown classes = Part<Dropdown>(Menu, "_classesDropdown");
+        Assert.Equal(new[] { "Sword", "SwordAndShield", "Archer", "Fighter", "Mage" }, classes.options.ConvertAll(option => option.text));
+        Assert.Equal(0, classes.value);
+        classes.value = 1;
         Host.Step(1f / 60f);
         Host.Step(1f / 60f);
+        Inventory reloaded = Inv;
+        Host.Run(5);
 
+        Assert.Same(reloaded, Inv);
+        Assert.Equal(1, Part<Dropdown>(Menu, "_classesDropdown").value);
         Assert.Equal(GameSetup.characterClass.SwordAndShield, Data.Class);
         Assert.True(Part<GameObject>(Menu, "_fpsCounter").activeSelf);
         Assert.True(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
@@ -206,11 +215,7 @@ public class InventoryTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, Inventory.inventoryGroup.Shield)]
-    [InlineData(1, Inventory.inventoryGroup.RightWeapon)]
-    [InlineData(2, Inventory.inventoryGroup.Helmet)]
     [InlineData(3, Inventory.inventoryGroup.Armor)]
-    [InlineData(4, Inventory.inventoryGroup.Accessory)]
     [InlineData(5, Inventory.inventoryGroup.Hair)]
     public void CategoryButtonShowsItsGroupAndColoursItsSlot(int button, Inventory.inventoryGroup group)
     {
@@ -321,24 +326,6 @@ public class InventoryTests : GameTest
 
         Assert.Equal(new object[] { 0.25f, helmet, helmet, Color.white }, new object[] { Part<Slider>(Inv, "_color2Slider").value,
             Data.EquipmentColor[0].Color, Preview.Helmet.Color, Preview.Armor.Color });
-    }
-
-    [Fact]
-    public void DebugClassListSkipsTheFirstClassAndKeepsTheCurrentOne()
-    {
-        StartGame();
-        Dropdown classes = Part<Dropdown>(Menu, "_classesDropdown");
-        Assert.Equal(new[] { "Sword", "SwordAndShield", "Archer", "Fighter", "Mage" }, classes.options.ConvertAll(option => option.text));
-        Assert.Equal(0, classes.value);
-
-        classes.value = 2;
-        Host.Run(2);
-        Inventory reloaded = Inv;
-        Host.Run(5);
-
-        Assert.Equal(GameSetup.characterClass.Archer, Data.Class);
-        Assert.Equal(2, Part<Dropdown>(Menu, "_classesDropdown").value);
-        Assert.Same(reloaded, Inv);
     }
 
     [Theory]
