@@ -89,7 +89,8 @@ public class SavesTests : GameTest
         Assert.Equal("Tutorial", GameManager.Instance.CurrentLevel.Name);
     }
 
-    // Job 2: two slots, a restart between them, the last slot restored and one slot deleted.
+    // Job 2: two slots, each start reading what the last one wrote, the last slot restored and one
+    // slot deleted.
     [Fact]
     public void TwoSlotsSurviveRestartsAndOneIsDeleted()
     {

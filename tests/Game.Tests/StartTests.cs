@@ -17,17 +17,4 @@ public class StartTests : GameTest
         Assert.True(File.Exists(Path.Combine(DataPath, "banana.dat0")));
         Assert.True(File.Exists(Path.Combine(DataPath, "PlayerPrefs.txt")));
     }
-
-    [Fact]
-    public void SecondStartReadsWhatTheFirstWrote()
-    {
-        StartGame();
-        SaveManager.Instance.GameData.Gold = 1234;
-        Host.Quit();
-        Host.Reset();
-
-        StartGame();
-
-        Assert.Equal(1234, SaveManager.Instance.GameData.Gold);
-    }
 }
