@@ -5,18 +5,16 @@ using UnityEngine;
 /// slider 2, from black at 0 through the base colour at 0.5 to white at 1. SetColor1/SetColor2
 /// only set the picker (Inventory does this when opening it, after moving the slider to the
 /// slot's value); the Pick/OnSlider methods come from the user and report the slider value and
-/// the picked colour to Inventory, to the skin colour members when skin is on. A block pick is
-/// reported at once, a slider move at the next Update, unless SetColor1/SetColor2 came in between:
-/// then the move was Inventory's own and nothing is reported.
+/// the picked colour to Inventory, to the skin colour members when skin is on. A slider 2 move
+/// (Inventory also moves it when opening) is reported at the next Update, unless SetColor1/SetColor2
+/// came in between: then the move was Inventory's own and nothing is reported.
 /// </summary>
 public class ColorPicker : MonoBehaviour
 {
     [SerializeField] private bool _skin;
 
     private Color _color1 = Color.white;
-    private float _value1;
     private float _value2 = 0.5f;
-    private bool _slider1Moved;
     private bool _slider2Moved;
 
     /// <summary>
@@ -35,13 +33,13 @@ public class ColorPicker : MonoBehaviour
     public void SetColor1(Color color)
     {
         _color1 = color;
-        _slider1Moved = _slider2Moved = false;
+        _slider2Moved = false;
     }
 
     public void SetColor2(float value)
     {
         _value2 = value;
-        _slider1Moved = _slider2Moved = false;
+        _slider2Moved = false;
     }
 
     /// <summary>
@@ -58,9 +56,12 @@ public class ColorPicker : MonoBehaviour
     /// </summary>
     public void OnSlider1(float value)
     {
-        _value1 = value;
-        _color1 = Hue(value);
-        _slider1Moved = true;
+        SetColor1(Hue(value));
+        if (_skin)
+            Inventory.Instance.SetSkinColorSlider1(value);
+        else
+            Inventory.Instance.SetColorSlider1(value);
+        ReportColor();
     }
 
     /// <summary>
@@ -73,29 +74,19 @@ public class ColorPicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Reports the user's slider moves: the colour first, then the values, because it is the
-    /// slider 2 value's setter that refreshes the preview.
+    /// Reports a slider 2 move. The value is reported after the colour, because it is the value's
+    /// setter that refreshes the preview.
     /// </summary>
     void Update()
     {
-        if (!_slider1Moved && !_slider2Moved)
+        if (!_slider2Moved)
             return;
+        _slider2Moved = false;
         ReportColor();
-        if (_slider1Moved)
-        {
-            if (_skin)
-                Inventory.Instance.SetSkinColorSlider1(_value1);
-            else
-                Inventory.Instance.SetColorSlider1(_value1);
-        }
-        if (_slider2Moved)
-        {
-            if (_skin)
-                Inventory.Instance.SetSkinColorSlider2(_value2);
-            else
-                Inventory.Instance.SetColorSlider2(_value2);
-        }
-        _slider1Moved = _slider2Moved = false;
+        if (_skin)
+            Inventory.Instance.SetSkinColorSlider2(_value2);
+        else
+            Inventory.Instance.SetColorSlider2(_value2);
     }
 
     private void ReportColor()
