@@ -3,9 +3,11 @@ using UnityEngine;
 /// <summary>
 /// Custom colour picker: a base colour (a palette block, or the hue of slider 1) shaded by
 /// slider 2, from black at 0 through the base colour at 0.5 to white at 1. SetColor1/SetColor2
-/// only set the picker (Inventory does this when opening it); the Pick/OnSlider methods come from
-/// the user and report the slider value and the picked colour to Inventory, to the skin colour
-/// members when skin is on.
+/// only set the picker (Inventory does this when opening it, after moving the slider to the
+/// slot's value); the Pick/OnSlider methods come from the user and report the slider value and
+/// the picked colour to Inventory, to the skin colour members when skin is on. A slider 2 move
+/// (Inventory also moves it when opening) is reported at the next Update, unless SetColor1/SetColor2
+/// came in between: then the move was Inventory's own and nothing is reported.
 /// </summary>
 public class ColorPicker : MonoBehaviour
 {
@@ -13,6 +15,7 @@ public class ColorPicker : MonoBehaviour
 
     private Color _color1 = Color.white;
     private float _value2 = 0.5f;
+    private bool _slider2Moved;
 
     /// <summary>
     /// The picked colour: the base colour shaded by the slider 2 value.
@@ -30,11 +33,13 @@ public class ColorPicker : MonoBehaviour
     public void SetColor1(Color color)
     {
         _color1 = color;
+        _slider2Moved = false;
     }
 
     public void SetColor2(float value)
     {
         _value2 = value;
+        _slider2Moved = false;
     }
 
     /// <summary>
@@ -60,17 +65,28 @@ public class ColorPicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Slider 2 (0..1) shades the base colour. The value is reported after the colour, because
-    /// it is the value's setter that refreshes the preview.
+    /// Slider 2 (0..1) shades the base colour.
     /// </summary>
     public void OnSlider2(float value)
     {
-        SetColor2(value);
+        _value2 = value;
+        _slider2Moved = true;
+    }
+
+    /// <summary>
+    /// Reports a slider 2 move. The value is reported after the colour, because it is the value's
+    /// setter that refreshes the preview.
+    /// </summary>
+    void Update()
+    {
+        if (!_slider2Moved)
+            return;
+        _slider2Moved = false;
         ReportColor();
         if (_skin)
-            Inventory.Instance.SetSkinColorSlider2(value);
+            Inventory.Instance.SetSkinColorSlider2(_value2);
         else
-            Inventory.Instance.SetColorSlider2(value);
+            Inventory.Instance.SetColorSlider2(_value2);
     }
 
     private void ReportColor()

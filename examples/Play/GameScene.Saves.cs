@@ -59,6 +59,8 @@ public partial class GameScene
     private void BuildFileSelection()
     {
         IdleSaveManager();
+        // Creating a slot reads the hair styles through the GameManager's setup.
+        Inspector.Set(Inspector.Add<GameManager>("GameManager"), "_gameSetup", Setup);
 
         Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
         canvas.gameObject.AddComponent<GraphicRaycaster>();
@@ -86,6 +88,20 @@ public partial class GameScene
         {
             int hairIndex = i;
             AddButton(HairStyles[i].name, creation, () => files.SelectHair(hairIndex));
+        }
+        // The palettes: hair and equipment colours from the colour palette, skin colours from the
+        // palette of the skin mode.
+        for (int i = 0; i < Setup.ColorPickerColors.Length; i++)
+        {
+            int colorIndex = i;
+            AddButton("Hair Colour " + (i + 1), creation, () => files.SetHairColor(colorIndex));
+            AddButton("Equipment Colour " + (i + 1), creation, () => files.SetEquipmentColor(colorIndex));
+        }
+        Inspector.Add<Toggle>("Skin Mode", creation).onValueChanged.AddListener(files.SetSkinColorMode);
+        for (int i = 0; i < Setup.ColorPickerSkinColors.Length; i++)
+        {
+            int colorIndex = i;
+            AddButton("Skin Colour " + (i + 1), creation, () => files.SetSkinColor(colorIndex));
         }
         AddButton("Create", creation, files.CreateCharacter);
         AddButton("Cancel", creation, files.CancelCreation);

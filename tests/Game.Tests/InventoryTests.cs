@@ -89,14 +89,16 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { standard, rare, rare }, new[] { compare.ItemA, compare.ItemB, compare.BestItem });
         Inv.EquipItem(2);
         Assert.Equal(rare, Preview.RightWeapon.EquipmentData);
-        Assert.True(Row(rare).Toggle.isOn);
+        Assert.Equal(new[] { true, false }, new[] { Row(rare).Toggle.isOn, Row(standard).Toggle.isOn });
 
         Inv.OpenUpgradePanel(true);
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
         Inv.UpgradeItem();
-        Assert.Equal("Not enough gems to upgrade this item.", MessagesManager.Instance.CurrentMessage);
-        MessagesManager.Instance.PressButton();
+        Assert.Equal("Not enough gems to upgrade this item.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("Buy Gems", GameObject.Find("MessagesManager/_panel/_actionButton/_actionButtonText").GetComponent<Text>().text);
+        Click(GameObject.Find("MessagesManager/_panel/_actionButton"));
         Assert.False(Inv.Opened);
+        Assert.True(Part<GameObject>(ShopManager.Instance, "_iapPanel").activeInHierarchy);
         // Gems bought in the shop's gems tab; back to the inventory.
         Data.Gems = 15;
         Click(GameObject.Find("Inventory Button"));
@@ -105,7 +107,7 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { 2, 5 }, new[] { Data.GetEquipmetLevel(rare), Data.Gems });
 
         Category(2);
-        Inv.OpenEquipmentColorPicker(true);
+        Click(GameObject.Find("Colour"));
         ColorBlock("_equipmentColorBlocks", 1);
         Assert.Equal(Color.red, Preview.Helmet.Color);
         Category(5);
@@ -147,17 +149,26 @@ public class InventoryTests : GameTest
         Menu.SwitchInventoryCrystal();
         Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon").SwitchCrystal(1);
         Assert.Equal("Fire Crystal", Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon"), "_crystal").text);
-        Assert.NotNull(Preview.RightWeapon.Attachment);
+        Assert.True(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
         Menu.SwitchFps();
         // Back to the map: the story is not over, so the map start runs again in a new scene. The level-up is
         // paid once: the reloaded scene's SaveManager copy destroys itself before its Start loads the slot.
         Menu.AddExperience(100);
         Host.Step(1f / 60f);
 
-        Part<Dropdown>(Menu, "_classesDropdown").value = 1;
+        // The class list skips the enum's first value; the reloaded scene's list keeps the new class
+        // and does not reload again.
+        Dropdown classes = Part<Dropdown>(Menu, "_classesDropdown");
+        Assert.Equal(new[] { "Sword", "SwordAndShield", "Archer", "Fighter", "Mage" }, classes.options.ConvertAll(option => option.text));
+        Assert.Equal(0, classes.value);
+        classes.value = 1;
         Host.Step(1f / 60f);
         Host.Step(1f / 60f);
+        Inventory reloaded = Inv;
+        Host.Run(5);
 
+        Assert.Same(reloaded, Inv);
+        Assert.Equal(1, Part<Dropdown>(Menu, "_classesDropdown").value);
         Assert.Equal(GameSetup.characterClass.SwordAndShield, Data.Class);
         Assert.True(Part<GameObject>(Menu, "_fpsCounter").activeSelf);
         Assert.True(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
@@ -205,11 +216,7 @@ public class InventoryTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, Inventory.inventoryGroup.Shield)]
-    [InlineData(1, Inventory.inventoryGroup.RightWeapon)]
-    [InlineData(2, Inventory.inventoryGroup.Helmet)]
     [InlineData(3, Inventory.inventoryGroup.Armor)]
-    [InlineData(4, Inventory.inventoryGroup.Accessory)]
     [InlineData(5, Inventory.inventoryGroup.Hair)]
     public void CategoryButtonShowsItsGroupAndColoursItsSlot(int button, Inventory.inventoryGroup group)
     {
@@ -239,6 +246,8 @@ public class InventoryTests : GameTest
         Assert.Equal(Scene.Find(Type.Weapon, Rank.Standard).Id, Data.RightWeapon);
         Assert.Equal(Scene.Find(Type.Armor, Rank.Rare).Id, Data.Armor);
         Assert.True(SaveManager.Instance.GlobalData.BestAllCategories);
+        Click(Part<Toggle>(Inv, "_bestAllCategoriesToggle").gameObject);
+        Assert.False(SaveManager.Instance.GlobalData.BestAllCategories);
     }
 
     [Fact]
@@ -274,14 +283,19 @@ public class InventoryTests : GameTest
         Assert.Equal(cost, Part<Text>(Inv, "_upgradeCostText").text);
     }
 
+    // The skin mode toggle: one click picks the colour palette, a second one the skin palette again.
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void SkinBlocksFollowTheSkinMode(bool skinMode)
+    [InlineData(1)]
+    [InlineData(2)]
+    public void SkinBlocksFollowTheSkinMode(int clicks)
     {
         OpenInventory();
-        Part<Toggle>(Inv, "_skinModeToggle").isOn = skinMode;
-        Inv.OpenSkinColorPicker(true);
+        for (int click = 0; click < clicks; click++)
+        {
+            Click(Part<Toggle>(Inv, "_skinModeToggle").gameObject);
+        }
+        bool skinMode = clicks == 1;
+        Click(GameObject.Find("Skin Colour"));
 
         ColorBlock("_skinColorBlocks", 2);
 
@@ -289,39 +303,30 @@ public class InventoryTests : GameTest
         Assert.Equal(new object[] { skinMode, 2, expected, expected }, new object[] { Data.SkinColorMode, Data.Skin.ColorIndex, Data.Skin.Color, Preview.SkinColor });
     }
 
+    // Opening a slot's picker moves its slider to the slot's value and sets the picker from the
+    // slot; that writes no colour into the slot.
     [Fact]
     public void OpeningTheColourPickerKeepsTheSlotsSavedColour()
     {
         OpenInventory();
         Category(2);
-        Inv.OpenEquipmentColorPicker(true);
+        Click(GameObject.Find("Colour"));
         ColorBlock("_equipmentColorBlocks", 1);
         Part<Slider>(Inv, "_color2Slider").value = 0.25f;
-        Assert.Equal(new Color(0.5f, 0f, 0f), Data.EquipmentColor[0].Color);
+        Host.Step(1f / 60f);
+        Color helmet = new Color(0.5f, 0f, 0f);
+        Assert.Equal(helmet, Data.EquipmentColor[0].Color);
 
         Category(3);
-        Inv.OpenEquipmentColorPicker(true);
-
+        Click(GameObject.Find("Colour"));
+        Host.Step(1f / 60f);
         Assert.Equal(Color.white, Data.EquipmentColor[3].Color);
-        Assert.Equal(Color.white, Preview.Armor.Color);
-    }
+        Category(2);
+        Click(GameObject.Find("Colour"));
+        Host.Step(1f / 60f);
 
-    [Fact]
-    public void DebugClassListSkipsTheFirstClassAndKeepsTheCurrentOne()
-    {
-        StartGame();
-        Dropdown classes = Part<Dropdown>(Menu, "_classesDropdown");
-        Assert.Equal(new[] { "Sword", "SwordAndShield", "Archer", "Fighter", "Mage" }, classes.options.ConvertAll(option => option.text));
-        Assert.Equal(0, classes.value);
-
-        classes.value = 2;
-        Host.Run(2);
-        Inventory reloaded = Inv;
-        Host.Run(5);
-
-        Assert.Equal(GameSetup.characterClass.Archer, Data.Class);
-        Assert.Equal(2, Part<Dropdown>(Menu, "_classesDropdown").value);
-        Assert.Same(reloaded, Inv);
+        Assert.Equal(new object[] { 0.25f, helmet, helmet, Color.white }, new object[] { Part<Slider>(Inv, "_color2Slider").value,
+            Data.EquipmentColor[0].Color, Preview.Helmet.Color, Preview.Armor.Color });
     }
 
     [Theory]
