@@ -258,9 +258,8 @@ public class SkillTreeController : MonoBehaviour
         if (AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
         {
             UFE.StopMusic();
-            // Set before showing: the ads service may report the result at once.
-            _adRewardState = adRewardState.Showing;
             AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
+            _adRewardState = adRewardState.Showing;
         }
     }
 

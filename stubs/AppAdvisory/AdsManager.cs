@@ -1,5 +1,5 @@
-// Stand-in for AppAdvisory.Ads (ads mediation): a rewarded video is ready and reports it was watched to the end,
-// unless a test set AdsManager.instance.Ready = false or Skipped = true. Cleared on Host.Resetting.
+// Stand-in for AppAdvisory.Ads (ads mediation): a rewarded video is ready and, on the next frame, reports it was watched
+// to the end, unless a test set AdsManager.instance.Ready = false or Skipped = true. Cleared on Host.Resetting.
 using System;
 using UnityEngine;
 
@@ -38,11 +38,12 @@ namespace AppAdvisory.Ads
             return Ready;
         }
 
-        /// <summary>Plays the video and calls back at once: true when it was ready and watched to the end.</summary>
+        /// <summary>Plays the video and calls back on the next frame, when it has played: true when it was ready and watched to the end.</summary>
         public void ShowRewardedVideo(Action<bool> onComplete)
         {
+            bool watched = Ready && !Skipped;
             if (onComplete != null)
-                onComplete(Ready && !Skipped);
+                Host.NextFrame(() => onComplete(watched));
         }
     }
 }

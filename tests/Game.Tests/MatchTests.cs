@@ -181,28 +181,23 @@ public class MatchTests : GameTest
     {
         StartOnMap();
         int gold = Data.Gold;
+        Button button = GameObject.Find("Canvas/Video Reward").GetComponent<Button>();
         Click("Canvas/Video Reward");
         Host.Run(2);
 
         Assert.Equal(gold + 200, Data.Gold);
-        Assert.False(GameObject.Find("Canvas/Video Reward").GetComponent<Button>().interactable);
-        Assert.Equal("29:59", ((Text)Inspector.Get(GameObject.Find("Canvas/Video Reward").GetComponent<VideoRewardButton>(), "_counter")).text);
-    }
-
-    [Theory]
-    [InlineData(1700, false)]
-    [InlineData(1801, true)]
-    public void VideoRewardWaitsForItsTimerToReachZero(int secondsAgo, bool pays)
-    {
-        StartOnMap();
-        Data.LastRewardAd = DateTime.Now.AddSeconds(-secondsAgo);
-        int gold = Data.Gold;
-        Host.Step(1f / 60f);
-        Assert.Equal(pays, GameObject.Find("Canvas/Video Reward").GetComponent<Button>().interactable);
-
+        Assert.False(button.interactable);
+        Assert.Equal("29:59", ((Text)Inspector.Get(button.GetComponent<VideoRewardButton>(), "_counter")).text);
         GameManager.Instance.DisplayRewardAd();
+        Host.Run(2);
+        Assert.Equal(gold + 200, Data.Gold);
+
+        Data.LastRewardAd = DateTime.Now.AddSeconds(-1801);
         Host.Step(1f / 60f);
-        Assert.Equal(pays ? gold + 200 : gold, Data.Gold);
+        Assert.True(button.interactable);
+        Click("Canvas/Video Reward");
+        Host.Run(2);
+        Assert.Equal(gold + 400, Data.Gold);
     }
 
     [Fact]
