@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 /// <summary>
@@ -31,6 +32,10 @@ public partial class GameScene
             IapProduct("Sack of Gold", "gold_5000", new GameSetup.Price(GameSetup.currency.Gold, 5000), false, null, 2),
             IapProduct("Starter Offer", "starter_offer", new GameSetup.Price(GameSetup.currency.Gem, 50), true, WoodenChest, 3),
         });
+        // The store's price list, as its console holds the products.
+        UnityPurchasing.Prices["gems_100"] = "$0.99";
+        UnityPurchasing.Prices["gold_5000"] = "$1.99";
+        UnityPurchasing.Prices["starter_offer"] = "$2.99";
         IAPButton iapTemplate = (IAPButton)Inspector.Prefab(typeof(IAPButton), "IAP Button");
         iapTemplate.gameObject.AddComponent<Button>().onClick.AddListener(iapTemplate.Buy);
         Inspector.Set(Setup, "_iapTemplate", iapTemplate);

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.Purchasing (Unity IAP): an in-process billing service that answers unpaid;
-// every purchase fails unless a test called UnityPurchasing.MarkPaid(productId) for it first.
-using System;
+// Stand-in for UnityEngine.Purchasing (Unity IAP): an in-process store that answers on the next frame, with the prices
+// of the price list the host sets, and unpaid: every purchase fails unless a test called UnityPurchasing.MarkPaid(productId) for it first.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -80,19 +79,12 @@ namespace UnityEngine.Purchasing
         public Product purchasedProduct { get; private set; }
     }
 
-    /// <summary>Store-specific ids of a product: { storeSpecificId, storeName }.</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    /// <summary>Store-specific ids of a product: { storeSpecificId, storeName }. Not kept: the stand-in store sells under the plain id.</summary>
+    public class IDs : IEnumerable
     {
-        private readonly Dictionary<string, string> m_StoreToId = new Dictionary<string, string>();
+        public void Add(string id, params string[] stores) { }
 
-        public void Add(string id, params string[] stores)
-        {
-            foreach (var store in stores)
-                m_StoreToId[store] = id;
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_StoreToId.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { yield break; }
     }
 
     public class AppleAppStore
@@ -129,7 +121,7 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>Price string the store reports per product id (set by the host or a test); "" when absent.</summary>
+        /// <summary>The store's price list: the localized price string per product id (set by the host); "" when absent.</summary>
         public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
 
         private static readonly List<string> s_Paid = new List<string>();
@@ -145,7 +137,7 @@ namespace UnityEngine.Purchasing
             s_Paid.Add(productId);
         }
 
-        /// <summary>Answers synchronously with OnInitialized and the products the builder added.</summary>
+        /// <summary>Answers on the next frame with OnInitialized and the products the builder added.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = new List<Product>();
@@ -155,7 +147,7 @@ namespace UnityEngine.Purchasing
                 Prices.TryGetValue(id, out price);
                 products.Add(new Product(new ProductDefinition(id, id), new ProductMetadata(price ?? string.Empty), true));
             }
-            listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider());
+            Host.NextFrame(() => listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider()));
         }
 
         private class ExtensionProvider : IExtensionProvider { }
@@ -172,13 +164,13 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
 
-            /// <summary>ProcessPurchase when MarkPaid was called for the product, else OnPurchaseFailed (PaymentDeclined).</summary>
+            /// <summary>On the next frame: ProcessPurchase when MarkPaid was called for the product, else OnPurchaseFailed (PaymentDeclined).</summary>
             public void InitiatePurchase(Product product)
             {
                 if (s_Paid.Remove(product.definition.id))
-                    m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+                    Host.NextFrame(() => m_Listener.ProcessPurchase(new PurchaseEventArgs(product)));
                 else
-                    m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    Host.NextFrame(() => m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
         }
     }

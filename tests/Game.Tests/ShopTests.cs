@@ -185,8 +185,6 @@ public class ShopTests : GameTest
     [Fact]
     public void IapButtonsShowTheStorePricesThenTheCachedOnesWhenTheSceneLoadsAgain()
     {
-        UnityPurchasing.Prices["gems_100"] = "$0.99";
-        UnityPurchasing.Prices["gold_5000"] = "$1.99";
         StartOnMap();
         Click("Shop Button");
         Click(Shop, "Gems Tab");
@@ -194,11 +192,18 @@ public class ShopTests : GameTest
 
         Host.Quit();
         Host.Reset();
-        StartOnMap();
+        FreshAppLaunch();
+        Scene = GameScene.Register();
+        UnityPurchasing.Prices["gems_100"] = "$1.49";
+        SceneManager.LoadScene(GameScene.Name);
+        Host.Step(1f / 60f);
         Click("Shop Button");
         Click(Shop, "Gems Tab");
         Assert.Empty(IapButtons("_iapParent"));
         Assert.Equal(new[] { "$0.99", "$1.99" }, Prices("_defaultIapParent"));
+        Host.Step(1f / 60f);
+        Assert.Equal(new[] { "$1.49", "$1.99" }, Prices("_iapParent"));
+        Assert.Equal(new[] { "$1.49", "$1.99" }, SaveManager.Instance.GlobalData.CachedIAPs);
     }
 
     [Fact]
@@ -209,13 +214,16 @@ public class ShopTests : GameTest
         Click(Shop, "Gems Tab");
         IAPButton gems = IapButtons("_iapParent")[0];
         Click(gems, gems.name);
+        Host.Step(1f / 60f);
         Assert.Equal(0, Data.Gems);
 
         UnityPurchasing.MarkPaid("gems_100");
         Click(gems, gems.name);
+        Host.Step(1f / 60f);
         Assert.Equal("You got 100 Gems!", MessagesManager.Instance.CurrentMessage);
         UnityPurchasing.MarkPaid("starter_offer");
         Shop.BuyProductID("starter_offer");
+        Host.Step(1f / 60f);
         Assert.NotEqual(string.Empty, Shown(RewardDisplay, "_name"));
         Restart();
 
