@@ -18,10 +18,24 @@ public class FriendListViewer : MonoBehaviour
     private List<FriendPanel> _rows = new List<FriendPanel>();
     private string _invitedId;
 
+    void Start()
+    {
+        PhotonMultiplayerAPI.Instance.onUpdatedFriendsList += ShowOnlineFriends;
+    }
+
+    void OnDestroy()
+    {
+        if (PhotonMultiplayerAPI.Instance)
+        {
+            PhotonMultiplayerAPI.Instance.onUpdatedFriendsList -= ShowOnlineFriends;
+        }
+    }
+
     /// <summary>
     /// Rebuilds the rows from PlayFabManager's last friends list. Rejected entries, which the lobby
     /// removes, get no row. A friend counts as accepted once either side's entry says so, and as
-    /// online while this player is connected to the game server, where invites are delivered.
+    /// online as the game server last answered; the server is asked again, from the master server
+    /// (it answers through PhotonMultiplayerAPI.onUpdatedFriendsList).
     /// </summary>
     public void ShowFriends()
     {
@@ -43,13 +57,34 @@ public class FriendListViewer : MonoBehaviour
             row.gameObject.SetActive(true);
             row.multiplayerMenu = _multiplayerManager;
             row.Setup(friend.TitleDisplayName, friend.FriendPlayFabId, accepted);
-            row.SetOnline(PhotonNetwork.connected);
+            row.SetOnline(IsOnline(friend.FriendPlayFabId));
             if (_invitedId != null)
             {
                 row.SetInvited(_invitedId);
             }
             _rows.Add(row);
         }
+
+        if (PhotonNetwork.connected && !PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.FindFriends(_rows.ConvertAll(row => row.PhotonID).ToArray());
+        }
+    }
+
+    /// <summary>
+    /// Sets each row from the game server's answer.
+    /// </summary>
+    void ShowOnlineFriends()
+    {
+        for (int i = 0; i < _rows.Count; i++)
+        {
+            _rows[i].SetOnline(IsOnline(_rows[i].PhotonID));
+        }
+    }
+
+    static bool IsOnline(string id)
+    {
+        return PhotonNetwork.Friends != null && PhotonNetwork.Friends.Exists(friend => friend.UserId == id && friend.IsOnline);
     }
 
     /// <summary>

@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The local client and an in-process server. Callbacks (OnConnectedToMaster, OnJoinedRoom, ...) go by method name
-/// (GameObject.SendMessage) to the objects in SendMonoMessageTargets, synchronously, before the call that caused them
-/// returns, in PUN's order. Lobby rule: JoinRandomRoom() and CreateRoom(..., null) use the lobby the client joined
+/// (GameObject.SendMessage) to the objects in SendMonoMessageTargets, in PUN's order: synchronously, before the call that
+/// caused them returns, except the answers to the client's own room-property changes and to FindFriends, on the next frame. Lobby rule: JoinRandomRoom() and CreateRoom(..., null) use the lobby the client joined
 /// with JoinLobby (left again by entering a room), otherwise the default lobby, as classic PUN does.
 /// Other players are peers the host adds with AddRemotePeer.
 /// </summary>
@@ -45,6 +45,8 @@ public static class PhotonNetwork
     public static Room room { get { return _room; } }
     public static PhotonPlayer player { get { return _local; } }
     public static bool isMasterClient { get { return _room != null && _room.MasterClientId == _local.ID; } }
+    /// <summary>The game server's last answer to FindFriends; null before the first.</summary>
+    public static List<FriendInfo> Friends { get; private set; }
     /// <summary>Milliseconds; wraps around like the server's clock.</summary>
     public static int ServerTimestamp { get { return Environment.TickCount; } }
 
@@ -160,6 +162,25 @@ public static class PhotonNetwork
         ExitRoom();
         _state = ClientState.ConnectedToMaster;
         Send("OnConnectedToMaster", null);
+        return true;
+    }
+
+    /// <summary>Asks the master server which of these users have a client connected (the peers): on the next frame the
+    /// answer fills Friends, then OnUpdatedFriendList.</summary>
+    public static bool FindFriends(string[] friendsToFind)
+    {
+        if (!OnMasterServer("FindFriends()")) return false;
+        List<FriendInfo> answer = new List<FriendInfo>();
+        foreach (string id in friendsToFind)
+        {
+            answer.Add(new FriendInfo { UserId = id, IsOnline = Peers.Exists(peer => peer.Player.UserId == id) });
+        }
+        Host.NextFrame(() =>
+        {
+            if (!connected) return;
+            Friends = answer;
+            Send("OnUpdatedFriendList", null);
+        });
         return true;
     }
 
@@ -320,6 +341,7 @@ public static class PhotonNetwork
         _room = null;
         _lobby = null;
         _state = ClientState.PeerCreated;
+        Friends = null;
         OnEventCall = null;
         SendMonoMessageTargets = null;
         AuthValues = null;

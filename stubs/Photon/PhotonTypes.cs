@@ -1,4 +1,4 @@
-// Stand-in for Photon (classic PUN game server and client): players, rooms, lobbies and the option/enum types of the classic API.
+// Stand-in for Photon (classic PUN game server and client): players, rooms, lobbies, friends' online state and the option/enum types of the classic API.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 
@@ -121,3 +121,14 @@ public class AuthenticationValues
 public enum ClientState { PeerCreated, ConnectingToMasterserver, ConnectedToMaster, JoinedLobby, Joined, Disconnecting, Disconnected }
 
 public enum DisconnectCause { ExceptionOnConnect = 1023 }
+
+namespace ExitGames.Client.Photon
+{
+    /// <summary>A user's online state, as the master server answers FindFriends. PUN declares it in the global namespace,
+    /// where it would hide PlayFab.ClientModels.FriendInfo, which the game names; here it lives beside Hashtable.</summary>
+    public class FriendInfo
+    {
+        public string UserId { get; internal set; }
+        public bool IsOnline { get; internal set; }
+    }
+}

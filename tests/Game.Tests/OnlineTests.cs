@@ -218,7 +218,7 @@ public class OnlineTests : GameTest
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Fighter(1).Armor.Color);
     }
 
-    // Job 17: a friend request is answered from the lobby; the list is polled and the row follows.
+    // Job 17: a friend request is answered from the lobby; the list is polled and the row follows, online while the friend is connected.
     [Fact]
     public void FriendRequestIsAnsweredAndTheListPolled()
     {
@@ -235,7 +235,10 @@ public class OnlineTests : GameTest
         Assert.Equal(new[] { "Accepted" }, PlayFabServer.Tags(MyId, "FRIEND"));
         Assert.Equal(new[] { "NewAccepted" }, PlayFabServer.Tags("FRIEND", MyId));
         Host.Run(150);
+        Assert.Equal(("OFFLINE", false), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
 
+        PhotonNetwork.AddRemotePeer("FRIEND", "Buddy", null);
+        Host.Run(150);
         Assert.Equal(("INVITE", true), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
     }
 
@@ -253,9 +256,10 @@ public class OnlineTests : GameTest
     public void InvitedFriendRefusesAndTheInviterIsTold()
     {
         OpenLobby();
+        PhotonRemotePeer friend = Rival("F1");
+        PhotonNetwork.AddRemotePeer("F2", "Buddy F2", null);
         AcceptRequestFrom("F1");
         AcceptRequestFrom("F2");
-        PhotonRemotePeer friend = Rival("F1");
 
         Click(Row("F1").inviteButton);
         Assert.Equal(("INVITED", false), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
