@@ -87,8 +87,9 @@ public partial class GameScene
         GlobalInfo ufeConfig = Asset<GlobalInfo>("UFE Config");
         ufeConfig.stages = new StageOptions[] { new StageOptions { stageName = "Forest" }, new StageOptions { stageName = "Castle" } };
 
-        GameDatabase.CharacterClassSettings[] classes = new GameDatabase.CharacterClassSettings[3];
-        GameSetup.characterClass[] classValues = { GameSetup.characterClass.Sword, GameSetup.characterClass.SwordAndShield, GameSetup.characterClass.Archer };
+        GameSetup.characterClass[] classValues = { GameSetup.characterClass.Sword, GameSetup.characterClass.SwordAndShield, GameSetup.characterClass.Archer,
+            GameSetup.characterClass.Fighter, GameSetup.characterClass.Mage };
+        GameDatabase.CharacterClassSettings[] classes = new GameDatabase.CharacterClassSettings[classValues.Length];
         for (int i = 0; i < classes.Length; i++)
         {
             GameSetup.characterClass value = classValues[i];

@@ -45,13 +45,13 @@ public class OnlineTests : GameTest
         return Lobby.friendListViewer.GetComponentsInChildren<FriendPanel>().Single(row => row && row.PhotonID == id);
     }
 
-    /// <summary>A second player whose properties are what the game publishes, as an Archer in epic armour.</summary>
+    /// <summary>A second player whose properties are what the game publishes, as a Mage in epic armour.</summary>
     private PhotonRemotePeer Rival(string id = "RIVAL", float[] colors = null, string drop = null)
     {
         PlayFabServer.AddPlayer(id, "Rival");
         Hashtable props = new Hashtable();
         foreach (var entry in PhotonNetwork.player.CustomProperties) props[entry.Key] = entry.Value;
-        props["class"] = GameSetup.characterClass.Archer;
+        props["class"] = GameSetup.characterClass.Mage;
         props["armor"] = Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).Id;
         props["skinColor"] = new Vector3(0.5f, 0.25f, 0f);
         props["points"] = 500;
@@ -157,7 +157,7 @@ public class OnlineTests : GameTest
         RankedMatch();
 
         Assert.Equal("Castle", UFE.GetStage().stageName);
-        Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+        Assert.Equal(GameSetup.characterClass.Mage, Fighter(1).Class);
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic), Fighter(1).Armor.EquipmentData);
         Assert.Equal(new Color(0f, 0.5f, 1f), Fighter(1).Armor.Color);
         Assert.Equal(new Color(0.5f, 0.25f, 0f), Fighter(1).SkinColor);
@@ -201,7 +201,7 @@ public class OnlineTests : GameTest
         Assert.Equal(broken == null, MultiplayerStarted());
         if (broken == null)
         {
-            Assert.Equal(GameSetup.characterClass.Archer, Fighter(2).Class);
+            Assert.Equal(GameSetup.characterClass.Mage, Fighter(2).Class);
         }
     }
 
@@ -295,7 +295,7 @@ public class OnlineTests : GameTest
         if (accept)
         {
             // The invited player joined the inviter's room, so it plays as player 2.
-            Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+            Assert.Equal(GameSetup.characterClass.Mage, Fighter(1).Class);
         }
     }
 
