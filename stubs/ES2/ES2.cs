@@ -1,6 +1,6 @@
 // Replacement for Easy Save 2 (save-file library): slot files of tagged values in Application.persistentDataPath.
 // Paths are "file" or "file?tag=name". A file is a JSON object written one line per tag: "tag": value, where a value is
-// a number, bool, string, enum (as its number), array, 2D array ({"rows","columns","items" row by row}), List,
+// a number, bool, string, enum (as its number), array, 2D array ({"rows","columns","items" row by row}),
 // or an object holding a struct's / [Serializable] class's serialized fields (public, or [SerializeField]) by name.
 using System;
 using System.Collections;
@@ -121,15 +121,15 @@ public static class ES2
             return null;
         if (type.IsEnum)
             return JsonValue.Create(Convert.ToInt64(value));
-        if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal))
+        if (type.IsPrimitive || type == typeof(string))
             return JsonSerializer.SerializeToNode(value, type, Options);
-        if (type.IsArray || IsList(type))
+        if (type.IsArray)
         {
-            var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            var element = type.GetElementType();
             var items = new JsonArray();
             foreach (var item in (IEnumerable)value)
                 items.Add(Encode(item, element));
-            if (!type.IsArray || type.GetArrayRank() == 1)
+            if (type.GetArrayRank() == 1)
                 return items;
             if (type.GetArrayRank() != 2)
                 throw new NotSupportedException("ES2: arrays of rank " + type.GetArrayRank());
@@ -148,7 +148,7 @@ public static class ES2
             return type.IsValueType ? Activator.CreateInstance(type) : null;
         if (type.IsEnum)
             return Enum.ToObject(type, node.GetValue<long>());
-        if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal))
+        if (type.IsPrimitive || type == typeof(string))
             return node.Deserialize(type, Options);
         if (type.IsArray && type.GetArrayRank() == 2)
         {
@@ -161,14 +161,14 @@ public static class ES2
                     array.SetValue(Decode(items[r * columns + c], element), r, c);
             return array;
         }
-        if (type.IsArray || IsList(type))
+        if (type.IsArray)
         {
-            var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            var element = type.GetElementType();
             var items = node.AsArray();
             var array = Array.CreateInstance(element, items.Count);
             for (int i = 0; i < items.Count; i++)
                 array.SetValue(Decode(items[i], element), i);
-            return type.IsArray ? array : Activator.CreateInstance(type, array);
+            return array;
         }
         object result = Create(type);
         var fields = node.AsObject();
@@ -179,11 +179,6 @@ public static class ES2
                 field.SetValue(result, Decode(child, field.FieldType));
         }
         return result;
-    }
-
-    private static bool IsList(Type type)
-    {
-        return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
     }
 
     /// <summary>A fresh instance: the parameterless constructor (field initializers run) or, without one, a blank object.</summary>
@@ -218,8 +213,6 @@ public static class ES2
     {
         if (type.IsArray)
             return type.GetArrayRank() <= 2 && IsSerializable(type.GetElementType());
-        if (IsList(type))
-            return IsSerializable(type.GetGenericArguments()[0]);
         if (type.IsValueType || type == typeof(string))
             return true;
         if (typeof(UnityEngine.Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type) || type.IsGenericType)

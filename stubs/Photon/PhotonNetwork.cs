@@ -19,8 +19,6 @@ public static class PhotonNetwork
     public static EventCallback OnEventCall;
     public static HashSet<GameObject> SendMonoMessageTargets;
     public static AuthenticationValues AuthValues;
-    /// <summary>Host/test: the next ConnectUsingSettings fails (OnFailedToConnectToPhoton, then OnDisconnectedFromPhoton).</summary>
-    public static bool FailNextConnect;
 
     private static readonly List<Room> Rooms = new List<Room>();
     private static readonly List<PhotonRemotePeer> Peers = new List<PhotonRemotePeer>();
@@ -70,14 +68,6 @@ public static class PhotonNetwork
         {
             Debug.LogError("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + _state);
             return false;
-        }
-        if (FailNextConnect)
-        {
-            FailNextConnect = false;
-            _state = ClientState.Disconnected;
-            Send("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
-            Send("OnDisconnectedFromPhoton", null);
-            return true;
         }
         _local.UserId = AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId) ? AuthValues.UserId : Guid.NewGuid().ToString();
         _state = ClientState.ConnectedToMaster;
@@ -220,15 +210,10 @@ public static class PhotonNetwork
     internal static Room NewRoom(string name, string lobby, byte maxPlayers)
     {
         name = name ?? Guid.NewGuid().ToString();
-        if (FindRoom(name) != null) return null;
+        if (Rooms.Exists(r => r.Name == name)) return null;
         Room created = new Room(name, lobby, maxPlayers);
         Rooms.Add(created);
         return created;
-    }
-
-    internal static Room FindRoom(string name)
-    {
-        return Rooms.Find(r => r.Name == name);
     }
 
     internal static Room FindRandomRoom(string lobby)
@@ -345,6 +330,5 @@ public static class PhotonNetwork
         OnEventCall = null;
         SendMonoMessageTargets = null;
         AuthValues = null;
-        FailNextConnect = false;
     }
 }

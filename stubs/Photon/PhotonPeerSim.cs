@@ -41,13 +41,6 @@ public class PhotonRemotePeer
         return Room == null && Enter(PhotonNetwork.FindRandomRoom(PhotonNetwork.LobbyName(lobby)));
     }
 
-    /// <summary>By name; the room must be open and have a free slot (visibility does not matter).</summary>
-    public bool JoinRoom(string name)
-    {
-        Room target = PhotonNetwork.FindRoom(name);
-        return Room == null && target != null && target.CanJoin && Enter(target);
-    }
-
     /// <summary>To the local client if it is in the peer's room.</summary>
     public bool RaiseEvent(byte code, object content)
     {

@@ -18,8 +18,6 @@ public class PhotonPlayer
     public string NickName { get; set; }
     public string UserId { get; internal set; }
     public Hashtable CustomProperties { get; private set; }
-
-    public override string ToString() { return "#" + ID + " '" + NickName + "'"; }
 }
 
 /// <summary>A room on the stand-in server; the local client and the peers in it share this object.</summary>
@@ -87,10 +85,9 @@ public enum MatchmakingMode { FillRoom }
 
 public class TypedLobby
 {
-    public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
+    public TypedLobby(string name, LobbyType type) { Name = name; }
 
     public string Name { get; private set; }
-    public LobbyType Type { get; private set; }
 }
 
 public enum ReceiverGroup { Others }
@@ -108,19 +105,17 @@ public class AuthenticationValues
 
     public string UserId { get; set; }
     public CustomAuthenticationType AuthType { get; set; }
-    /// <summary>The parameters as the query string the name server gets.</summary>
-    public string AuthGetParameters { get; private set; }
 
+    /// <summary>Not kept: the stand-in server checks no token.</summary>
     public void AddAuthParameter(string key, string value)
     {
-        string pair = System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value ?? "");
-        AuthGetParameters = string.IsNullOrEmpty(AuthGetParameters) ? pair : AuthGetParameters + "&" + pair;
     }
 }
 
 public enum ClientState { PeerCreated, ConnectingToMasterserver, ConnectedToMaster, JoinedLobby, Joined, Disconnecting, Disconnected }
 
-public enum DisconnectCause { ExceptionOnConnect = 1023 }
+/// <summary>Never raised: the stand-in server always takes the connection.</summary>
+public enum DisconnectCause { }
 
 namespace ExitGames.Client.Photon
 {

@@ -10,7 +10,7 @@ namespace PlayFab.ClientModels
     /// <summary>PlayFabId null: the signed-in player.</summary>
     public class GetPlayerProfileRequest { public string PlayFabId; }
     public class GetPlayerProfileResult { public PlayerProfileModel PlayerProfile; }
-    public class PlayerProfileModel { public string PlayerId; public string DisplayName; }
+    public class PlayerProfileModel { public string DisplayName; }
 
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
@@ -29,20 +29,18 @@ namespace PlayFab.ClientModels
 
     /// <summary>For the friend functions FunctionParameter is a Dictionary&lt;string, object&gt; with "FriendPlayFabId".</summary>
     public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; }
-    public class ExecuteCloudScriptResult { public string FunctionName; }
+    public class ExecuteCloudScriptResult { }
 
-    /// <summary>A null value in Data removes the key, as KeysToRemove does.</summary>
-    public class UpdateUserDataRequest { public Dictionary<string, string> Data; public List<string> KeysToRemove; }
+    public class UpdateUserDataRequest { public List<string> KeysToRemove; }
     public class UpdateUserDataResult { }
 
     /// <summary>MaxResultsCount null: 10.</summary>
     public class GetLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    /// <summary>PlayFabId null: the signed-in player.</summary>
-    public class GetLeaderboardAroundPlayerRequest { public string PlayFabId; public string StatisticName; public int? MaxResultsCount; }
+    /// <summary>Around the signed-in player.</summary>
+    public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    /// <summary>Position is the 0-based rank on the whole leaderboard.</summary>
-    public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int StatValue; public int Position; }
+    public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int StatValue; }
 
     public class GetPhotonAuthenticationTokenRequest { public string PhotonApplicationId; }
     public class GetPhotonAuthenticationTokenResult { public string PhotonCustomAuthenticationToken; }

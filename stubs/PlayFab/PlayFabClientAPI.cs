@@ -37,7 +37,7 @@ namespace PlayFab
             Call("GetPlayerProfile", true, () =>
             {
                 Account account = Player(request.PlayFabId);
-                return new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { PlayerId = account.Id, DisplayName = account.DisplayName } };
+                return new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel { DisplayName = account.DisplayName } };
             }, resultCallback, errorCallback);
         }
 
@@ -126,26 +126,14 @@ namespace PlayFab
                     caller.Friends.RemoveAll(f => f.Id == requesterId);
                     PlayFabServer.SetTags(requester, caller.Id, "Rejected");
                 }
-                return new ExecuteCloudScriptResult { FunctionName = request.FunctionName };
+                return new ExecuteCloudScriptResult();
             }, resultCallback, errorCallback);
         }
 
+        /// <summary>Nothing reads a player's data here, so the server keeps none: the call only answers.</summary>
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            Call("UpdateUserData", true, () =>
-            {
-                Dictionary<string, string> data = PlayFabServer.Caller.Data;
-                if (request.Data != null)
-                {
-                    foreach (var pair in request.Data)
-                    {
-                        if (pair.Value == null) data.Remove(pair.Key);
-                        else data[pair.Key] = pair.Value;
-                    }
-                }
-                if (request.KeysToRemove != null) request.KeysToRemove.ForEach(key => data.Remove(key));
-                return new UpdateUserDataResult();
-            }, resultCallback, errorCallback);
+            Call("UpdateUserData", true, () => new UpdateUserDataResult(), resultCallback, errorCallback);
         }
 
         /// <summary>Players holding the statistic, highest first, from position 0.</summary>
@@ -164,7 +152,7 @@ namespace PlayFab
         {
             Call("GetLeaderboardAroundPlayer", true, () =>
             {
-                Account player = Player(request.PlayFabId);
+                Account player = PlayFabServer.Caller;
                 List<PlayerLeaderboardEntry> board = Ranking(request.StatisticName, player);
                 int max = request.MaxResultsCount ?? 10;
                 int index = board.FindIndex(e => e.PlayFabId == player.Id);
@@ -199,10 +187,6 @@ namespace PlayFab
             if (included != null && !included.Statistics.ContainsKey(statisticName))
             {
                 board.Add(new PlayerLeaderboardEntry { PlayFabId = included.Id, DisplayName = included.DisplayName, StatValue = 0 });
-            }
-            for (int i = 0; i < board.Count; i++)
-            {
-                board[i].Position = i;
             }
             return board;
         }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace PlayFab
 {
     /// <summary>
-    /// The players of the title: id, display name, statistics, friends list with tags, user data. The host or a test
+    /// The players of the title: id, display name, statistics, friends list with tags. The host or a test
     /// adds other players and friend requests here; the game reaches it through PlayFabClientAPI.
     /// </summary>
     public static class PlayFabServer
@@ -91,7 +91,6 @@ namespace PlayFab
             public string DisplayName;
             public readonly Dictionary<string, int> Statistics = new Dictionary<string, int>();
             public readonly List<Friend> Friends = new List<Friend>();
-            public readonly Dictionary<string, string> Data = new Dictionary<string, string>();
         }
 
         internal class Friend
