@@ -6,8 +6,6 @@ using UnityEngine;
 public class LanDiscoveryClient : MonoBehaviour {
     protected UdpClient receiver;
     public int remotePort = 19784;
-    // Where the last discovery packet came from: the server's address.
-    public IPEndPoint serverEndPoint;
 
     public void StartReceivingIP() {
         try {
@@ -30,7 +28,6 @@ public class LanDiscoveryClient : MonoBehaviour {
         }
         IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
         receiver.EndReceive(result, ref from);
-        serverEndPoint = from;
         // Re-arms the receive so the next packet is also picked up.
         AsyncCallback callBackData = new AsyncCallback(this.ReceiveData);
         receiver.BeginReceive(callBackData, null);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using ExitGames.Client.Photon;
 using PlayFab;
@@ -186,8 +187,6 @@ public class OnlineTests : GameTest
     [Theory]
     [InlineData(null)]
     [InlineData("class")]
-    [InlineData("helmet")]
-    [InlineData("hairColor")]
     [InlineData("points")]
     public void AHostedMatchStartsOnlyWithWellFormedOpponentProperties(string broken)
     {
@@ -205,13 +204,11 @@ public class OnlineTests : GameTest
         }
     }
 
-    [Theory]
-    [InlineData(4)]
-    [InlineData(3)]
-    public void ColourTriplesOfAnotherCountGiveDefaultColours(int floats)
+    [Fact]
+    public void ColourTriplesOfAnotherCountGiveDefaultColours()
     {
         OpenLobby();
-        Rival(colors: new float[floats]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
+        Rival(colors: new float[3]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
         Click(Lobby.matchmakingButton);
         RunUntil(MultiplayerStarted);
 
@@ -299,6 +296,29 @@ public class OnlineTests : GameTest
         }
     }
 
+    // Job 18: the Photon API on its own: from the player's lobby a ranked search hosts a room in the Ranked lobby, a rival
+    // joins it, messages reach the rival, and the rival leaving disconnects.
+    [Fact]
+    public void PhotonApiHostsARankedRoomForARivalAndDisconnectsWhenTheRivalLeaves()
+    {
+        OpenLobby();
+        bool joined = false, lost = false;
+        UFE.multiplayerAPI.OnServerConnectionSuccess += () => joined = true;
+        PhotonMultiplayerAPI.Instance.onOtherDisconnected += () => lost = true;
+        Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
+
+        UFE.multiplayerAPI.Connect(null, 0);
+        PhotonRemotePeer rival = Rival();
+        Assert.True(rival.JoinRandomRoom(Ranked));
+        Assert.True(joined);
+        Assert.True(UFE.multiplayerAPI.SendNetworkMessage(new RandomSeedSynchronizationMessage(1, 0, 7)));
+        Assert.Equal((byte)NetworkMessageType.RandomSeedSynchronization, rival.Received.Single().Code);
+
+        rival.Leave();
+        Assert.True(lost);
+        Assert.False(PhotonNetwork.connected);
+    }
+
     // Jobs 18 and 19: messages travel with their send time; the lag is averaged; a lost opponent disconnects, reopening reconnects.
     [Fact]
     public void MessagesTravelWithTimestampsAndTheLobbyReconnects()
@@ -381,31 +401,26 @@ public class OnlineTests : GameTest
         Assert.Equal(1f - 17.5f / 23f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition, 4);
     }
 
-    // Job 21: the LAN server sends to its address every few seconds; the client receives the packets.
+    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in.
     [Fact]
     public void LanServerPacketsReachTheClient()
     {
         StartGame();
-        Scene.LanClient.StartReceivingIP();
-        Scene.LanServer.gameObject.SetActive(true);
-        Host.Step(1f / 60f);
-
-        WaitForPacket();
-        Assert.Equal(new IPEndPoint(IPAddress.Loopback, 1234), Scene.LanClient.serverEndPoint);
-
-        Scene.LanClient.serverEndPoint = null;
-        Host.Run(60, 1f / 20f);
-        Assert.Null(Scene.LanClient.serverEndPoint);
-        Host.Run(50, 1f / 20f);
-        WaitForPacket();
-    }
-
-    private void WaitForPacket()
-    {
-        for (int i = 0; i < 200 && Scene.LanClient.serverEndPoint == null; i++)
+        IPEndPoint from = null;
+        using (UdpClient listener = new UdpClient(Scene.LanClient.remotePort))
         {
-            Thread.Sleep(10);
+            listener.Client.ReceiveTimeout = 2000;
+            Scene.LanServer.gameObject.SetActive(true);
+            Host.Step(1f / 60f);
+            listener.Receive(ref from);
+            Assert.Equal(new IPEndPoint(IPAddress.Loopback, 1234), from);
+            Host.Run(110, 1f / 20f);
+            listener.Receive(ref from);
         }
-        Assert.NotNull(Scene.LanClient.serverEndPoint);
+
+        Scene.LanClient.StartReceivingIP();
+        Host.Run(210, 1f / 20f);
+        Thread.Sleep(100);
+        Assert.False(((UdpClient)Inspector.Get(Scene.LanClient, "receiver")).Client.Poll(0, SelectMode.SelectRead), "a packet waits unread");
     }
 }

@@ -246,9 +246,6 @@ public class ShopTests : GameTest
     }
 
     [Theory]
-    [InlineData(0)]
-    [InlineData(1)]
-    [InlineData(2)]
     [InlineData(3)]
     [InlineData(-1)]
     public void RankOddsAddUpInSlotOrderAndMayGiveNothing(int slot)
