@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The local client and an in-process server. Callbacks (OnConnectedToMaster, OnJoinedRoom, ...) go by method name
-/// (GameObject.SendMessage) to the objects in SendMonoMessageTargets, synchronously, before the call that caused them
-/// returns, in PUN's order. Lobby rule: JoinRandomRoom() and CreateRoom(..., null) use the lobby the client joined
+/// (GameObject.SendMessage) to the objects in SendMonoMessageTargets, in PUN's order: synchronously, before the call that
+/// caused them returns, except the answers to the client's own room-property changes and to FindFriends, on the next frame. Lobby rule: JoinRandomRoom() and CreateRoom(..., null) use the lobby the client joined
 /// with JoinLobby (left again by entering a room), otherwise the default lobby, as classic PUN does.
 /// Other players are peers the host adds with AddRemotePeer.
 /// </summary>
@@ -19,8 +19,6 @@ public static class PhotonNetwork
     public static EventCallback OnEventCall;
     public static HashSet<GameObject> SendMonoMessageTargets;
     public static AuthenticationValues AuthValues;
-    /// <summary>Host/test: the next ConnectUsingSettings fails (OnFailedToConnectToPhoton, then OnDisconnectedFromPhoton).</summary>
-    public static bool FailNextConnect;
 
     private static readonly List<Room> Rooms = new List<Room>();
     private static readonly List<PhotonRemotePeer> Peers = new List<PhotonRemotePeer>();
@@ -45,6 +43,8 @@ public static class PhotonNetwork
     public static Room room { get { return _room; } }
     public static PhotonPlayer player { get { return _local; } }
     public static bool isMasterClient { get { return _room != null && _room.MasterClientId == _local.ID; } }
+    /// <summary>The game server's last answer to FindFriends; null before the first.</summary>
+    public static List<FriendInfo> Friends { get; private set; }
     /// <summary>Milliseconds; wraps around like the server's clock.</summary>
     public static int ServerTimestamp { get { return Environment.TickCount; } }
 
@@ -68,14 +68,6 @@ public static class PhotonNetwork
         {
             Debug.LogError("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + _state);
             return false;
-        }
-        if (FailNextConnect)
-        {
-            FailNextConnect = false;
-            _state = ClientState.Disconnected;
-            Send("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
-            Send("OnDisconnectedFromPhoton", null);
-            return true;
         }
         _local.UserId = AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId) ? AuthValues.UserId : Guid.NewGuid().ToString();
         _state = ClientState.ConnectedToMaster;
@@ -163,6 +155,25 @@ public static class PhotonNetwork
         return true;
     }
 
+    /// <summary>Asks the master server which of these users have a client connected (the peers): on the next frame the
+    /// answer fills Friends, then OnUpdatedFriendList.</summary>
+    public static bool FindFriends(string[] friendsToFind)
+    {
+        if (!OnMasterServer("FindFriends()")) return false;
+        List<FriendInfo> answer = new List<FriendInfo>();
+        foreach (string id in friendsToFind)
+        {
+            answer.Add(new FriendInfo { UserId = id, IsOnline = Peers.Exists(peer => peer.Player.UserId == id) });
+        }
+        Host.NextFrame(() =>
+        {
+            if (!connected) return;
+            Friends = answer;
+            Send("OnUpdatedFriendList", null);
+        });
+        return true;
+    }
+
     /// <summary>Merges into the local player's properties (null removes a key); others in the room see the same player.</summary>
     public static void SetPlayerCustomProperties(Hashtable customProperties)
     {
@@ -199,15 +210,10 @@ public static class PhotonNetwork
     internal static Room NewRoom(string name, string lobby, byte maxPlayers)
     {
         name = name ?? Guid.NewGuid().ToString();
-        if (FindRoom(name) != null) return null;
+        if (Rooms.Exists(r => r.Name == name)) return null;
         Room created = new Room(name, lobby, maxPlayers);
         Rooms.Add(created);
         return created;
-    }
-
-    internal static Room FindRoom(string name)
-    {
-        return Rooms.Find(r => r.Name == name);
     }
 
     internal static Room FindRandomRoom(string lobby)
@@ -320,9 +326,9 @@ public static class PhotonNetwork
         _room = null;
         _lobby = null;
         _state = ClientState.PeerCreated;
+        Friends = null;
         OnEventCall = null;
         SendMonoMessageTargets = null;
         AuthValues = null;
-        FailNextConnect = false;
     }
 }

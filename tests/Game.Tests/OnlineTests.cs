@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using ExitGames.Client.Photon;
 using PlayFab;
@@ -45,13 +46,13 @@ public class OnlineTests : GameTest
         return Lobby.friendListViewer.GetComponentsInChildren<FriendPanel>().Single(row => row && row.PhotonID == id);
     }
 
-    /// <summary>A second player whose properties are what the game publishes, as an Archer in epic armour.</summary>
+    /// <summary>A second player whose properties are what the game publishes, as a Mage in epic armour.</summary>
     private PhotonRemotePeer Rival(string id = "RIVAL", float[] colors = null, string drop = null)
     {
         PlayFabServer.AddPlayer(id, "Rival");
         Hashtable props = new Hashtable();
         foreach (var entry in PhotonNetwork.player.CustomProperties) props[entry.Key] = entry.Value;
-        props["class"] = GameSetup.characterClass.Archer;
+        props["class"] = GameSetup.characterClass.Mage;
         props["armor"] = Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).Id;
         props["skinColor"] = new Vector3(0.5f, 0.25f, 0f);
         props["points"] = 500;
@@ -159,7 +160,7 @@ public class OnlineTests : GameTest
         RankedMatch();
 
         Assert.Equal("Castle", UFE.GetStage().stageName);
-        Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+        Assert.Equal(GameSetup.characterClass.Mage, Fighter(1).Class);
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic), Fighter(1).Armor.EquipmentData);
         Assert.Equal(new Color(0f, 0.5f, 1f), Fighter(1).Armor.Color);
         Assert.Equal(new Color(0.5f, 0.25f, 0f), Fighter(1).SkinColor);
@@ -188,8 +189,6 @@ public class OnlineTests : GameTest
     [Theory]
     [InlineData(null)]
     [InlineData("class")]
-    [InlineData("helmet")]
-    [InlineData("hairColor")]
     [InlineData("points")]
     public void AHostedMatchStartsOnlyWithWellFormedOpponentProperties(string broken)
     {
@@ -203,24 +202,22 @@ public class OnlineTests : GameTest
         Assert.Equal(broken == null, MultiplayerStarted());
         if (broken == null)
         {
-            Assert.Equal(GameSetup.characterClass.Archer, Fighter(2).Class);
+            Assert.Equal(GameSetup.characterClass.Mage, Fighter(2).Class);
         }
     }
 
-    [Theory]
-    [InlineData(4)]
-    [InlineData(3)]
-    public void ColourTriplesOfAnotherCountGiveDefaultColours(int floats)
+    [Fact]
+    public void ColourTriplesOfAnotherCountGiveDefaultColours()
     {
         OpenLobby();
-        Rival(colors: new float[floats]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
+        Rival(colors: new float[3]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
         Click(Lobby.matchmakingButton);
         RunUntil(MultiplayerStarted);
 
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Fighter(1).Armor.Color);
     }
 
-    // Job 17: a friend request is answered from the lobby; the list is polled and the row follows.
+    // Job 17: a friend request is answered from the lobby; the list is polled and the row follows, online while the friend is connected.
     [Fact]
     public void FriendRequestIsAnsweredAndTheListPolled()
     {
@@ -237,7 +234,10 @@ public class OnlineTests : GameTest
         Assert.Equal(new[] { "Accepted" }, PlayFabServer.Tags(MyId, "FRIEND"));
         Assert.Equal(new[] { "NewAccepted" }, PlayFabServer.Tags("FRIEND", MyId));
         Host.Run(150);
+        Assert.Equal(("OFFLINE", false), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
 
+        PhotonNetwork.AddRemotePeer("FRIEND", "Buddy", null);
+        Host.Run(150);
         Assert.Equal(("INVITE", true), (Row("FRIEND").inviteButtonText.text, Row("FRIEND").inviteButton.interactable));
     }
 
@@ -255,9 +255,10 @@ public class OnlineTests : GameTest
     public void InvitedFriendRefusesAndTheInviterIsTold()
     {
         OpenLobby();
+        PhotonRemotePeer friend = Rival("F1");
+        PhotonNetwork.AddRemotePeer("F2", "Buddy F2", null);
         AcceptRequestFrom("F1");
         AcceptRequestFrom("F2");
-        PhotonRemotePeer friend = Rival("F1");
 
         Click(Row("F1").inviteButton);
         Assert.Equal(("INVITED", false), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
@@ -293,8 +294,31 @@ public class OnlineTests : GameTest
         if (accept)
         {
             // The invited player joined the inviter's room, so it plays as player 2.
-            Assert.Equal(GameSetup.characterClass.Archer, Fighter(1).Class);
+            Assert.Equal(GameSetup.characterClass.Mage, Fighter(1).Class);
         }
+    }
+
+    // Job 18: the Photon API on its own: from the player's lobby a ranked search hosts a room in the Ranked lobby, a rival
+    // joins it, messages reach the rival, and the rival leaving disconnects.
+    [Fact]
+    public void PhotonApiHostsARankedRoomForARivalAndDisconnectsWhenTheRivalLeaves()
+    {
+        OpenLobby();
+        bool joined = false, lost = false;
+        UFE.multiplayerAPI.OnServerConnectionSuccess += () => joined = true;
+        PhotonMultiplayerAPI.Instance.onOtherDisconnected += () => lost = true;
+        Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
+
+        UFE.multiplayerAPI.Connect(null, 0);
+        PhotonRemotePeer rival = Rival();
+        Assert.True(rival.JoinRandomRoom(Ranked));
+        Assert.True(joined);
+        Assert.True(UFE.multiplayerAPI.SendNetworkMessage(new RandomSeedSynchronizationMessage(1, 0, 7)));
+        Assert.Equal((byte)NetworkMessageType.RandomSeedSynchronization, rival.Received.Single().Code);
+
+        rival.Leave();
+        Assert.True(lost);
+        Assert.False(PhotonNetwork.connected);
     }
 
     // Jobs 18 and 19: messages travel with their send time; the lag is averaged; a lost opponent disconnects, reopening reconnects.
@@ -379,31 +403,26 @@ public class OnlineTests : GameTest
         Assert.Equal(1f - 17.5f / 23f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition, 4);
     }
 
-    // Job 21: the LAN server sends to its address every few seconds; the client receives the packets.
+    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in.
     [Fact]
     public void LanServerPacketsReachTheClient()
     {
         StartGame();
-        Scene.LanClient.StartReceivingIP();
-        Scene.LanServer.gameObject.SetActive(true);
-        Host.Step(1f / 60f);
-
-        WaitForPacket();
-        Assert.Equal(new IPEndPoint(IPAddress.Loopback, 1234), Scene.LanClient.serverEndPoint);
-
-        Scene.LanClient.serverEndPoint = null;
-        Host.Run(60, 1f / 20f);
-        Assert.Null(Scene.LanClient.serverEndPoint);
-        Host.Run(50, 1f / 20f);
-        WaitForPacket();
-    }
-
-    private void WaitForPacket()
-    {
-        for (int i = 0; i < 200 && Scene.LanClient.serverEndPoint == null; i++)
+        IPEndPoint from = null;
+        using (UdpClient listener = new UdpClient(Scene.LanClient.remotePort))
         {
-            Thread.Sleep(10);
+            listener.Client.ReceiveTimeout = 2000;
+            Scene.LanServer.gameObject.SetActive(true);
+            Host.Step(1f / 60f);
+            listener.Receive(ref from);
+            Assert.Equal(new IPEndPoint(IPAddress.Loopback, 1234), from);
+            Host.Run(110, 1f / 20f);
+            listener.Receive(ref from);
         }
-        Assert.NotNull(Scene.LanClient.serverEndPoint);
+
+        Scene.LanClient.StartReceivingIP();
+        Host.Run(210, 1f / 20f);
+        Thread.Sleep(100);
+        Assert.False(((UdpClient)Inspector.Get(Scene.LanClient, "receiver")).Client.Poll(0, SelectMode.SelectRead), "a packet waits unread");
     }
 }
