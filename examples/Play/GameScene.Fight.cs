@@ -21,21 +21,21 @@ public partial class GameScene
         }
         // A flying boss (no EquipmentBase: the inventory never previews it), a CPU that flies by itself.
         GameObject wraith = FighterParts(Host.CreatePrefab("Wraith Character"));
-        FightFields(wraith.AddComponent<FlyingCharacter>(), "_flySpeed", 3f, "_topLimit", 4f, "_bottomLimit", 0.5f, "_autoControl", true,
+        SetFields(wraith.AddComponent<FlyingCharacter>(), "_flySpeed", 3f, "_topLimit", 4f, "_bottomLimit", 0.5f, "_autoControl", true,
             "_minMoveFrequency", 1f, "_maxMoveFrequency", 2f, "_minMoveDuration", 0.5f, "_maxMoveDuration", 1.5f);
-        GameDatabase.BossSettings boss = FightFields(new GameDatabase.BossSettings(), "_character", Asset<CharacterInfo>("Wraith", "characterPrefab", wraith, "moves", moves));
+        GameDatabase.BossSettings boss = SetFields(new GameDatabase.BossSettings(), "_character", Asset<CharacterInfo>("Wraith", "characterPrefab", wraith, "moves", moves));
         Inspector.Set(Database, "_bosses", new GameDatabase.BossSettings[] { boss });
 
         foreach (StageOptions stage in Database.UfeConfig.stages)
         {
             stage.prefab = Host.CreatePrefab(stage.stageName + " Stage");
-            FightFields(FightChild(stage.prefab.transform, "Sky").AddComponent<StageBackground>(), "_movement", new Vector2(1f, 1f),
+            SetFields(Child(stage.prefab.transform, "Sky").AddComponent<StageBackground>(), "_movement", new Vector2(1f, 1f),
                 "_offset", new Vector2(0f, 8f), "_zOffset", 60f, "_lookAtCamera", true);
-            FightFields(FightChild(stage.prefab.transform, "Hills").AddComponent<StageBackground>(), "_movement", new Vector2(0.5f, 0.2f),
+            SetFields(Child(stage.prefab.transform, "Hills").AddComponent<StageBackground>(), "_movement", new Vector2(0.5f, 0.2f),
                 "_offset", new Vector2(0f, 2f), "_zOffset", 30f);
             if (stage.stageName == "Forest")
             {
-                FightFields(FightChild(stage.prefab.transform, "Lightning").AddComponent<LightningEffect>(), "_duration", 0.2f,
+                SetFields(Child(stage.prefab.transform, "Lightning").AddComponent<LightningEffect>(), "_duration", 0.2f,
                     "_minFrequency", 1f, "_maxFrequency", 3f, "_color", new Color(0.9f, 0.9f, 1f, 1f));
             }
         }
@@ -49,25 +49,25 @@ public partial class GameScene
     {
         GameObject finisher = Host.CreatePrefab("Finisher Cinematic");
         finisher.AddComponent<Animator>();
-        GameObject caster = FightChild(finisher.transform, "Caster");
+        GameObject caster = Child(finisher.transform, "Caster");
         caster.transform.localPosition = new Vector3(-1.5f, 0f, 0f);
-        GameObject target = FightChild(finisher.transform, "Target");
+        GameObject target = Child(finisher.transform, "Target");
         target.transform.localPosition = new Vector3(1.5f, 0f, 0f);
-        FightFields(finisher.AddComponent<MoveCinematic>(), "_casterContainer", caster.transform, "_targetContainer", target.transform);
-        GameObject cinematicCamera = FightChild(finisher.transform, "Cinematic Camera");
+        SetFields(finisher.AddComponent<MoveCinematic>(), "_casterContainer", caster.transform, "_targetContainer", target.transform);
+        GameObject cinematicCamera = Child(finisher.transform, "Cinematic Camera");
         cinematicCamera.AddComponent<Camera>();
-        FightFields(cinematicCamera.AddComponent<CameraFollower>(), "_target", CameraFollower.playerType.Opponent, "_targetOffset", new Vector3(0f, 1.5f, -5f));
+        SetFields(cinematicCamera.AddComponent<CameraFollower>(), "_target", CameraFollower.playerType.Opponent, "_targetOffset", new Vector3(0f, 1.5f, -5f));
 
         GameObject freeze = Host.CreatePrefab("Freeze Effect");
         Inspector.Set(freeze.AddComponent<CharacterFreezer>(), "_target", CharacterFreezer.playerType.Opponent);
 
         AnimationReseter.AnimationSequence[] flight = { new AnimationReseter.AnimationSequence(), new AnimationReseter.AnimationSequence() };
-        FightFields(flight[0], "_delay", 0.1f, "_animationName", "Fly");
-        FightFields(flight[1], "_delay", 1f, "_animationName", "Fade");
+        SetFields(flight[0], "_delay", 0.1f, "_animationName", "Fly");
+        SetFields(flight[1], "_delay", 1f, "_animationName", "Fade");
         GameObject arrow = Host.CreatePrefab("Chasing Arrow");
         Inspector.Set(arrow.AddComponent<ProjectileChaserB>(), "_speed", 6f);
         arrow.AddComponent<Animator>();
-        FightFields(arrow.AddComponent<AnimationReseter>(), "_animationName", "Spawn", "_animationsSequence", flight);
+        SetFields(arrow.AddComponent<AnimationReseter>(), "_animationName", "Spawn", "_animationsSequence", flight);
         GameObject orb = Host.CreatePrefab("Homing Orb");
         orb.AddComponent<ProjectileChaser>();
         return new MoveInfo[]
@@ -87,36 +87,21 @@ public partial class GameScene
 
         GameObject reporter = new GameObject("FightReporter");
         reporter.SetActive(false);
-        FightReporter = FightFields(reporter.AddComponent<FightReporter>(), "_player1", ReporterFighter(GameSetup.characterClass.Sword),
+        FightReporter = SetFields(reporter.AddComponent<FightReporter>(), "_player1", ReporterFighter(GameSetup.characterClass.Sword),
             "_player2", ReporterFighter(GameSetup.characterClass.Archer), "_stage", "Castle",
             "_reportOutputPath", Application.persistentDataPath + Path.DirectorySeparatorChar);
     }
 
     private FightReporter.PlayerData ReporterFighter(GameSetup.characterClass value)
     {
-        return FightFields(new FightReporter.PlayerData(), "_playerClass", value, "_equipment", Database.GetClassData(value).DefaultEquipment);
+        return SetFields(new FightReporter.PlayerData(), "_playerClass", value, "_equipment", Database.GetClassData(value).DefaultEquipment);
     }
 
     private static GameObject FighterParts(GameObject character)
     {
-        FightChild(character.transform, "Shadow").AddComponent<CharacterShadow>();
-        Inspector.Set(FightChild(character.transform, "Ground Dust").AddComponent<ForceGround>(), "_verticalOffset", 0.05f);
+        Child(character.transform, "Shadow").AddComponent<CharacterShadow>();
+        Inspector.Set(Child(character.transform, "Ground Dust").AddComponent<ForceGround>(), "_verticalOffset", 0.05f);
         return character;
     }
 
-    private static GameObject FightChild(Transform parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent);
-        return child;
-    }
-
-    private static T FightFields<T>(T target, params object[] fields)
-    {
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            Inspector.Set(target, (string)fields[i], fields[i + 1]);
-        }
-        return target;
-    }
 }

@@ -48,8 +48,7 @@ public partial class GameScene
         inventoryButton.onClick.AddListener(() => inventory.Open(true));
         Inspector.Set(inventoryButton.gameObject.AddComponent<UISound>(), "_sound", Sound("Click"));
 
-        GameObject debugObject = new GameObject("Debugger");
-        debugObject.transform.SetParent(canvas.transform);
+        GameObject debugObject = Child(canvas.transform, "Debugger");
         Debugger debugger = debugObject.AddComponent<Debugger>();
         FPSCounter fps = Inspector.Add<FPSCounter>("FPS Counter", debugObject.transform);
         Gradient colors = new Gradient();

@@ -17,11 +17,10 @@ public partial class GameScene
     {
         // The comic strip prefab: a panel template under a container, the fade image and the text.
         ComicStrip strip = (ComicStrip)Inspector.Prefab(typeof(ComicStrip), "Comic Strip");
-        GameObject panels = new GameObject("Panels");
-        panels.transform.SetParent(strip.transform);
+        GameObject panels = Child(strip.transform, "Panels");
         ComicPanel template = Inspector.Wire(new GameObject("Panel").AddComponent<ComicPanel>());
         template.transform.SetParent(panels.transform);
-        Click(template.gameObject, template.Next);
+        AddButton(template.gameObject, template.Next);
         Inspector.Set(strip, "_panelTemplate", template);
         ((TextMeshProUGUI)Inspector.Get(strip, "_text")).gameObject.AddComponent<CanvasGroup>();
 
@@ -44,20 +43,6 @@ public partial class GameScene
         return Inspector.Set(page, "_textBlocks", texts);
     }
 
-    private static Button Click(GameObject gameObject, UnityAction onClick)
-    {
-        Button button = gameObject.AddComponent<Button>();
-        button.onClick.AddListener(onClick);
-        return button;
-    }
-
-    private static Button Click(string name, Transform parent, UnityAction onClick)
-    {
-        GameObject gameObject = new GameObject(name);
-        gameObject.transform.SetParent(parent);
-        return Click(gameObject, onClick);
-    }
-
     partial void BuildMatchScreens(Canvas canvas)
     {
         MapManager map = canvas.GetComponentInChildren<MapManager>();
@@ -77,39 +62,37 @@ public partial class GameScene
 
         // Map HUD: stage arrows, the button back to the last level, the level info popup.
         UIManager ui = canvas.GetComponentInChildren<UIManager>();
-        Click((GameObject)Inspector.Get(ui, "_nextStageButton"), map.MoveToNextStage);
-        Click((GameObject)Inspector.Get(ui, "_previousStageButton"), map.MoveToPreviousStage);
-        Click(((Animator)Inspector.Get(map, "_lastLevelButton")).gameObject, map.MoveToLastLevel);
-        Click("Infinite Mode", canvas.transform, map.StartInfiniteMode);
+        AddButton((GameObject)Inspector.Get(ui, "_nextStageButton"), map.MoveToNextStage);
+        AddButton((GameObject)Inspector.Get(ui, "_previousStageButton"), map.MoveToPreviousStage);
+        AddButton(((Animator)Inspector.Get(map, "_lastLevelButton")).gameObject, map.MoveToLastLevel);
+        AddButton("Infinite Mode", canvas.transform, map.StartInfiniteMode);
         MapInfoDisplayer info = (MapInfoDisplayer)Inspector.Get(map, "_mapInfoDisplayer");
-        Click("Play", info.transform, info.Play);
-        Click("Close", info.transform, info.Close);
+        AddButton("Play", info.transform, info.Play);
+        AddButton("Close", info.transform, info.Close);
         info.gameObject.SetActive(false);
         LevelUpPanel levelUp = map.LevelUpPanel;
-        Click("Close", levelUp.transform, levelUp.Close);
+        AddButton("Close", levelUp.transform, levelUp.Close);
 
         OfferPanel offer = Inspector.Add<OfferPanel>("OfferPanel", canvas.transform);
         GameObject offerPopup = (GameObject)Inspector.Get(offer, "_panel");
-        Click("Buy", offerPopup.transform, offer.Buy);
-        Click("Close", offerPopup.transform, offer.Close);
+        AddButton("Buy", offerPopup.transform, offer.Buy);
+        AddButton("Close", offerPopup.transform, offer.Close);
         offerPopup.SetActive(false);
 
         // The video reward button on the map.
-        GameObject video = new GameObject("Video Reward");
-        video.transform.SetParent(canvas.transform);
+        GameObject video = Child(canvas.transform, "Video Reward");
         video.AddComponent<Button>();
         VideoRewardButton videoButton = Inspector.Wire(video.AddComponent<VideoRewardButton>());
         video.GetComponent<Button>().onClick.AddListener(videoButton.WatchAd);
 
         // The result screen's buttons; the Continue button adds the tutorial's last step.
         WinPanel win = (WinPanel)Inspector.Get(ui, "_winPanel");
-        Button continueButton = Click("Continue", win.transform, win.Continue);
-        Button replay = Click("Replay", win.transform, win.Replay);
-        GameObject winOptions = new GameObject("Win Options");
-        winOptions.transform.SetParent(win.transform);
-        Button next = Click("Next Level", winOptions.transform, win.NextLevel);
-        Button toMap = Click("Map", win.transform, () => UIManager.Instance.ContinueInfinite(false));
-        Click(((CanvasGroup)Inspector.Get(win, "_rewardButton")).gameObject, win.DisplayRewardAd);
+        Button continueButton = AddButton("Continue", win.transform, win.Continue);
+        Button replay = AddButton("Replay", win.transform, win.Replay);
+        GameObject winOptions = Child(win.transform, "Win Options");
+        Button next = AddButton("Next Level", winOptions.transform, win.NextLevel);
+        Button toMap = AddButton("Map", win.transform, () => UIManager.Instance.ContinueInfinite(false));
+        AddButton(((CanvasGroup)Inspector.Get(win, "_rewardButton")).gameObject, win.DisplayRewardAd);
         Inspector.Set(win, "_hideInLastLevel", new GameObject[] { next.gameObject });
         Inspector.Set(win, "_displayWin", new GameObject[] { winOptions });
         Inspector.Set(win, "_hideInInfinite", new GameObject[] { replay.gameObject, next.gameObject });
@@ -130,23 +113,22 @@ public partial class GameScene
         {
             options[i] = Inspector.Add<BoostOption>("Boost " + (i + 1), boostObject.transform);
             Inspector.Set(options[i], "_id", i);
-            Click("Buy", options[i].transform, options[i].Select);
-            Click("Watch Ad", options[i].transform, options[i].SelectAds);
+            AddButton("Buy", options[i].transform, options[i].Select);
+            AddButton("Watch Ad", options[i].transform, options[i].SelectAds);
         }
         Inspector.Set(boostPanel, "_boostOptions", options);
-        Click("Skip", boostObject.transform, boostPanel.Close);
+        AddButton("Skip", boostObject.transform, boostPanel.Close);
         Inspector.Set(SceneGameManager, "_boostPanel", boostPanel);
         Inspector.Set(SceneGameManager, "_lastLevelComic", EndingComic);
 
         // The tutorial overlay of the tutorial fight: tap to start, then the attack button.
-        Button attack = Click("Attack Button", canvas.transform, () => { });
+        Button attack = AddButton("Attack Button", canvas.transform, () => { });
         GameObject overlay = new GameObject("Tutorial");
         overlay.SetActive(false);
         overlay.transform.SetParent(canvas.transform);
         overlay.AddComponent<CanvasGroup>();
         TutorialManager tutorialManager = overlay.AddComponent<TutorialManager>();
-        GameObject indicator = new GameObject("Indicator");
-        indicator.transform.SetParent(overlay.transform);
+        GameObject indicator = Child(overlay.transform, "Indicator");
         indicator.AddComponent<Image>();
         indicator.AddComponent<TutorialTarget>();
         Inspector.Wire(tutorialManager);

@@ -44,9 +44,9 @@ public partial class GameScene
         lobby.displayNamePanel.AddComponent<Animator>();
         lobby.rankSlider.maxValue = 100f;
         lobby.matchmakingButton.onClick.AddListener(lobby.OnFindMatchPressed);
-        lobby.reconnect.AddComponent<Button>().onClick.AddListener(lobby.OnRetryPressed);
+        AddButton(lobby.reconnect, lobby.OnRetryPressed);
         lobby.displayNameOKButton.onClick.AddListener(lobby.OnNicknameEntered);
-        lobby.nicknameDisplay.gameObject.AddComponent<Button>().onClick.AddListener(lobby.OnNickanmePressed);
+        AddButton(lobby.nicknameDisplay.gameObject, lobby.OnNickanmePressed);
 
         FriendListViewer friends = Inspector.Add<FriendListViewer>("FriendListViewer", lobby.transform);
         FriendPanel row = (FriendPanel)Inspector.Prefab(typeof(FriendPanel), "Friend Row");
@@ -59,8 +59,8 @@ public partial class GameScene
 
         YesNoBox yesNo = Inspector.Add<YesNoBox>("YesNoBox", lobby.transform);
         yesNo.gameObject.AddComponent<Animator>();
-        Inspector.Add<Button>("Yes", yesNo.transform).onClick.AddListener(yesNo.AnswerYes);
-        Inspector.Add<Button>("No", yesNo.transform).onClick.AddListener(yesNo.AnswerNo);
+        AddButton("Yes", yesNo.transform, yesNo.AnswerYes);
+        AddButton("No", yesNo.transform, yesNo.AnswerNo);
         lobby.yesNoBox = yesNo;
         Inspector.Add<Button>("Close", lobby.transform).onClick.AddListener(() =>
         {
@@ -81,8 +81,7 @@ public partial class GameScene
         // The leaderboard: a row template in its content, a viewport 8 rows high.
         LeaderboardUI leaderboard = Inspector.Add<LeaderboardUI>("Leaderboard", canvas.transform);
         leaderboard.viewoport.rect = new Rect(0f, 0f, 400f, 400f);
-        GameObject entryObject = new GameObject("Entry");
-        entryObject.transform.SetParent(leaderboard.contentPanel);
+        GameObject entryObject = Child(leaderboard.contentPanel, "Entry");
         RectTransform entryRect = entryObject.AddComponent<RectTransform>();
         entryRect.rect = new Rect(0f, 0f, 400f, 50f);
         LeaderboardEntry entry = entryObject.AddComponent<LeaderboardEntry>();

@@ -29,13 +29,6 @@ public partial class GameScene
         return saveManager;
     }
 
-    private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-    {
-        Button button = Inspector.Add<Button>(name, parent);
-        button.onClick.AddListener(onClick);
-        return button;
-    }
-
     private void BuildWelcome()
     {
         new GameObject("Loading Camera").AddComponent<Camera>();
@@ -51,7 +44,7 @@ public partial class GameScene
         Transform selection = ((GameObject)Inspector.Get(welcome, "_selectionSection")).transform;
         CanvasGroup continueGroup = (CanvasGroup)Inspector.Get(welcome, "_continueButton");
         continueGroup.transform.SetParent(selection);
-        continueGroup.gameObject.AddComponent<Button>().onClick.AddListener(welcome.LoadSetFile);
+        AddButton(continueGroup.gameObject, welcome.LoadSetFile);
         AddButton("New Game", selection, () => welcome.FileSelection(true));
         AddButton("Files", selection, () => welcome.FileSelection(false));
     }

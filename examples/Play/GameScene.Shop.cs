@@ -37,7 +37,7 @@ public partial class GameScene
         UnityPurchasing.Prices["gold_5000"] = "$1.99";
         UnityPurchasing.Prices["starter_offer"] = "$2.99";
         IAPButton iapTemplate = (IAPButton)Inspector.Prefab(typeof(IAPButton), "IAP Button");
-        iapTemplate.gameObject.AddComponent<Button>().onClick.AddListener(iapTemplate.Buy);
+        AddButton(iapTemplate.gameObject, iapTemplate.Buy);
         Inspector.Set(Setup, "_iapTemplate", iapTemplate);
     }
 
@@ -67,17 +67,6 @@ public partial class GameScene
         return product;
     }
 
-    /// <summary>
-    /// A button under parent whose click runs action, as an onClick set in the inspector.
-    /// </summary>
-    private static Button ShopButton(string name, Transform parent, UnityAction action)
-    {
-        Button button = new GameObject(name).AddComponent<Button>();
-        button.transform.SetParent(parent);
-        button.onClick.AddListener(action);
-        return button;
-    }
-
     partial void BuildShopScreens(Canvas canvas)
     {
         BuildShop(canvas);
@@ -98,16 +87,16 @@ public partial class GameScene
         ((Transform)Inspector.Get(shop, "_iapParent")).SetParent(iap);
         ((Transform)Inspector.Get(shop, "_defaultIapParent")).SetParent(iap);
 
-        ShopButton("Close", container, () => shop.Open(false));
-        ShopButton("Chests Tab", container, () => shop.SelectTab(0));
-        ShopButton("Gems Tab", container, () => shop.SelectTab(1));
+        AddButton("Close", container, () => shop.Open(false));
+        AddButton("Chests Tab", container, () => shop.SelectTab(0));
+        AddButton("Gems Tab", container, () => shop.SelectTab(1));
 
         ChestButton[] chestButtons = { ShopChest(shop, chests, WoodenChest), ShopChest(shop, chests, CrystalChest) };
         Inspector.Set(shop, "_chestButtons", chestButtons);
 
         CanvasGroup freeChestButton = (CanvasGroup)Inspector.Get(shop, "_freeChestButton");
         freeChestButton.transform.SetParent(chests);
-        freeChestButton.gameObject.AddComponent<Button>().onClick.AddListener(shop.OpenFreeChest);
+        AddButton(freeChestButton.gameObject, shop.OpenFreeChest);
         ((Text)Inspector.Get(shop, "_freeChestTimer")).transform.SetParent(freeChestButton.transform);
         ((GameObject)Inspector.Get(shop, "_freeChestTimerContainer")).transform.SetParent(freeChestButton.transform);
         ChestButton freeChest = Inspector.Add<ChestButton>("Free Chest", shop.transform);
@@ -119,16 +108,16 @@ public partial class GameScene
         Transform reward = ((GameObject)Inspector.Get(shop, "_rewardBackground")).transform;
         Animator chestAnimation = (Animator)Inspector.Get(shop, "_chestAnimation");
         chestAnimation.transform.SetParent(reward);
-        chestAnimation.gameObject.AddComponent<Button>().onClick.AddListener(shop.OpenChest);
+        AddButton(chestAnimation.gameObject, shop.OpenChest);
         SpriteSheet chestSprites = Inspector.Add<SpriteSheet>("Chest Sprites", chestAnimation.transform);
         Inspector.Set(shop, "_chestSprites", chestSprites);
         EquipmentStatsDisplayer rewardDisplayer = Inspector.Add<EquipmentStatsDisplayer>("Reward", reward);
         Inspector.Set(shop, "_rewardDisplayer", rewardDisplayer);
-        ShopButton("Equip Best", rewardDisplayer.transform, shop.EquipBestReward);
-        ShopButton("Close Reward", reward, shop.CloseReward);
+        AddButton("Equip Best", rewardDisplayer.transform, shop.EquipBestReward);
+        AddButton("Close Reward", reward, shop.CloseReward);
         Inspector.Set(shop, "_cannotBuyMessage", "You don't have enough to buy this chest.");
 
-        ShopButton("Shop Button", canvas.transform, shop.Switch);
+        AddButton("Shop Button", canvas.transform, shop.Switch);
     }
 
     private static ChestButton ShopChest(ShopManager shop, Transform parent, ChestReward chest)
@@ -137,18 +126,17 @@ public partial class GameScene
         Inspector.Set(button, "_shop", shop);
         Inspector.Set(button, "_chest", chest);
         Inspector.Set(button, "_chestSprites", new Sprite[] { new Sprite(), new Sprite(), new Sprite() });
-        ShopButton("Buy " + chest.Price.Currency, button.transform, () => button.Buy(0));
+        AddButton("Buy " + chest.Price.Currency, button.transform, () => button.Buy(0));
         if (chest.Price2.Currency != chest.Price.Currency)
         {
-            ShopButton("Buy " + chest.Price2.Currency, button.transform, () => button.Buy(1));
+            AddButton("Buy " + chest.Price2.Currency, button.transform, () => button.Buy(1));
         }
         return button;
     }
 
     private void BuildCrystalScreen(Canvas canvas)
     {
-        GameObject screen = new GameObject("Crystal Canvas");
-        screen.transform.SetParent(canvas.transform);
+        GameObject screen = Child(canvas.transform, "Crystal Canvas");
         CanvasGroup group = screen.AddComponent<CanvasGroup>();
         group.alpha = 0;
         group.interactable = false;
@@ -170,7 +158,7 @@ public partial class GameScene
             button.onClick.AddListener(() => crystals.ChooseCrystal(crystal));
             ((Text)Inspector.Get(crystals, buttons[i] + "CrystalAmount")).transform.SetParent(button.transform);
         }
-        ShopButton("Close", crystals.mainPanel.transform, crystals.HideCanvas);
+        AddButton("Close", crystals.mainPanel.transform, crystals.HideCanvas);
 
         Transform weaponPanel = crystals.weaponPanel.transform;
         foreach (Component part in new Component[] { crystals.addCrystalButton, crystals.removeCrystalButton, crystals.weaponsContainer })
@@ -184,14 +172,14 @@ public partial class GameScene
         crystals.equipmentStats = Inspector.Add<EquipmentStatsDisplayer>("Weapon Stats", weaponPanel);
         crystals.addCrystalButton.onClick.AddListener(crystals.AddCrystal);
         crystals.removeCrystalButton.onClick.AddListener(crystals.OpenRewardedAdWindow);
-        ShopButton("Back", weaponPanel, crystals.ShowMainPanel);
-        ShopButton("Watch Ad", crystals.rewardedAdWindow.transform, crystals.ShowRewardedAd);
-        ShopButton("Close", crystals.rewardedAdWindow.transform, crystals.CloseRewardedAdWindow);
+        AddButton("Back", weaponPanel, crystals.ShowMainPanel);
+        AddButton("Watch Ad", crystals.rewardedAdWindow.transform, crystals.ShowRewardedAd);
+        AddButton("Close", crystals.rewardedAdWindow.transform, crystals.CloseRewardedAdWindow);
         crystals.rewardedAdWindow.SetActive(false);
         crystals.lowCrystalsWarning.alpha = 0;
         crystals.warningText.transform.SetParent(crystals.lowCrystalsWarning.transform);
 
-        ShopButton("Crystals Button", canvas.transform, crystals.ShowCanvas);
+        AddButton("Crystals Button", canvas.transform, crystals.ShowCanvas);
     }
 
     private void BuildSkillTree(Canvas canvas)
@@ -217,13 +205,13 @@ public partial class GameScene
         sharpBlade.skillsToLock = new SkillInfo[] { goldenTouch };
         goldenTouch.skillsToLock = new SkillInfo[] { sharpBlade };
 
-        tree.buyButton.AddComponent<Button>().onClick.AddListener(tree.BuySkill);
-        tree.revertButton.AddComponent<Button>().onClick.AddListener(tree.RevertSkill);
-        ShopButton("Watch Ad", tree.rewardedAdWindow.transform, tree.ShowRewardedAd);
-        ShopButton("Close", tree.rewardedAdWindow.transform, tree.CloseRewardedAdWindow);
-        ShopButton("Close", tree.transform, tree.CloseSkillTree);
+        AddButton(tree.buyButton, tree.BuySkill);
+        AddButton(tree.revertButton, tree.RevertSkill);
+        AddButton("Watch Ad", tree.rewardedAdWindow.transform, tree.ShowRewardedAd);
+        AddButton("Close", tree.rewardedAdWindow.transform, tree.CloseRewardedAdWindow);
+        AddButton("Close", tree.transform, tree.CloseSkillTree);
 
-        ShopButton("Skills Button", canvas.transform, tree.OpenSkillTree);
+        AddButton("Skills Button", canvas.transform, tree.OpenSkillTree);
     }
 
     /// <summary>
@@ -248,7 +236,7 @@ public partial class GameScene
             skill.CallbacksOnActivation.AddListener(() => controller.Activate(data));
             skill.CallbacksOnRevert.AddListener(() => controller.Revert(data));
         }
-        skill.gameObject.AddComponent<Button>().onClick.AddListener(() => tree.ShowSkillDescription(skill));
+        AddButton(skill.gameObject, () => tree.ShowSkillDescription(skill));
         return skill;
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -41,11 +42,19 @@ public partial class GameScene
     {
         T asset = ScriptableObject.CreateInstance<T>();
         asset.name = name;
+        return SetFields(asset, fields);
+    }
+
+    /// <summary>
+    /// Sets the target's serialized fields from name and value pairs, as the inspector would.
+    /// </summary>
+    public static T SetFields<T>(T target, params object[] fields)
+    {
         for (int i = 0; i < fields.Length; i += 2)
         {
-            Inspector.Set(asset, (string)fields[i], fields[i + 1]);
+            Inspector.Set(target, (string)fields[i], fields[i + 1]);
         }
-        return asset;
+        return target;
     }
 
     /// <summary>A sound asset holding a (blank) clip of that name.</summary>
@@ -216,15 +225,39 @@ public partial class GameScene
         return prefab;
     }
 
+    /// <summary>
+    /// A child object called name under parent.
+    /// </summary>
+    private static GameObject Child(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent);
+        return child;
+    }
+
     private static GameObject[] Children(Transform parent, string name, int count)
     {
         GameObject[] children = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            children[i] = new GameObject(name + " " + (i + 1));
-            children[i].transform.SetParent(parent);
+            children[i] = Child(parent, name + " " + (i + 1));
         }
         return children;
+    }
+
+    /// <summary>
+    /// A button on gameObject whose click runs onClick, as an onClick set in the inspector.
+    /// </summary>
+    private static Button AddButton(GameObject gameObject, UnityAction onClick)
+    {
+        Button button = gameObject.AddComponent<Button>();
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    private static Button AddButton(string name, Transform parent, UnityAction onClick)
+    {
+        return AddButton(Child(parent, name), onClick);
     }
 
     /// <summary>
@@ -296,8 +329,7 @@ public partial class GameScene
         MapStageManager.Stage[] stages = new MapStageManager.Stage[2];
         for (int s = 0; s < stages.Length; s++)
         {
-            GameObject container = new GameObject("Stage " + (s + 1));
-            container.transform.SetParent(stageManager.transform);
+            GameObject container = Child(stageManager.transform, "Stage " + (s + 1));
             container.transform.position = new Vector3(s * 100f, 0f, 0f);
             List<MapPoint> points = new List<MapPoint>();
             for (int p = 0; p < 3; p++)
