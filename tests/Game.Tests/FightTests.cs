@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class FightTests : GameTest
@@ -146,17 +144,6 @@ public class FightTests : GameTest
         Assert.Null(boss.currentMove);
     }
 
-    /// <summary>A player past the story (tutorial and hopeless boss): the game starts on the map.</summary>
-    private void StartOnMap()
-    {
-        PlayerPrefs.SetInt("TutorialPassedT", 1);
-        PlayerPrefs.SetInt("HopelessBossPassed", 1);
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.Name);
-        Host.Run(10);
-        Assert.False(UFE.IsPlaying);
-    }
-
     /// <summary>Top, bottom and average FPS of the line that follows label in the report.</summary>
     private static int[] Fps(string report, string label)
     {
@@ -172,7 +159,7 @@ public class FightTests : GameTest
         Host.Run(80, 1f / 20f);
         MapManager.Instance.SelectLevel(Scene.Levels[1].Info);
         RunUntil(() => GameObject.Find("BoostPanel/Skip"));
-        GameObject.Find("BoostPanel/Skip").GetComponent<Button>().onClick.Invoke();
+        Click("BoostPanel/Skip");
         Host.Run(200);
         Host.Pause(true);
 

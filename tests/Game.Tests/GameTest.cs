@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +17,8 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     protected GameScene Scene;
+
+    protected static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
 
     protected GameTest()
     {
@@ -50,6 +54,64 @@ public abstract class GameTest : IDisposable
         Scene = GameScene.Register();
         SceneManager.LoadScene(GameScene.Name);
         RunUntil(() => UFE.IsPlaying);
+    }
+
+    /// <summary>
+    /// A returning player (tutorial and hopeless boss passed, as the game stores it) starts the
+    /// game; runs frames until the map is shown, not a fight.
+    /// </summary>
+    protected void StartOnMap()
+    {
+        PlayerPrefs.SetInt("TutorialPassedT", 1);
+        PlayerPrefs.SetInt("HopelessBossPassed", 1);
+        Scene = GameScene.Register();
+        SceneManager.LoadScene(GameScene.Name);
+        RunUntil(() => MapManager.Instance && MapManager.Instance.CurrentStage.Container.activeSelf);
+        Host.Run(10);
+        Assert.False(UFE.IsPlaying);
+    }
+
+    /// <summary>
+    /// Registers and loads the welcome scene, then runs frames until it has welcomed the player.
+    /// </summary>
+    protected void OpenWelcome()
+    {
+        Scene = GameScene.Register();
+        SceneManager.LoadScene(GameScene.WelcomeScene);
+        RunUntil(() => WelcomeScreen.Welcomed);
+    }
+
+    /// <summary>
+    /// The player quits (the game saves) and starts the app again on the same data folder; start
+    /// opens its first scene.
+    /// </summary>
+    protected void Restart(Action start)
+    {
+        Host.Quit();
+        Host.Reset();
+        FreshAppLaunch();
+        start();
+    }
+
+    /// <summary>
+    /// Clicks the shown object at path (as GameObject.Find reads it).
+    /// </summary>
+    protected static void Click(string path)
+    {
+        GameObject target = GameObject.Find(path);
+        Assert.True(target, path + " not shown");
+        Click(target);
+    }
+
+    /// <summary>
+    /// Clicks target as a player's pointer does: its click handlers run, and a button or toggle
+    /// must be shown and interactable, as it ignores the click otherwise.
+    /// </summary>
+    protected static void Click(GameObject target)
+    {
+        Selectable selectable = target.GetComponent<Selectable>();
+        Assert.True(!selectable || selectable.IsActive() && selectable.IsInteractable(), target.name + " cannot be clicked");
+        Assert.True(ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler), target.name + " not shown");
     }
 
     protected static void RunUntil(Func<bool> done, int maxFrames = 600)

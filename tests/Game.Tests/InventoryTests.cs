@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LostPolygon.SwiftShadows;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Type = EquipmentData.type;
@@ -16,8 +15,6 @@ public class InventoryTests : GameTest
 {
     private static Inventory Inv { get { return Inventory.Instance; } }
 
-    private static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
-
     private static EquipmentBase Preview { get { return PreviewSystem.Instance.GetComponentInChildren<EquipmentBase>(); } }
 
     private static Debugger Menu { get { return UnityEngine.Object.FindObjectOfType<Debugger>(); } }
@@ -25,11 +22,6 @@ public class InventoryTests : GameTest
     private static T Part<T>(object owner, string field)
     {
         return (T)Inspector.Get(owner, field);
-    }
-
-    private static void Click(GameObject target)
-    {
-        Assert.True(ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler));
     }
 
     private static void Category(int button)
@@ -64,7 +56,7 @@ public class InventoryTests : GameTest
     private void OpenInventory()
     {
         StartGame();
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
         Assert.True(Inv.Opened);
     }
 
@@ -77,7 +69,7 @@ public class InventoryTests : GameTest
         EquipmentData standard = Scene.Find(Type.Weapon, Rank.Standard), rare = Scene.Find(Type.Weapon, Rank.Rare);
         // A chest gave the player a rare sword.
         Data.UpgradeEquipment(rare, 1);
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
         Assert.Equal(standard, Inv.SelectedGroup.SelectedEquipment);
         Assert.Null(Row(Scene.Find(Type.Weapon, Rank.Epic)));
         Inv.DisplayAllItems(true);
@@ -96,18 +88,18 @@ public class InventoryTests : GameTest
         Inv.UpgradeItem();
         Assert.Equal("Not enough gems to upgrade this item.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
         Assert.Equal("Buy Gems", GameObject.Find("MessagesManager/_panel/_actionButton/_actionButtonText").GetComponent<Text>().text);
-        Click(GameObject.Find("MessagesManager/_panel/_actionButton"));
+        Click("MessagesManager/_panel/_actionButton");
         Assert.False(Inv.Opened);
         Assert.True(Part<GameObject>(ShopManager.Instance, "_iapPanel").activeInHierarchy);
         // Gems bought in the shop's gems tab; back to the inventory.
         Data.Gems = 15;
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
         Inv.OpenUpgradePanel(true);
         Inv.UpgradeItem();
         Assert.Equal(new[] { 2, 5 }, new[] { Data.GetEquipmetLevel(rare), Data.Gems });
 
         Category(2);
-        Click(GameObject.Find("Colour"));
+        Click("Colour");
         ColorBlock("_equipmentColorBlocks", 1);
         Assert.Equal(Color.red, Preview.Helmet.Color);
         Category(5);
@@ -187,19 +179,17 @@ public class InventoryTests : GameTest
         StartGame();
         Host.Quit();
         Host.Reset();
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.WelcomeScene);
-        RunUntil(() => WelcomeScreen.Welcomed);
-        Click(GameObject.Find("_continueButton"));
+        OpenWelcome();
+        Click("_continueButton");
         RunUntil(() => WelcomeScreen.GamePlayed && UFE.IsPlaying && !UnityEngine.Object.FindObjectOfType<WelcomeScreen>());
 
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
         Assert.True(UIManager.Instance.PanelOpen);
         Assert.Equal(new[] { "Click" }, Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), source => source.clip.name));
         Inv.Open(false);
         Assert.False(UIManager.Instance.PanelOpen);
 
-        Click(GameObject.Find("Multiplayer Button"));
+        Click("Multiplayer Button");
         YesNoBox box = UnityEngine.Object.FindObjectOfType<YesNoBox>();
         GameObject yes = Array.Find(box.GetComponentsInChildren<Button>(), button => button.name == "Yes").gameObject;
         List<bool> answers = new List<bool>();
@@ -239,7 +229,7 @@ public class InventoryTests : GameTest
         Data.UpgradeEquipment(Scene.Find(Type.Weapon, Rank.Epic), 1);
         Data.UpgradeEquipment(Scene.Find(Type.Armor, Rank.Rare), 1);
         Assert.Equal(Scene.Find(Type.Weapon, Rank.Standard).GetStrenghtByLevel(53, true), Scene.Find(Type.Weapon, Rank.Epic).GetStrenghtByLevel(1, true));
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
 
         Click(Part<Toggle>(Inv, "_bestAllCategoriesToggle").gameObject);
 
@@ -255,7 +245,7 @@ public class InventoryTests : GameTest
     {
         StartGame();
         Data.UpgradeEquipment(Scene.Find(Type.Shield, Rank.Mythic), 1);
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
         Assert.False(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
         Inv.DisplayAllItems(true);
         Category(0);
@@ -275,7 +265,7 @@ public class InventoryTests : GameTest
         EquipmentData rare = Scene.Find(Type.Weapon, Rank.Rare);
         Data.UpgradeEquipment(rare, level);
         Data.RightWeapon = rare.Id;
-        Click(GameObject.Find("Inventory Button"));
+        Click("Inventory Button");
 
         Inv.OpenUpgradePanel(true);
 
@@ -295,7 +285,7 @@ public class InventoryTests : GameTest
             Click(Part<Toggle>(Inv, "_skinModeToggle").gameObject);
         }
         bool skinMode = clicks == 1;
-        Click(GameObject.Find("Skin Colour"));
+        Click("Skin Colour");
 
         ColorBlock("_skinColorBlocks", 2);
 
@@ -310,7 +300,7 @@ public class InventoryTests : GameTest
     {
         OpenInventory();
         Category(2);
-        Click(GameObject.Find("Colour"));
+        Click("Colour");
         ColorBlock("_equipmentColorBlocks", 1);
         Part<Slider>(Inv, "_color2Slider").value = 0.25f;
         Host.Step(1f / 60f);
@@ -318,11 +308,11 @@ public class InventoryTests : GameTest
         Assert.Equal(helmet, Data.EquipmentColor[0].Color);
 
         Category(3);
-        Click(GameObject.Find("Colour"));
+        Click("Colour");
         Host.Step(1f / 60f);
         Assert.Equal(Color.white, Data.EquipmentColor[3].Color);
         Category(2);
-        Click(GameObject.Find("Colour"));
+        Click("Colour");
         Host.Step(1f / 60f);
 
         Assert.Equal(new object[] { 0.25f, helmet, helmet, Color.white }, new object[] { Part<Slider>(Inv, "_color2Slider").value,

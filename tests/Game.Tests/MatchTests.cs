@@ -1,34 +1,11 @@
 using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class MatchTests : GameTest
 {
     private static WinPanel Win { get { return (WinPanel)Inspector.Get(UIManager.Instance, "_winPanel"); } }
-    private static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
-
-    /// <summary>
-    /// Starts with the tutorial and the hopeless boss passed, as the game stores it, and waits for the map.
-    /// </summary>
-    private void StartOnMap()
-    {
-        PlayerPrefs.SetInt("TutorialPassedT", 1);
-        PlayerPrefs.SetInt("HopelessBossPassed", 1);
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.Name);
-        RunUntil(() => MapManager.Instance && MapManager.Instance.CurrentStage.Container.activeSelf);
-        Host.Run(10);
-    }
-
-    private static void Click(string path)
-    {
-        GameObject target = GameObject.Find(path);
-        Assert.True(target, path + " not shown");
-        Assert.True(ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler));
-    }
 
     private static void Touch(TouchPhase phase, Vector2 at)
     {

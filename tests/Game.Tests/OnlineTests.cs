@@ -16,29 +16,23 @@ public class OnlineTests : GameTest
     private MultiplayerManager Lobby { get { return Scene.Lobby; } }
     private string MyId { get { return PlayFabManager.Instance.PlayFabID; } }
 
-    private static void Click(Button button)
-    {
-        Assert.True(button.IsActive() && button.IsInteractable(), button.name + " is not clickable");
-        button.onClick.Invoke();
-    }
-
     private void OpenLobby(string nickname = "Hero")
     {
         StartGame();
-        Click(Scene.LobbyButton);
+        Click(Scene.LobbyButton.gameObject);
         RunUntil(() => PhotonNetwork.connected);
         if (nickname != null)
         {
-            Click(Lobby.nicknameDisplay.GetComponent<Button>());
+            Click(Lobby.nicknameDisplay.gameObject);
             Lobby.displayNameInputField.text = nickname;
-            Click(Lobby.displayNameOKButton);
+            Click(Lobby.displayNameOKButton.gameObject);
             Host.Run(2);
         }
     }
 
-    private Button Answer(bool yes)
+    private GameObject Answer(bool yes)
     {
-        return Lobby.yesNoBox.GetComponentsInChildren<Button>().Single(button => button.name == (yes ? "Yes" : "No"));
+        return Lobby.yesNoBox.GetComponentsInChildren<Button>().Single(button => button.name == (yes ? "Yes" : "No")).gameObject;
     }
 
     private FriendPanel Row(string id)
@@ -76,7 +70,7 @@ public class OnlineTests : GameTest
         OpenLobby();
         PhotonRemotePeer rival = Rival();
         rival.CreateRoom(null, Ranked, new Hashtable { { "stage", 1 } });
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
         RunUntil(MultiplayerStarted);
         return rival;
     }
@@ -94,10 +88,10 @@ public class OnlineTests : GameTest
         SaveManager.Instance.GameData.Wins = 3;
         SaveManager.Instance.GameData.Losses = 1;
 
-        Click(Scene.LobbyButton);
+        Click(Scene.LobbyButton.gameObject);
 
         Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
-        Click(GameObject.Find("MessagesManager/_panel/Close").GetComponent<Button>());
+        Click("MessagesManager/_panel/Close");
         Assert.False(GameObject.Find("MessagesManager/_panel"));
         Assert.False(SaveManager.Instance.GameData.MultiplayerGameInProgress);
         Assert.Equal("LOSSES" + Environment.NewLine + "2", Lobby.losses.text);
@@ -124,7 +118,7 @@ public class OnlineTests : GameTest
         SaveManager.Instance.GameData.Losses = losses;
         SaveManager.Instance.GameData.MultiplayerXP = xp;
 
-        Click(Scene.LobbyButton);
+        Click(Scene.LobbyButton.gameObject);
 
         Assert.Equal(winRate.Replace("\n", Environment.NewLine), Lobby.winLossRatio.text);
         Assert.Equal((rank, progress, slider), (Lobby.currentRankText.text, Lobby.rankSliderText.text, Lobby.rankSlider.value));
@@ -135,18 +129,18 @@ public class OnlineTests : GameTest
     public void NicknameIsAskedForSetAndAnEmptyOneRefused()
     {
         OpenLobby(null);
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
         Assert.Contains("Open", Lobby.displayNamePanel.GetComponent<Animator>().Triggers);
         Assert.False(PhotonMultiplayerAPI.Instance.IsMatchmaking);
 
         Lobby.displayNameInputField.text = "";
-        Click(Lobby.displayNameOKButton);
+        Click(Lobby.displayNameOKButton.gameObject);
         Host.Run(2);
         Assert.True(Lobby.displayNameErrorText.gameObject.activeSelf);
         Assert.Contains("between 3 and 25 characters", Lobby.displayNameErrorText.text);
 
         Lobby.displayNameInputField.text = "Hero";
-        Click(Lobby.displayNameOKButton);
+        Click(Lobby.displayNameOKButton.gameObject);
         Host.Run(2);
         Assert.False(Lobby.displayNamePanel.activeSelf);
         Assert.Equal("Hero", Lobby.nicknameDisplay.text);
@@ -173,12 +167,12 @@ public class OnlineTests : GameTest
     public void CancelStopsTheSearch()
     {
         OpenLobby();
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
         Assert.Equal("CANCEL", Lobby.matchmakingButtonText.text);
         Assert.True(Lobby.findingOpponentText.gameObject.activeSelf);
         Assert.True(PhotonNetwork.inRoom);
 
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
 
         Assert.Equal("FIND OPPONENT!", Lobby.matchmakingButtonText.text);
         Assert.False(Lobby.findingOpponentText.gameObject.activeSelf);
@@ -193,7 +187,7 @@ public class OnlineTests : GameTest
     public void AHostedMatchStartsOnlyWithWellFormedOpponentProperties(string broken)
     {
         OpenLobby();
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
         Assert.True(PhotonNetwork.room.CustomProperties["stage"] is int);
 
         Assert.True(Rival(drop: broken).JoinRandomRoom(Ranked));
@@ -211,7 +205,7 @@ public class OnlineTests : GameTest
     {
         OpenLobby();
         Rival(colors: new float[3]).CreateRoom(null, Ranked, new Hashtable { { "stage", 0 } });
-        Click(Lobby.matchmakingButton);
+        Click(Lobby.matchmakingButton.gameObject);
         RunUntil(MultiplayerStarted);
 
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Fighter(1).Armor.Color);
@@ -224,7 +218,7 @@ public class OnlineTests : GameTest
         StartGame();
         PlayFabServer.AddPlayer("FRIEND", "Buddy");
         PlayFabServer.SendFriendRequest("FRIEND", MyId);
-        Click(Scene.LobbyButton);
+        Click(Scene.LobbyButton.gameObject);
         Host.Run(3);
 
         Assert.Equal("Buddy wants to add you as a friend", Lobby.yesNoBox.text.text);
@@ -260,7 +254,7 @@ public class OnlineTests : GameTest
         AcceptRequestFrom("F1");
         AcceptRequestFrom("F2");
 
-        Click(Row("F1").inviteButton);
+        Click(Row("F1").inviteButton.gameObject);
         Assert.Equal(("INVITED", false), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
         Assert.Equal(("INVITE", false), (Row("F2").inviteButtonText.text, Row("F2").inviteButton.interactable));
         Assert.True(friend.JoinRandomRoom(new TypedLobby("F1", LobbyType.Default)));
@@ -347,8 +341,8 @@ public class OnlineTests : GameTest
 
         rival.Leave();
         Assert.False(PhotonNetwork.connected);
-        Click(Lobby.GetComponentsInChildren<Button>().Single(button => button.name == "Close"));
-        Click(Scene.LobbyButton);
+        Click(Lobby.GetComponentsInChildren<Button>().Single(button => button.name == "Close").gameObject);
+        Click(Scene.LobbyButton.gameObject);
         RunUntil(() => PhotonNetwork.connected);
         Assert.Equal("CONNECTED", Lobby.statusText.text);
         Assert.Equal(1, SaveManager.Instance.GameData.Losses);
@@ -386,7 +380,7 @@ public class OnlineTests : GameTest
         }
         PlayFabServer.SetStatistic(MyId, "Points", 795);
 
-        Click(Scene.LeaderboardButton);
+        Click(Scene.LeaderboardButton.gameObject);
         Host.Run(2);
 
         LeaderboardEntry[] rows = Scene.Leaderboard.contentPanel.GetComponentsInChildren<LeaderboardEntry>().Where(e => e.gameObject.activeSelf).ToArray();

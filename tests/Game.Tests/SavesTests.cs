@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -12,31 +11,6 @@ using Xunit;
 /// </summary>
 public class SavesTests : GameTest
 {
-    /// <summary>
-    /// Quits the game and starts it again on the same data folder, at the welcome scene.
-    /// </summary>
-    private void Restart()
-    {
-        Host.Quit();
-        Host.Reset();
-        FreshAppLaunch();
-        OpenWelcome();
-    }
-
-    private void OpenWelcome()
-    {
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.WelcomeScene);
-        RunUntil(() => WelcomeScreen.Welcomed);
-    }
-
-    private static void Click(string path)
-    {
-        GameObject target = GameObject.Find(path);
-        Assert.True(target != null, path + " not found");
-        ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-    }
-
     private static void UntilPlaying()
     {
         RunUntil(() => UFE.IsPlaying && GameManager.Instance && !Object.FindObjectOfType<WelcomeScreen>());
@@ -103,7 +77,7 @@ public class SavesTests : GameTest
         SaveManager.Data first = SaveManager.Instance.GameData;
         Assert.True(first.Gold > 0);
 
-        Restart();
+        Restart(OpenWelcome);
         Assert.Equal(1f, GameObject.Find("_continueButton").GetComponent<CanvasGroup>().alpha);
         OpenFiles();
         Assert.Equal("File 1", Label(1));
@@ -124,7 +98,7 @@ public class SavesTests : GameTest
         Assert.Equal(new object[] { Color.blue, 3, Color.red, 1, true, Color.green, 2 }, new object[] { second.HairColor.Color, second.HairColor.ColorIndex,
             second.EquipmentColor[4].Color, second.EquipmentColor[0].ColorIndex, second.SkinColorMode, second.Skin.Color, second.Skin.ColorIndex });
 
-        Restart();
+        Restart(OpenWelcome);
         Assert.Equal(1, SaveManager.SaveFileId);
         OpenFiles();
         Click("Slot 2/Delete");
@@ -146,11 +120,7 @@ public class SavesTests : GameTest
     [Fact]
     public void WinningAMapLevelLevelsUpAndThePanelShowsTheRewards()
     {
-        PlayerPrefs.SetInt("TutorialPassedT", 1);
-        PlayerPrefs.SetInt("HopelessBossPassed", 1);
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.Name);
-        RunUntil(() => MapManager.Instance && MapManager.Instance.LevelUnlocker);
+        StartOnMap();
         MapManager.Instance.SelectLevel(Scene.Levels[0].Info);
         RunUntil(() => UFE.IsPlaying);
         SaveManager.Data data = SaveManager.Instance.GameData;

@@ -7,47 +7,7 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-    private static SaveManager.Data Data { get { return SaveManager.Instance.GameData; } }
-
     private static ShopManager Shop { get { return ShopManager.Instance; } }
-
-    /// <summary>
-    /// A returning player (tutorial and hopeless boss passed) starts on the map.
-    /// </summary>
-    private void StartOnMap()
-    {
-        PlayerPrefs.SetInt("TutorialPassedT", 1);
-        PlayerPrefs.SetInt("HopelessBossPassed", 1);
-        Scene = GameScene.Register();
-        SceneManager.LoadScene(GameScene.Name);
-        RunUntil(() => SaveManager.Instance && Data.HistoryPhase == GameManager.historyPhase.Map);
-        Host.Run(5);
-    }
-
-    /// <summary>
-    /// The player quits (the game saves) and starts the game again.
-    /// </summary>
-    private void Restart()
-    {
-        Host.Quit();
-        Host.Reset();
-        StartOnMap();
-    }
-
-    /// <summary>
-    /// Clicks the visible button called name under root.
-    /// </summary>
-    private static void Click(Component root, string name)
-    {
-        Button button = Array.Find(root.GetComponentsInChildren<Button>(), b => b.name == name);
-        Assert.True(button && button.IsInteractable(), name + " cannot be clicked");
-        button.onClick.Invoke();
-    }
-
-    private static void Click(string mapButton)
-    {
-        Click(GameObject.Find("Canvas").transform, mapButton);
-    }
 
     private static string Shown(Component display, string text)
     {
@@ -63,13 +23,13 @@ public class ShopTests : GameTest
         Data.Gold = 600;
 
         Click("Shop Button");
-        Click(Shop.ChestButtons[0], "Buy Gold");
-        Click(Shop, "_chestAnimation");
+        Click("Wooden Chest/Buy Gold");
+        Click("_chestAnimation");
         Host.Run(70);
-        Click(Shop, "Equip Best");
+        Click("Equip Best");
         EquipmentData item = Scene.Equipments.Find(e => e.Name == Shown(RewardDisplay, "_name"));
         string level = Shown(RewardDisplay, "_level");
-        Restart();
+        Restart(StartOnMap);
 
         Assert.Equal(100, Data.Gold);
         Assert.Equal(level, "Lv " + Data.GetEquipmetLevel(item));
@@ -86,24 +46,24 @@ public class ShopTests : GameTest
         CrystalCanvas screen = CrystalCanvas.instance;
 
         Click("Crystals Button");
-        Click(screen, "fireCrystalButton");
-        Click(screen, "addCrystalButton");
+        Click("fireCrystalButton");
+        Click("addCrystalButton");
         Assert.Equal(1f, screen.lowCrystalsWarning.alpha);
         Assert.Contains("Fire Crystal", screen.warningText.text);
-        Click(screen, "Back");
-        Click(screen, "lightCrystalButton");
-        Click(screen, "addCrystalButton");
-        Restart();
+        Click("weaponPanel/Back");
+        Click("lightCrystalButton");
+        Click("addCrystalButton");
+        Restart(StartOnMap);
 
         Assert.Equal(0, Data.lightCrystalAmount);
         Assert.Equal(4, Data.InventoryCrystals[weapon.Id]);
         screen = CrystalCanvas.instance;
         Click("Crystals Button");
-        Click(screen, "lightCrystalButton");
-        Click(screen, "removeCrystalButton");
-        Click(screen, "Watch Ad");
+        Click("lightCrystalButton");
+        Click("removeCrystalButton");
+        Click("Crystal Canvas/rewardedAdWindow/Watch Ad");
         Host.Step(0.02f);
-        Restart();
+        Restart(StartOnMap);
 
         Assert.Equal(1, Data.lightCrystalAmount);
         Assert.Equal(0, Data.InventoryCrystals[weapon.Id]);
@@ -117,18 +77,18 @@ public class ShopTests : GameTest
         float health = Data.Upgrade.Health;
 
         Click("Skills Button");
-        Click(SkillTreeController.instance, "Tough Skin");
-        Click(SkillTreeController.instance, "buyButton");
-        Restart();
+        Click("Tough Skin");
+        Click("buyButton");
+        Restart(StartOnMap);
 
         Assert.Equal(3, Data.SkillPoints);
         Assert.Equal(health + 50f, Data.Upgrade.Health);
         Click("Skills Button");
-        Click(SkillTreeController.instance, "Tough Skin");
-        Click(SkillTreeController.instance, "revertButton");
-        Click(SkillTreeController.instance, "Watch Ad");
+        Click("Tough Skin");
+        Click("revertButton");
+        Click("Skill Tree/rewardedAdWindow/Watch Ad");
         Host.Step(0.02f);
-        Restart();
+        Restart(StartOnMap);
 
         Assert.Equal(5, Data.SkillPoints);
         Assert.Equal(health, Data.Upgrade.Health);
@@ -142,11 +102,11 @@ public class ShopTests : GameTest
         Data.Gems = 9;
 
         Click("Shop Button");
-        Click(Shop.ChestButtons[0], "Buy Gem");
+        Click("Wooden Chest/Buy Gem");
 
         Assert.Equal(9, Data.Gems);
         Assert.Equal("You don't have enough to buy this chest.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
-        Click(MessagesManager.Instance, "_actionButton");
+        Click("MessagesManager/_panel/_actionButton");
         Assert.True(((GameObject)Inspector.Get(Shop, "_iapPanel")).activeInHierarchy);
     }
 
@@ -156,12 +116,12 @@ public class ShopTests : GameTest
         StartOnMap();
         Click("Shop Button");
         Host.Step(0.02f);
-        Click(Shop, "_freeChestButton");
+        Click("_freeChestButton");
         Host.Step(0.02f);
 
         Assert.Equal(0, Data.Gold);
         Assert.NotEqual(string.Empty, Shown(RewardDisplay, "_name"));
-        Restart();
+        Restart(StartOnMap);
         Click("Shop Button");
         Host.Step(0.02f);
         CanvasGroup freeChest = (CanvasGroup)Inspector.Get(Shop, "_freeChestButton");
@@ -187,7 +147,7 @@ public class ShopTests : GameTest
     {
         StartOnMap();
         Click("Shop Button");
-        Click(Shop, "Gems Tab");
+        Click("Gems Tab");
         Assert.Equal(new[] { "$0.99", "$1.99" }, Prices("_iapParent"));
 
         Host.Quit();
@@ -198,7 +158,7 @@ public class ShopTests : GameTest
         SceneManager.LoadScene(GameScene.Name);
         Host.Step(1f / 60f);
         Click("Shop Button");
-        Click(Shop, "Gems Tab");
+        Click("Gems Tab");
         Assert.Empty(IapButtons("_iapParent"));
         Assert.Equal(new[] { "$0.99", "$1.99" }, Prices("_defaultIapParent"));
         Host.Step(1f / 60f);
@@ -211,21 +171,21 @@ public class ShopTests : GameTest
     {
         StartOnMap();
         Click("Shop Button");
-        Click(Shop, "Gems Tab");
+        Click("Gems Tab");
         IAPButton gems = IapButtons("_iapParent")[0];
-        Click(gems, gems.name);
+        Click(gems.gameObject);
         Host.Step(1f / 60f);
         Assert.Equal(0, Data.Gems);
 
         UnityPurchasing.MarkPaid("gems_100");
-        Click(gems, gems.name);
+        Click(gems.gameObject);
         Host.Step(1f / 60f);
         Assert.Equal("You got 100 Gems!", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
         UnityPurchasing.MarkPaid("starter_offer");
         Shop.BuyProductID("starter_offer");
         Host.Step(1f / 60f);
         Assert.NotEqual(string.Empty, Shown(RewardDisplay, "_name"));
-        Restart();
+        Restart(StartOnMap);
 
         Assert.Equal(150, Data.Gems);
         Assert.InRange((DateTime.Now - Data.LastOfferPurchase).TotalMinutes, 0, 1);
@@ -312,12 +272,12 @@ public class ShopTests : GameTest
         Data.Gems = 20;
 
         Click("Shop Button");
-        Click(Shop.ChestButtons[1], "Buy Gem");
-        Click(Shop, "_chestAnimation");
+        Click("Crystal Chest/Buy Gem");
+        Click("_chestAnimation");
         Host.Run(70);
         Assert.True(((GameObject)Inspector.Get(Shop, "_crystalRewardContainer")).activeInHierarchy);
         string name = ((Text)Inspector.Get(Shop, "_crystalRewardName")).text;
-        Restart();
+        Restart(StartOnMap);
 
         int[] counts = { Data.fireCrystalAmount, Data.iceCrystalAmount, Data.poisonCrystalAmount, Data.lightCrystalAmount };
         Assert.Equal(0, Data.Gems);
@@ -329,8 +289,8 @@ public class ShopTests : GameTest
 
     private static void BuySkill(string name)
     {
-        Click(Tree, name);
-        Click(Tree, "buyButton");
+        Click(name);
+        Click("buyButton");
     }
 
     [Fact]
@@ -358,12 +318,12 @@ public class ShopTests : GameTest
         BuySkill("Tough Skin");
         BuySkill("Sharp Blade");
 
-        Click(Tree, "Tough Skin");
+        Click("Tough Skin");
         Assert.False(Tree.revertButton.activeSelf);
-        Click(Tree, "Sharp Blade");
+        Click("Sharp Blade");
         Assert.True(Tree.revertButton.activeSelf);
         AppAdvisory.Ads.AdsManager.instance.Ready = false;
-        Click(Tree, "Sharp Blade");
+        Click("Sharp Blade");
         Assert.False(Tree.revertButton.activeSelf);
     }
 
@@ -375,7 +335,7 @@ public class ShopTests : GameTest
         Click("Skills Button");
         BuySkill("Tough Skin");
         BuySkill("Golden Touch");
-        Restart();
+        Restart(StartOnMap);
 
         Assert.Equal(new bool[,] { { false, true }, { true, false }, { false, true } }, Data.SkillsStateArray);
         Assert.Equal(new[] { "Tough Skin", "Golden Touch" }, Array.ConvertAll(Tree.GetActiveSkills(), s => s.name));
