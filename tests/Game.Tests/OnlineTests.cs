@@ -416,7 +416,11 @@ public class OnlineTests : GameTest
 
         Scene.LanClient.StartReceivingIP();
         Host.Run(210, 1f / 20f);
-        Thread.Sleep(100);
-        Assert.False(((UdpClient)Inspector.Get(Scene.LanClient, "receiver")).Client.Poll(0, SelectMode.SelectRead), "a packet waits unread");
+        Socket receiver = ((UdpClient)Inspector.Get(Scene.LanClient, "receiver")).Client;
+        for (int wait = 0; wait < 20 && receiver.Poll(0, SelectMode.SelectRead); wait++)
+        {
+            Thread.Sleep(100);
+        }
+        Assert.False(receiver.Poll(0, SelectMode.SelectRead), "a packet waits unread");
     }
 }

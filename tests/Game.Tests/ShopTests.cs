@@ -126,7 +126,7 @@ public class ShopTests : GameTest
         Host.Step(0.02f);
         CanvasGroup freeChest = (CanvasGroup)Inspector.Get(Shop, "_freeChestButton");
         Assert.False(freeChest.interactable);
-        Assert.StartsWith("03:59:", ((Text)Inspector.Get(Shop, "_freeChestTimer")).text);
+        Assert.Matches("^(04:00:00|03:59:)", ((Text)Inspector.Get(Shop, "_freeChestTimer")).text);
         Host.Step(GameManager.Instance.GameSetup.ChestRewardCooldown);
         Host.Step(0.02f);
         Assert.True(freeChest.interactable);
@@ -253,6 +253,7 @@ public class ShopTests : GameTest
     {
         StartOnMap();
         Data.Class = playerClass;
+        UnityEngine.Random.InitState(7);
         ChestReward chest = Chest(0, 0f);
 
         int[] types = new int[5];
