@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using LostPolygon.SwiftShadows;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,7 +26,17 @@ public class InventoryTests : GameTest
 
     private static void Category(int button)
     {
-        Part<GameObject[]>(Inv, "_categoryButtons")[button].GetComponent<Button>().onClick.Invoke();
+        Click(Part<GameObject[]>(Inv, "_categoryButtons")[button]);
+    }
+
+    /// <summary>Clicks buttons of the debug menu, opened first if closed.</summary>
+    private static void MenuClicks(params string[] buttons)
+    {
+        if (!Part<GameObject>(Menu, "_menuPanel").activeSelf)
+        {
+            Click("Debug Button");
+        }
+        Array.ForEach(buttons, button => Click("_menuPanel/" + button));
     }
 
     private static void ColorBlock(string builder, int index)
@@ -42,6 +52,11 @@ public class InventoryTests : GameTest
     private static T Row<T>(string panel, string name) where T : Component
     {
         return Array.Find(Part<GameObject>(Menu, panel).GetComponentsInChildren<T>(), row => Part<Text>(row, "_name").text == name);
+    }
+
+    private static void ClickRow<T>(string panel, string name, string button) where T : Component
+    {
+        Click(Array.Find(Row<T>(panel, name).GetComponentsInChildren<Button>(), child => child.name == button).gameObject);
     }
 
     /// <summary>
@@ -72,20 +87,20 @@ public class InventoryTests : GameTest
         Click("Inventory Button");
         Assert.Equal(standard, Inv.SelectedGroup.SelectedEquipment);
         Assert.Null(Row(Scene.Find(Type.Weapon, Rank.Epic)));
-        Inv.DisplayAllItems(true);
+        Click("_showAllItemsButton");
         Assert.NotNull(Row(Scene.Find(Type.Weapon, Rank.Epic)));
 
         Click(Row(rare).Toggle.gameObject);
         ItemSelector compare = Part<ItemSelector>(Inv, "_itemSelectionPanel");
         Assert.True(compare.gameObject.activeSelf);
         Assert.Equal(new[] { standard, rare, rare }, new[] { compare.ItemA, compare.ItemB, compare.BestItem });
-        Inv.EquipItem(2);
+        Click("Equip Best");
         Assert.Equal(rare, Preview.RightWeapon.EquipmentData);
         Assert.Equal(new[] { true, false }, new[] { Row(rare).Toggle.isOn, Row(standard).Toggle.isOn });
 
-        Inv.OpenUpgradePanel(true);
+        Click("Upgrade");
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
-        Inv.UpgradeItem();
+        Click("Buy Upgrade");
         Assert.Equal("Not enough gems to upgrade this item.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
         Assert.Equal("Buy Gems", GameObject.Find("MessagesManager/_panel/_actionButton/_actionButtonText").GetComponent<Text>().text);
         Click("MessagesManager/_panel/_actionButton");
@@ -94,8 +109,8 @@ public class InventoryTests : GameTest
         // Gems bought in the shop's gems tab; back to the inventory.
         Data.Gems = 15;
         Click("Inventory Button");
-        Inv.OpenUpgradePanel(true);
-        Inv.UpgradeItem();
+        Click("Upgrade");
+        Click("Buy Upgrade");
         Assert.Equal(new[] { 2, 5 }, new[] { Data.GetEquipmetLevel(rare), Data.Gems });
 
         Category(2);
@@ -121,31 +136,25 @@ public class InventoryTests : GameTest
     public void DebugMenuChangesTheSaveAndSwitchesTheClass()
     {
         StartGame();
-        Menu.SwitchMenu();
-        Menu.AddGold(500);
-        Menu.AddGems(20);
-        Menu.SetInfiniteLevel(3);
-        Menu.SetMapLevel(1);
-        Menu.AddSkillPoints(2);
-        Menu.AddCrystals(4);
-        Assert.Equal(4, Data.iceCrystalAmount);
-        Menu.ResetCrystals();
-        Menu.ResetSkills();
-        Menu.DisplayShadows(false);
-        Menu.SetMaxFPS(30.5f);
-        Menu.SetFixedTimeStep(0.01f);
+        MenuClicks("+1000 Gold", "+100 Gems", "+1 Infinite Level", "+1 Map Level", "+1 Skill Point", "+10 Crystals");
+        Assert.Equal(10, Data.iceCrystalAmount);
+        MenuClicks("Reset Crystals", "Reset Skills", "Graphics", "Time");
+        Click("_graphicsPanel/Shadows");
+        // A drag moves a slider's value.
+        GameObject.Find("_timePanel/Max FPS").GetComponent<Slider>().value = 30.5f;
+        GameObject.Find("_timePanel/Fixed Time Step").GetComponent<Slider>().value = 0.01f;
         Assert.Equal(new object[] { 0, 0, false, 30, 0.01f }, new object[] { Data.iceCrystalAmount, Data.SkillPoints,
             UnityEngine.Object.FindObjectOfType<ShadowsCameraEvents>().enabled, Application.targetFrameRate, Time.fixedDeltaTime });
-        Menu.SwitchInventory();
-        Row<DebugInventoryItem>("_inventory", "Rare Weapon").AddUpgrade(1);
-        Menu.SwitchInventoryCrystal();
-        Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon").SwitchCrystal(1);
+        MenuClicks("Items");
+        ClickRow<DebugInventoryItem>("_inventory", "Rare Weapon", "+1");
+        MenuClicks("Crystals");
+        ClickRow<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon", "Next");
         Assert.Equal("Fire Crystal", Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon"), "_crystal").text);
         Assert.True(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
-        Menu.SwitchFps();
+        MenuClicks("FPS");
         // Back to the map: the story is not over, so the map start runs again in a new scene. The level-up is
         // paid once: the reloaded scene's SaveManager copy destroys itself before its Start loads the slot.
-        Menu.AddExperience(100);
+        MenuClicks("+100 Experience");
         Host.Step(1f / 60f);
 
         // The class list skips the enum's first value; the reloaded scene's list keeps the new class
@@ -164,7 +173,7 @@ public class InventoryTests : GameTest
         Assert.Equal(GameSetup.characterClass.SwordAndShield, Data.Class);
         Assert.True(Part<GameObject>(Menu, "_fpsCounter").activeSelf);
         Assert.True(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
-        Assert.Equal(new[] { 600, 25, 1, 3, 1, 1, 100 }, new[] { Data.Gold, Data.Gems, Data.SkillPoints, Data.InfiniteLevel,
+        Assert.Equal(new[] { 1100, 105, 1, 1, 1, 1, 100 }, new[] { Data.Gold, Data.Gems, Data.SkillPoints, Data.InfiniteLevel,
             Data.MapLevel, Data.GetEquipmetLevel(Scene.Find(Type.Weapon, Rank.Rare)), Data.Experience });
         Assert.Equal((int)GameSetup.characterClass.SwordAndShield, Saved<int>("Class"));
         Assert.Equal(1, Saved<int[]>("InventoryCrystal")[Scene.Find(Type.Weapon, Rank.Standard).Id]);
@@ -186,19 +195,21 @@ public class InventoryTests : GameTest
         Click("Inventory Button");
         Assert.True(UIManager.Instance.PanelOpen);
         Assert.Equal(new[] { "Click" }, Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<AudioSource>(), source => source.clip.name));
-        Inv.Open(false);
+        Click("_container/Close");
         Assert.False(UIManager.Instance.PanelOpen);
 
+        // A friend request: its yes is the one answer (the no after it denies nothing).
+        string me = PlayFabManager.Instance.PlayFabID;
+        PlayFabServer.AddPlayer("FRIEND", "Buddy");
+        PlayFabServer.SendFriendRequest("FRIEND", me);
         Click("Multiplayer Button");
-        YesNoBox box = UnityEngine.Object.FindObjectOfType<YesNoBox>();
-        GameObject yes = Array.Find(box.GetComponentsInChildren<Button>(), button => button.name == "Yes").gameObject;
-        List<bool> answers = new List<bool>();
-        box.ShowTextBox("Accept the invite?", answers.Add);
-        Click(yes);
-        Click(yes);
-        Assert.Equal(new[] { true }, answers);
+        Host.Run(3);
+        Click("YesNoBox/Yes");
+        Click("YesNoBox/No");
+        Host.Run(3);
+        Assert.Equal(new[] { "Accepted" }, PlayFabServer.Tags(me, "FRIEND"));
 
-        Menu.SwitchFps();
+        MenuClicks("FPS");
         Host.Run(125);
         Text fps = Part<Text>(Part<GameObject>(Menu, "_fpsCounter").GetComponent<FPSCounter>(), "_text");
         Assert.Equal("16.7 ms (60 fps)", fps.text);
@@ -244,14 +255,19 @@ public class InventoryTests : GameTest
     public void ItemsOfAnotherClassAreNeitherListedNorEquipped()
     {
         StartGame();
-        Data.UpgradeEquipment(Scene.Find(Type.Shield, Rank.Mythic), 1);
+        EquipmentData shield = Scene.Find(Type.Shield, Rank.Mythic);
+        Data.UpgradeEquipment(shield, 1);
         Click("Inventory Button");
+        // The shield tab is hidden; no tab the player can click lists the shield, even showing all items.
         Assert.False(Part<GameObject[]>(Inv, "_categoryButtons")[0].activeSelf);
-        Inv.DisplayAllItems(true);
-        Category(0);
-        Assert.Single(Inv.SelectedGroup.GetComponentsInChildren<InventoryUIItem>());
+        Click("_showAllItemsButton");
+        foreach (GameObject button in Array.FindAll(Part<GameObject[]>(Inv, "_categoryButtons"), button => button.activeSelf))
+        {
+            Click(button);
+            Assert.Null(Row(shield));
+        }
 
-        Inv.EquipBestAllCategories();
+        Click(Part<Toggle>(Inv, "_bestAllCategoriesToggle").gameObject);
         Assert.Equal(-1, Data.LeftWeapon);
     }
 
@@ -267,7 +283,7 @@ public class InventoryTests : GameTest
         Data.RightWeapon = rare.Id;
         Click("Inventory Button");
 
-        Inv.OpenUpgradePanel(true);
+        Click("Upgrade");
 
         Assert.Equal(cost != "", Part<GameObject>(Inv, "_upgradePanel").activeSelf);
         Assert.Equal(cost, Part<Text>(Inv, "_upgradeCostText").text);
@@ -320,18 +336,17 @@ public class InventoryTests : GameTest
     }
 
     [Theory]
-    [InlineData(4, 1, 0, "None")]
-    [InlineData(0, -1, 0, "None")]
-    [InlineData(3, 1, 4, "Light Crystal")]
-    public void DebugCrystalRowWrapsCrystalIdsToNone(int start, int step, int expected, string label)
+    [InlineData(4, "Next", 0, "None")]
+    [InlineData(0, "Previous", 0, "None")]
+    [InlineData(3, "Next", 4, "Light Crystal")]
+    public void DebugCrystalRowWrapsCrystalIdsToNone(int start, string button, int expected, string label)
     {
         StartGame();
         EquipmentData sword = Scene.Find(Type.Weapon, Rank.Standard);
         Data.SetCrystalEquipment(sword, start);
-        Menu.SwitchMenu();
-        Menu.SwitchInventoryCrystal();
+        MenuClicks("Crystals");
 
-        Row<DebugInventoryCrystalItem>("_inventoryCrystal", sword.Name).SwitchCrystal(step);
+        ClickRow<DebugInventoryCrystalItem>("_inventoryCrystal", sword.Name, button);
 
         Assert.Equal(expected, Data.InventoryCrystals[sword.Id]);
         Assert.Equal(label, Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", sword.Name), "_crystal").text);
