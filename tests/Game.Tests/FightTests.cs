@@ -157,9 +157,7 @@ public class FightTests : GameTest
     {
         StartOnMap();
         Host.Run(80, 1f / 20f);
-        MapManager.Instance.SelectLevel(Scene.Levels[1].Info);
-        RunUntil(() => GameObject.Find("BoostPanel/Skip"));
-        Click("BoostPanel/Skip");
+        PlayLevel(0);
         Host.Run(200);
         Host.Pause(true);
 

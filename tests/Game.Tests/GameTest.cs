@@ -114,6 +114,43 @@ public abstract class GameTest : IDisposable
         Assert.True(ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler), target.name + " not shown");
     }
 
+    /// <summary>
+    /// A touch (and the mouse) at a screen position in the given phase for one frame.
+    /// </summary>
+    protected static void Touch(TouchPhase phase, Vector2 at)
+    {
+        Input.mousePosition = at;
+        Input.touches = new Touch[] { new Touch { phase = phase, position = at } };
+        Host.Step(1f / 60f);
+        Input.touches = new Touch[0];
+    }
+
+    protected static void Tap(Vector2 at)
+    {
+        Touch(TouchPhase.Began, at);
+        Touch(TouchPhase.Ended, at);
+    }
+
+    protected static MapPoint Point(int index)
+    {
+        return MapStageManager.Instance.Stages[index / 3].MapPoints[index % 3];
+    }
+
+    /// <summary>
+    /// Taps the map point (the ray hits its collider) and plays it from the level info popup.
+    /// </summary>
+    protected static void PlayLevel(int index, bool skipBoost = true)
+    {
+        Tap(Camera.main.WorldToScreenPoint(Point(index).transform.position));
+        Click("Canvas/MapInfoDisplayer/Play");
+        RunUntil(() => UFE.IsPlaying);
+        if (skipBoost)
+        {
+            Click("Canvas/BoostPanel/Skip");
+            Host.Step(1f / 60f);
+        }
+    }
+
     protected static void RunUntil(Func<bool> done, int maxFrames = 600)
     {
         for (int frame = 0; frame < maxFrames && !done(); frame++)

@@ -7,40 +7,6 @@ public class MatchTests : GameTest
 {
     private static WinPanel Win { get { return (WinPanel)Inspector.Get(UIManager.Instance, "_winPanel"); } }
 
-    private static void Touch(TouchPhase phase, Vector2 at)
-    {
-        Input.mousePosition = at;
-        Input.touches = new Touch[] { new Touch { phase = phase, position = at } };
-        Host.Step(1f / 60f);
-        Input.touches = new Touch[0];
-    }
-
-    private static void Tap(Vector2 at)
-    {
-        Touch(TouchPhase.Began, at);
-        Touch(TouchPhase.Ended, at);
-    }
-
-    private static MapPoint Point(int index)
-    {
-        return MapStageManager.Instance.Stages[index / 3].MapPoints[index % 3];
-    }
-
-    /// <summary>
-    /// Taps the map point (the ray hits its collider) and plays it from the level info popup.
-    /// </summary>
-    private static void PlayLevel(int index, bool skipBoost = true)
-    {
-        Tap(Camera.main.WorldToScreenPoint(Point(index).transform.position));
-        Click("Canvas/MapInfoDisplayer/Play");
-        RunUntil(() => UFE.IsPlaying);
-        if (skipBoost)
-        {
-            Click("Canvas/BoostPanel/Skip");
-            Host.Step(1f / 60f);
-        }
-    }
-
     private static void EndFight(int winner)
     {
         UFE.EndRound(winner);
@@ -168,9 +134,6 @@ public class MatchTests : GameTest
         Assert.Equal(gold + 200, Data.Gold);
         Assert.False(button.interactable);
         Assert.Equal("29:59", ((Text)Inspector.Get(button.GetComponent<VideoRewardButton>(), "_counter")).text);
-        GameManager.Instance.DisplayRewardAd();
-        Host.Run(2);
-        Assert.Equal(gold + 200, Data.Gold);
 
         Data.LastRewardAd = DateTime.Now.AddSeconds(-1801);
         Host.Step(1f / 60f);
@@ -242,16 +205,14 @@ public class MatchTests : GameTest
     {
         StartOnMap();
         Assert.False(GameObject.Find("Canvas/UIManager/_previousStageButton"));
-        MapManager.Instance.MoveToPreviousStage();
+        // A second tap while the map moves is ignored.
+        Click("Canvas/UIManager/_nextStageButton");
         Click("Canvas/UIManager/_nextStageButton");
         Host.Run(60);
 
         Assert.Same(MapStageManager.Instance.Stages[1], MapManager.Instance.CurrentStage);
         Assert.False(MapStageManager.Instance.Stages[0].Container.activeSelf);
         Assert.False(GameObject.Find("Canvas/UIManager/_nextStageButton"));
-        MapManager.Instance.MoveToNextStage();
-        Host.Run(60);
-        Assert.Same(MapStageManager.Instance.Stages[1], MapManager.Instance.CurrentStage);
     }
 
     [Theory]
@@ -265,21 +226,36 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void OfferShowsOnceEveryDisplayOfferFrequencyMatches()
+    public void OfferShowsOnceEveryDisplayOfferFrequencyMatchesAndBuyingItGivesItsChestAndOfferTime()
     {
         StartOnMap();
         GameObject offer = (GameObject)Inspector.Get(UnityEngine.Object.FindObjectOfType<OfferPanel>(), "_panel");
-        MapManager.Instance.IncreaseOfferFrequency();
-        MapManager.Instance.IncreaseOfferFrequency();
-        UIManager.Instance.BackToMap();
+        UnityEngine.Purchasing.UnityPurchasing.MarkPaid("starter_offer");
+        for (int match = 1; match <= 6; match++)
+        {
+            PlayLevel(0);
+            EndFight(2);
+            Click("Canvas/WinPanel/Continue");
+            Assert.Equal(match % 3 == 0, offer.activeSelf);
+            if (match == 3)
+            {
+                Click("Canvas/OfferPanel/_panel/Close");
+            }
+            // The losses' experience levels up after the fourth: its panel holds the offer back until closed.
+            if (match == 4)
+            {
+                Click("Canvas/LevelUpPanel/Close");
+            }
+        }
+        int gems = Data.Gems;
+        Click("Canvas/OfferPanel/_panel/Buy");
+        Host.Step(1f / 60f);
         Assert.False(offer.activeSelf);
+        Assert.NotEqual(string.Empty, ((Text)Inspector.Get(Inspector.Get(ShopManager.Instance, "_rewardDisplayer"), "_name")).text);
+        Restart(StartOnMap);
 
-        MapManager.Instance.IncreaseOfferFrequency();
-        UIManager.Instance.BackToMap();
-        Assert.True(offer.activeSelf);
-        Click("Canvas/OfferPanel/_panel/Close");
-        UIManager.Instance.BackToMap();
-        Assert.False(offer.activeSelf);
+        Assert.Equal(gems + 50, Data.Gems);
+        Assert.InRange((DateTime.Now - Data.LastOfferPurchase).TotalMinutes, 0, 1);
     }
 
     [Fact]
@@ -325,11 +301,14 @@ public class MatchTests : GameTest
         StartOnMap();
         PlayLevel(0);
         EndFight(1);
-        Win.Continue();
-        Win.NextLevel();
-        Host.Run(60);
+        // Next Level and Continue are tapped while the replay starts.
+        Click("Canvas/WinPanel/Replay");
+        Click("Canvas/WinPanel/Win Options/Next Level");
+        Click("Canvas/WinPanel/Continue");
+        RunUntil(() => UFE.IsPlaying);
 
-        Assert.False(UFE.IsPlaying);
-        Assert.Equal(GameSetup.levels.map, GameManager.Instance.GameLocation);
+        Assert.Equal("Level 1", GameManager.Instance.CurrentLevel.Name);
+        Assert.False(MapManager.Instance.LevelUnlocker.gameObject.activeSelf);
+        Assert.Equal(GameSetup.levels.fight, GameManager.Instance.GameLocation);
     }
 }

@@ -121,15 +121,14 @@ public class SavesTests : GameTest
     public void WinningAMapLevelLevelsUpAndThePanelShowsTheRewards()
     {
         StartOnMap();
-        MapManager.Instance.SelectLevel(Scene.Levels[0].Info);
-        RunUntil(() => UFE.IsPlaying);
+        PlayLevel(0);
         SaveManager.Data data = SaveManager.Instance.GameData;
 
         UFE.EndRound(1);
         Assert.Equal(new[] { 100, 1, 100 + 50, 5 + 1, 1 }, new[] { data.Experience, data.PlayerLevel, data.Gold, data.Gems, data.SkillPoints });
         Assert.Equal(new[] { 1, 3 }, new[] { data.MapLevel, data.LevelsData[0].Stars });
         Assert.Equal("技能点: 1", SkillTreeController.instance.skillPointCountText.text);
-        Object.FindObjectOfType<WinPanel>().Continue();
+        Click("Canvas/WinPanel/Continue");
         RunUntil(() => MapManager.Instance.LevelUpPanel.gameObject.activeSelf);
 
         Assert.Equal(new[] { "1", "2", "100", "5", "1" }, LevelUpTexts());

@@ -167,7 +167,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void UnpaidPurchaseGivesNothingAndPaidOnesGiveCurrencyChestAndOfferTime()
+    public void UnpaidPurchaseGivesNothingAndAPaidOneGivesItsCurrency()
     {
         StartOnMap();
         Click("Shop Button");
@@ -181,14 +181,9 @@ public class ShopTests : GameTest
         Click(gems.gameObject);
         Host.Step(1f / 60f);
         Assert.Equal("You got 100 Gems!", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
-        UnityPurchasing.MarkPaid("starter_offer");
-        Shop.BuyProductID("starter_offer");
-        Host.Step(1f / 60f);
-        Assert.NotEqual(string.Empty, Shown(RewardDisplay, "_name"));
         Restart(StartOnMap);
 
-        Assert.Equal(150, Data.Gems);
-        Assert.InRange((DateTime.Now - Data.LastOfferPurchase).TotalMinutes, 0, 1);
+        Assert.Equal(100, Data.Gems);
     }
 
     private static ChestReward Chest(int rankSlot, float levelChance)
