@@ -292,27 +292,27 @@ namespace UnityEngine
 
         public Color Evaluate(float time)
         {
-            Color c = Blend(colorKeys, time, k => k.time, k => k.color, (a, b, t) => Color.Lerp(a, b, t), Color.white);
+            Color c = Blend(time);
             c.a = 1f;
             return c;
         }
 
-        private static V Blend<K, V>(K[] keys, float time, Func<K, float> at, Func<K, V> val, Func<V, V, float, V> lerp, V empty)
+        private Color Blend(float time)
         {
-            if (keys == null || keys.Length == 0) return empty;
-            var sorted = new List<K>(keys);
-            sorted.Sort((a, b) => at(a).CompareTo(at(b)));
-            if (time <= at(sorted[0])) return val(sorted[0]);
+            if (colorKeys == null || colorKeys.Length == 0) return Color.white;
+            var sorted = new List<GradientColorKey>(colorKeys);
+            sorted.Sort((a, b) => a.time.CompareTo(b.time));
+            if (time <= sorted[0].time) return sorted[0].color;
             for (int i = 1; i < sorted.Count; i++)
             {
-                if (time <= at(sorted[i]))
+                if (time <= sorted[i].time)
                 {
-                    float span = at(sorted[i]) - at(sorted[i - 1]);
-                    float t = span <= 0f ? 1f : (time - at(sorted[i - 1])) / span;
-                    return lerp(val(sorted[i - 1]), val(sorted[i]), t);
+                    float span = sorted[i].time - sorted[i - 1].time;
+                    float t = span <= 0f ? 1f : (time - sorted[i - 1].time) / span;
+                    return Color.Lerp(sorted[i - 1].color, sorted[i].color, t);
                 }
             }
-            return val(sorted[sorted.Count - 1]);
+            return sorted[sorted.Count - 1].color;
         }
     }
 }
