@@ -94,6 +94,11 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
+    /// The text the message box shows.
+    /// </summary>
+    protected static string ShownMessage { get { return GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text; } }
+
+    /// <summary>
     /// Clicks the shown object at path (as GameObject.Find reads it).
     /// </summary>
     protected static void Click(string path)

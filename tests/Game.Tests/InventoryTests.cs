@@ -101,7 +101,7 @@ public class InventoryTests : GameTest
         Click("Upgrade");
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
         Click("Buy Upgrade");
-        Assert.Equal("Not enough gems to upgrade this item.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("Not enough gems to upgrade this item.", ShownMessage);
         Assert.Equal("Buy Gems", GameObject.Find("MessagesManager/_panel/_actionButton/_actionButtonText").GetComponent<Text>().text);
         Click("MessagesManager/_panel/_actionButton");
         Assert.False(Inv.Opened);

@@ -90,7 +90,7 @@ public class OnlineTests : GameTest
 
         Click(Scene.LobbyButton.gameObject);
 
-        Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("You abandoned a game while it was in progress! 5 points lost.", ShownMessage);
         Click("MessagesManager/_panel/Close");
         Assert.False(GameObject.Find("MessagesManager/_panel"));
         Assert.False(SaveManager.Instance.GameData.MultiplayerGameInProgress);

@@ -105,7 +105,7 @@ public class ShopTests : GameTest
         Click("Wooden Chest/Buy Gem");
 
         Assert.Equal(9, Data.Gems);
-        Assert.Equal("You don't have enough to buy this chest.", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("You don't have enough to buy this chest.", ShownMessage);
         Click("MessagesManager/_panel/_actionButton");
         Assert.True(((GameObject)Inspector.Get(Shop, "_iapPanel")).activeInHierarchy);
     }
@@ -180,7 +180,7 @@ public class ShopTests : GameTest
         UnityPurchasing.MarkPaid("gems_100");
         Click(gems.gameObject);
         Host.Step(1f / 60f);
-        Assert.Equal("You got 100 Gems!", GameObject.Find("MessagesManager/_panel/_messageText").GetComponent<Text>().text);
+        Assert.Equal("You got 100 Gems!", ShownMessage);
         Restart(StartOnMap);
 
         Assert.Equal(100, Data.Gems);
