@@ -562,7 +562,8 @@ public class GameManager : MonoBehaviour
             gems = save.AddCurrency(new GameSetup.Price(GameSetup.currency.Gem, LevelReward(_gameSetup.WinGems)));
         }
 
-        if (_gameSetup.TutorialLevel && _currentLevel == _gameSetup.TutorialLevel.Info)
+        bool tutorial = _gameSetup.TutorialLevel && _currentLevel == _gameSetup.TutorialLevel.Info;
+        if (tutorial)
         {
             save.GlobalData.TutorialPassed = save.GlobalData.TutorialPassed || win;
         }
@@ -591,11 +592,25 @@ public class GameManager : MonoBehaviour
         save.Save();
 
         _winPanel.Win(win, experience, gold, gems, stars, levelUp, type);
+        if (tutorial && TutorialManager.Instance)
+        {
+            StartCoroutine(continueTutorial());
+        }
         if (win && _lastLevelComic && _currentLevel.LevelId >= _gameSetup.Database.Levels.Length - 1)
         {
             GameObject strip = (GameObject)Instantiate(_lastLevelComic.Strip.LoadAsset(), _winPanel.transform.parent);
             strip.GetComponent<ComicStrip>().Setup(_lastLevelComic);
         }
+    }
+
+    /// <summary>
+    /// Resumes the tutorial on the result screen, at the step its TutorialStep adds when the
+    /// screen starts, before the screen's first frame.
+    /// </summary>
+    private IEnumerator continueTutorial()
+    {
+        yield return null;
+        TutorialManager.Instance.ContinueTutorial(0);
     }
 
     /// <summary>

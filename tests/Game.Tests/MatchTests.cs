@@ -181,10 +181,13 @@ public class MatchTests : GameTest
         Click("Canvas/Tutorial");
         Assert.Equal("Tap to attack", description.text);
         Host.Run(90);
-
-        EndFight(1);
         Click("Canvas/Tutorial/Indicator");
+        Assert.Equal("Arrow", UFE.GetPlayer1ControlsScript().currentMove.moveName);
+
+        // The result screen resumes the tutorial at the step its Continue button adds.
+        EndFight(1);
         Assert.Equal("Tap Continue", description.text);
+        Assert.True(TutorialManager.Instance.Activated);
         Host.Run(90);
         Click("Canvas/Tutorial/Indicator");
 
