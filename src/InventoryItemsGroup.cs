@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The item list of one inventory category. Setup builds an "empty" row first, then a row per
@@ -62,6 +63,12 @@ public class InventoryItemsGroup : MonoBehaviour
                 _items.Add(row);
             }
         }
+
+        // The rows share their container's toggle group, so the equipped row stays on when clicked.
+        var toggleGroup = _itemsContainer.GetComponent<ToggleGroup>();
+        _emptyRow.Toggle.group = toggleGroup;
+        for (int i = 0; i < _items.Count; i++)
+            _items[i].Toggle.group = toggleGroup;
 
         _selectedEquipment = SavedEquipment();
         if (_group == Inventory.inventoryGroup.Hair)

@@ -311,6 +311,8 @@ public partial class GameScene
         {
             Inspector.Set(inventory, template, Inspector.Prefab(Inspector.Get(inventory, template).GetType(), template));
         }
+        // The rows of one category form one toggle group.
+        ((Transform)Inspector.Get(Inspector.Get(inventory, "_groupTemplate"), "_itemsContainer")).gameObject.AddComponent<ToggleGroup>();
         Inspector.Set(inventory, "_categoryButtons", Children(inventory.transform, "Category", 6));
         foreach (string colors in new string[] { "equipment", "skin" })
         {

@@ -97,6 +97,9 @@ public class InventoryTests : GameTest
         Click("Equip Best");
         Assert.Equal(rare, Preview.RightWeapon.EquipmentData);
         Assert.Equal(new[] { true, false }, new[] { Row(rare).Toggle.isOn, Row(standard).Toggle.isOn });
+        // A click on the equipped row keeps it on.
+        Click(Row(rare).Toggle.gameObject);
+        Assert.True(Row(rare).Toggle.isOn);
 
         Click("Upgrade");
         Assert.Equal("10", Part<Text>(Inv, "_upgradeCostText").text);
