@@ -64,6 +64,12 @@ public class FileSelectionManager : MonoBehaviour
     private Text[] _slotLabels = new Text[0];
     [SerializeField]
     private GameObject _creationPanel;
+    /// <summary>
+    /// One skin colour button per colour of the larger palette, in palette order; those past the
+    /// palette of the skin colour mode are hidden.
+    /// </summary>
+    [SerializeField]
+    private GameObject[] _skinColorButtons = new GameObject[0];
 
     private int _newSlot = -1;
     private GameSetup.characterClass _class = GameSetup.characterClass.Sword;
@@ -137,6 +143,7 @@ public class FileSelectionManager : MonoBehaviour
         _hairColor = PaletteColor(setup.DefaultHairColor.BlockColorId);
         _equipmentColor = PaletteColor(setup.DefaultEquipmentColor.BlockColorId);
         _skinColor = SkinColor(setup.DefaultSkinColor.BlockColorId);
+        ShowSkinColors();
 
         _slotsPanel.SetActive(false);
         _creationPanel.SetActive(true);
@@ -182,6 +189,17 @@ public class FileSelectionManager : MonoBehaviour
     {
         _skinColorMode = mode;
         _skinColor = SkinColor(0);
+        ShowSkinColors();
+    }
+
+    private void ShowSkinColors()
+    {
+        GameSetup setup = SaveManager.Instance.Setup;
+        int colors = (_skinColorMode ? setup.ColorPickerColors : setup.ColorPickerSkinColors).Length;
+        for (int i = 0; i < _skinColorButtons.Length; i++)
+        {
+            _skinColorButtons[i].SetActive(i < colors);
+        }
     }
 
     /// <summary>

@@ -91,11 +91,13 @@ public partial class GameScene
             AddButton("Equipment Colour " + (i + 1), creation, () => files.SetEquipmentColor(colorIndex));
         }
         Inspector.Add<Toggle>("Skin Mode", creation).onValueChanged.AddListener(files.SetSkinColorMode);
-        for (int i = 0; i < Setup.ColorPickerSkinColors.Length; i++)
+        GameObject[] skinColors = new GameObject[Mathf.Max(Setup.ColorPickerColors.Length, Setup.ColorPickerSkinColors.Length)];
+        for (int i = 0; i < skinColors.Length; i++)
         {
             int colorIndex = i;
-            AddButton("Skin Colour " + (i + 1), creation, () => files.SetSkinColor(colorIndex));
+            skinColors[i] = AddButton("Skin Colour " + (i + 1), creation, () => files.SetSkinColor(colorIndex)).gameObject;
         }
+        Inspector.Set(files, "_skinColorButtons", skinColors);
         AddButton("Create", creation, files.CreateCharacter);
         AddButton("Cancel", creation, files.CancelCreation);
         creation.gameObject.SetActive(false);

@@ -87,15 +87,16 @@ public class SavesTests : GameTest
         Click("_creationPanel/Hair 2");
         Click("Hair Colour 4");
         Click("Equipment Colour 2");
+        Assert.False(GameObject.Find("Skin Colour 4"));
         Click("Skin Mode");
-        Click("Skin Colour 3");
+        Click("Skin Colour 6");
         Click("Create");
         UntilPlaying();
         SaveManager.Data second = SaveManager.Instance.GameData;
         Assert.Equal(1, SaveManager.SaveFileId);
         Assert.Equal(0, second.Gold);
         Assert.Equal(1, second.Hair);
-        Assert.Equal(new object[] { Color.blue, 3, Color.red, 1, true, Color.green, 2 }, new object[] { second.HairColor.Color, second.HairColor.ColorIndex,
+        Assert.Equal(new object[] { Color.blue, 3, Color.red, 1, true, Color.black, 5 }, new object[] { second.HairColor.Color, second.HairColor.ColorIndex,
             second.EquipmentColor[4].Color, second.EquipmentColor[0].ColorIndex, second.SkinColorMode, second.Skin.Color, second.Skin.ColorIndex });
 
         Restart(OpenWelcome);
