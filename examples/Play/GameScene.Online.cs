@@ -45,8 +45,14 @@ public partial class GameScene
         lobby.rankSlider.maxValue = 100f;
         lobby.matchmakingButton.onClick.AddListener(lobby.OnFindMatchPressed);
         AddButton(lobby.reconnect, lobby.OnRetryPressed);
+        // The nickname popup is shown by its opener and hidden by Cancel, as the lobby is.
         lobby.displayNameOKButton.onClick.AddListener(lobby.OnNicknameEntered);
-        AddButton(lobby.nicknameDisplay.gameObject, lobby.OnNickanmePressed);
+        lobby.displayNameCancelButton.onClick.AddListener(() => lobby.displayNamePanel.SetActive(false));
+        AddButton(lobby.nicknameDisplay.gameObject, () =>
+        {
+            lobby.displayNamePanel.SetActive(true);
+            lobby.OnNickanmePressed();
+        });
 
         FriendListViewer friends = Inspector.Add<FriendListViewer>("FriendListViewer", lobby.transform);
         FriendPanel row = (FriendPanel)Inspector.Prefab(typeof(FriendPanel), "Friend Row");
@@ -93,6 +99,7 @@ public partial class GameScene
         AroundPlayerToggle = Inspector.Add<Toggle>("Around Player", leaderboard.transform);
         AroundPlayerToggle.group = tabs;
         AroundPlayerToggle.onValueChanged.AddListener(leaderboard.ShowAroundPlayer);
+        AddButton("Close", leaderboard.transform, () => leaderboard.gameObject.SetActive(false));
         leaderboard.gameObject.SetActive(false);
         LeaderboardButton = Inspector.Add<Button>("Leaderboard Button", canvas.transform);
         LeaderboardButton.onClick.AddListener(() =>

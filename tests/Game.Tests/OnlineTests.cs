@@ -138,7 +138,11 @@ public class OnlineTests : GameTest
         Host.Run(2);
         Assert.True(Lobby.displayNameErrorText.gameObject.activeSelf);
         Assert.Contains("between 3 and 25 characters", Lobby.displayNameErrorText.text);
+        Click(Lobby.displayNameCancelButton.gameObject);
+        Assert.False(Lobby.displayNamePanel.activeSelf);
 
+        Click(Lobby.nicknameDisplay.gameObject);
+        Assert.False(Lobby.displayNameErrorText.gameObject.activeSelf);
         Lobby.displayNameInputField.text = "Hero";
         Click(Lobby.displayNameOKButton.gameObject);
         Host.Run(2);
@@ -390,11 +394,16 @@ public class OnlineTests : GameTest
         Assert.Equal(Color.white, rows[20].nameText.color);
         Assert.Equal(1f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition);
 
-        Scene.AroundPlayerToggle.isOn = true;
+        Click(Scene.AroundPlayerToggle.gameObject);
 
         Assert.Equal("795", rows[21].scoreText.text);
         Assert.Equal(new Color(89 / 255f, 46 / 255f, 0f), rows[21].nameText.color);
         Assert.Equal(1f - 17.5f / 23f, Scene.Leaderboard.scrollRect.verticalNormalizedPosition, 4);
+
+        // Closing it drops its rows.
+        Click("Leaderboard/Close");
+        Host.Step(1f / 60f);
+        Assert.All(rows, row => Assert.False(row));
     }
 
     // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in.
