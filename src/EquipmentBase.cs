@@ -33,10 +33,6 @@ public class EquipmentBase : MonoBehaviour
     public EquipmentSlot Armor { get { return _armor; } }
     public EquipmentSlot Accessory { get { return _accessory; } }
 
-    public Color SkinColor { get { return _skinColor; } }
-    public Color HairColor { get { return _hairColor; } }
-    public Hair Hair { get { return _hair; } }
-
     /// <summary>
     /// Initialises every slot the model has (LeftWeapon may be missing).
     /// </summary>

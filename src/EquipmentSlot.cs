@@ -17,8 +17,6 @@ public class EquipmentSlot : MonoBehaviour
 
     public EquipmentData EquipmentData { get { return _equipmentData; } }
 
-    public Color Color { get { return _color; } }
-
     /// <summary>
     /// Called by EquipmentBase.SetupSlots after the character is instantiated: the current scale
     /// becomes the unmirrored one and the slot starts empty.

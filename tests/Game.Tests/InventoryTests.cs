@@ -119,10 +119,10 @@ public class InventoryTests : GameTest
         Category(2);
         Click("Colour");
         ColorBlock("_equipmentColorBlocks", 1);
-        Assert.Equal(Color.red, Preview.Helmet.Color);
+        Assert.Equal(Color.red, Part<Color>(Preview.Helmet, "_color"));
         Category(5);
         Click(Row(Scene.HairStyles[1]).Toggle.gameObject);
-        Assert.Equal(Scene.HairStyles[1], Preview.Hair);
+        Assert.Equal(Scene.HairStyles[1], Part<Hair>(Preview, "_hair"));
 
         Inv.RotateCharacter(new PointerEventData(EventSystem.current) { delta = new Vector2(3f, 0f) });
         Host.Run(60);
@@ -309,7 +309,7 @@ public class InventoryTests : GameTest
         ColorBlock("_skinColorBlocks", 2);
 
         Color expected = skinMode ? Color.green : Scene.Setup.ColorPickerSkinColors[2];
-        Assert.Equal(new object[] { skinMode, 2, expected, expected }, new object[] { Data.SkinColorMode, Data.Skin.ColorIndex, Data.Skin.Color, Preview.SkinColor });
+        Assert.Equal(new object[] { skinMode, 2, expected, expected }, new object[] { Data.SkinColorMode, Data.Skin.ColorIndex, Data.Skin.Color, Part<Color>(Preview, "_skinColor") });
     }
 
     // Opening a slot's picker moves its slider to the slot's value and sets the picker from the
@@ -335,7 +335,7 @@ public class InventoryTests : GameTest
         Host.Step(1f / 60f);
 
         Assert.Equal(new object[] { 0.25f, helmet, helmet, Color.white }, new object[] { Part<Slider>(Inv, "_color2Slider").value,
-            Data.EquipmentColor[0].Color, Preview.Helmet.Color, Preview.Armor.Color });
+            Data.EquipmentColor[0].Color, Part<Color>(Preview.Helmet, "_color"), Part<Color>(Preview.Armor, "_color") });
     }
 
     [Theory]

@@ -160,8 +160,8 @@ public class OnlineTests : GameTest
         Assert.Equal("Castle", UFE.GetStage().stageName);
         Assert.Equal(GameSetup.characterClass.Mage, Fighter(1).Class);
         Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic), Fighter(1).Armor.EquipmentData);
-        Assert.Equal(new Color(0f, 0.5f, 1f), Fighter(1).Armor.Color);
-        Assert.Equal(new Color(0.5f, 0.25f, 0f), Fighter(1).SkinColor);
+        Assert.Equal(new Color(0f, 0.5f, 1f), Inspector.Get(Fighter(1).Armor, "_color"));
+        Assert.Equal(new Color(0.5f, 0.25f, 0f), Inspector.Get(Fighter(1), "_skinColor"));
         Assert.Equal(SaveManager.Instance.GameData.Class, Fighter(2).Class);
         Assert.True(SaveManager.Instance.GameData.MultiplayerGameInProgress);
     }
@@ -212,7 +212,7 @@ public class OnlineTests : GameTest
         Click(Lobby.matchmakingButton.gameObject);
         RunUntil(MultiplayerStarted);
 
-        Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Fighter(1).Armor.Color);
+        Assert.Equal(Scene.Find(EquipmentData.type.Armor, EquipmentData.rank.Epic).DefaultColor, Inspector.Get(Fighter(1).Armor, "_color"));
     }
 
     // Job 17: a friend request is answered from the lobby; the list is polled and the row follows, online while the friend is connected.
