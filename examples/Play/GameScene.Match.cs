@@ -122,8 +122,14 @@ public partial class GameScene
         Inspector.Set(SceneGameManager, "_lastLevelComic", EndingComic);
 
         // The tutorial overlay of the tutorial fight: tap to start, then the attack button, which
-        // plays the player's arrow as the fighting engine's touch button would.
-        Button attack = AddButton("Attack Button", canvas.transform, () => UFE.PlayMove(1, "Arrow"));
+        // plays the player's arrow in a fight as the fighting engine's touch button would.
+        Button attack = AddButton("Attack Button", canvas.transform, () =>
+        {
+            if (UFE.IsPlaying)
+            {
+                UFE.PlayMove(1, "Arrow");
+            }
+        });
         GameObject overlay = new GameObject("Tutorial");
         overlay.SetActive(false);
         overlay.transform.SetParent(canvas.transform);
