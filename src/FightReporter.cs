@@ -43,6 +43,7 @@ public class FightReporter : MonoBehaviour
     private int _player2Wins;
 
     private float _simulationTime;
+    private int _matchStrenght;
 
     // Use this for initialization
     void Start()
@@ -61,12 +62,19 @@ public class FightReporter : MonoBehaviour
         SetupNewMatch();
     }
 
+    void OnDestroy()
+    {
+        // The event is static, so the handler goes with the reporter.
+        UFE.OnGameEnds -= UFE_OnGameEnds;
+    }
+
     public void SetupNewMatch()
     {
         GameManager.Instance.CustomEquipment = _player1.Equipment;
         // These generated upgrades are given both to player 2 in the map info and to player 1 as
         // CustomUpgrade, so both fight at the same strength.
         StatsUpgrade playerUpgrades = GameManager.Instance.GameSetup.GenerateStats(_currentStrenght);
+        _matchStrenght = _currentStrenght;
         Hair randomHair = GameManager.Instance.GameSetup.Database.HairStyles[UnityEngine.Random.Range(0, GameManager.Instance.GameSetup.Database.HairStyles.Length)];
 
         MapPoint.MapPointInfo mapPointInfo = new MapPoint.MapPointInfo(
@@ -115,8 +123,8 @@ public class FightReporter : MonoBehaviour
         // strength goes up after rounds 6, 11, 16 and so on.
         if (_currentRoundLoop > _roundsGrowth)
         {
-            // The growth is applied before RoundEnd logs, so the logged strength belongs to the
-            // next match.
+            // The growth is applied before RoundEnd sets up the next match; RoundEnd logs the
+            // strength the ended match was fought at.
             _currentStrenght += _strenghtGrowth;
             _currentRoundLoop = 1;
         }
@@ -179,7 +187,7 @@ public class FightReporter : MonoBehaviour
         }
 
         System.IO.File.AppendAllText(_reportOutputPath + _fileName, "Round " + _currentRound + " winner: " + winnerSettings.Name
-         + " (Strenght " + _currentStrenght + ")\n");
+         + " (Strenght " + _matchStrenght + ")\n");
 
         UFE.EndGame(true);
 
@@ -198,10 +206,9 @@ public class FightReporter : MonoBehaviour
         UFE.StartGame(false);
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
-        // Counts real seconds whatever the game speed, but it adds once per physics step rather
-        // than once per frame.
+        // Counts real seconds whatever the game speed, once per frame.
         _simulationTime += Time.unscaledDeltaTime;
     }
 

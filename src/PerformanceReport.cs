@@ -240,6 +240,9 @@ public class PerformanceReport : MonoBehaviour
 
         foreach (KeyValuePair<string, ReportData> report in _reports)
         {
+            // A report with no samples yet has a zero average, which would halve the groups'.
+            if (report.Value.FpsData.AverageFps == 0) continue;
+
             FpsGroup qualityGroup = null;
             FpsGroup specialGroup = null;
 

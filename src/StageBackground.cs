@@ -56,7 +56,7 @@ public class StageBackground : MonoBehaviour
         // If the camera moves 4 units right and _movement.x is 0.5, the background moves 2 units
         // right of its start. z is always set to _zOffset.
         Vector3 offset = _camera.position - _cameraStart;
-        _transform.position = new Vector3(offset.x * _movement.x, offset.y * _movement.y, _zOffset);
+        _transform.position = new Vector3(_cameraStart.x + offset.x * _movement.x, _cameraStart.y + offset.y * _movement.y, _zOffset);
         _transform.Translate(_offset);
     }
 }

@@ -32,12 +32,13 @@ public class FightTests : GameTest
         StartBossFight();
         Color ambient = RenderSettings.ambientLight;
 
-        // Backgrounds take the camera's place 2 s in, then follow it by their parallax factors.
+        // Backgrounds take the camera's place 2 s in, then follow it from there by their parallax factors.
+        GameManager.Instance.Camera.transform.position = new Vector3(10f, 2f, -10f);
         Host.Run(130);
         GameManager.Instance.Camera.transform.position += new Vector3(4f, 1f, 0f);
         Host.Step(1f / 60f);
-        AssertNear(new Vector3(4f, 9f, 60f), GameObject.Find("Forest Stage(Clone)/Sky").transform.position);
-        AssertNear(new Vector3(2f, 2.2f, 30f), GameObject.Find("Forest Stage(Clone)/Hills").transform.position);
+        AssertNear(new Vector3(14f, 11f, 60f), GameObject.Find("Forest Stage(Clone)/Sky").transform.position);
+        AssertNear(new Vector3(12f, 4.2f, 30f), GameObject.Find("Forest Stage(Clone)/Hills").transform.position);
 
         // Lightning flashes for 0.2 s and gives the ambient light back.
         RunUntil(() => RenderSettings.ambientLight != ambient, 300);
@@ -73,7 +74,8 @@ public class FightTests : GameTest
             Host.Step(1f / 60f);
             low = Math.Min(low, boss.transform.position.y);
             high = Math.Max(high, boss.transform.position.y);
-            Assert.Equal(0f, boss.GetComponentInChildren<CharacterShadow>().transform.position.y, 3);
+            Vector3 at = boss.transform.position;
+            AssertNear(new Vector3(at.x, 0f, at.z), boss.GetComponentInChildren<CharacterShadow>().transform.position);
             Assert.Equal(0.05f, boss.GetComponentInChildren<ForceGround>().transform.position.y, 3);
         }
         Assert.True(high - low > 0.5f, "the boss did not fly: " + low + ".." + high);
@@ -240,7 +242,7 @@ public class FightTests : GameTest
         RunUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Winner:"), 1500);
 
         int[] logged = File.ReadAllLines(file).Take(5).Select(line => int.Parse(line.Substring(line.IndexOf("Strenght ") + 9).TrimEnd(')'))).ToArray();
-        Assert.Equal(new[] { 1000, 1000, 1500, 1500, 2000 }, logged);
+        Assert.Equal(new[] { 1000, 1000, 1000, 1500, 1500 }, logged);
     }
 
     [Theory]
