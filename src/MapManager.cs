@@ -443,10 +443,10 @@ public class MapManager : MonoBehaviour
         UIManager.Instance.RefreshMapUI();
     }
     /// <summary>
-    /// Only activates the new stage. The previous container stays active, so this is meant for the
-    /// start-up call where every stage is already hidden.
+    /// Hides the stage shown and activates the new one at once, with no fade.
     /// </summary>
     private void TransitionToLevel(MapStageManager.Stage mapstage, int stageId, MapPoint mappoint) {
+        CurrentStage.Container.SetActive(false);
         mapstage.Container.SetActive(true);
 
         Transform camera = GameManager.Instance.Camera.transform;
@@ -496,9 +496,8 @@ public class MapManager : MonoBehaviour
 
         Drag(Vector2.zero, true);
 
-        // Release with zero drag resets input to None next Update, and a tap within 5 pixels of
-        // the old press point still fires there.
-        _input = inputState.Release;
+        // Input starts over, so the old press point is not taken for a tap on the new stage.
+        _input = inputState.None;
 
         UIManager.Instance.RefreshMapUI();
     }

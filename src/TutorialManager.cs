@@ -372,9 +372,9 @@ public class TutorialManager : MonoBehaviour, IPointerClickHandler
 
 		public void AddNextStep(TargetType step)
 		{
-			// Inserts at the current index, so the new step lands before the shown one and that
-			// one is shown again on the next Next.
-			_targets.Insert(_targetsIndex, step);
+			// Inserts right after the shown step (first, before the tutorial has begun), so the
+			// next Next shows it.
+			_targets.Insert(_targetsIndex + 1, step);
 		}
 
 		public void AddLastStep(TargetType step)
@@ -402,10 +402,9 @@ public class TutorialManager : MonoBehaviour, IPointerClickHandler
 		
 			_targetsIndex++;
 
-			_onContinue.Invoke(this);
-
 			if (_targetsIndex < _targets.Count)
 			{
+				_onContinue.Invoke(this);
 				var target = _targets[_targetsIndex];
 				TutorialManager.Instance.SetTarget(target);
 			} else

@@ -168,10 +168,11 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
 
             if (result)
                 tutorial.Next();	
-        } else
+        } else if (!_executable || !_target)
         {
-            // A click that is not forwarded, including one made during the move, still advances
-            // the step after raising the event.
+            // A click on a step that fires no target, including one made during the move, still
+            // advances the step after raising the event. An executable step ignores clicks
+            // until the move ends.
             _manager.OnNextStepNonExecutable.Invoke();
             _manager.CurrentTutorial.Next();
         }

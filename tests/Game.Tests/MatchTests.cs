@@ -84,6 +84,13 @@ public class MatchTests : GameTest
         Assert.Equal(2, Data.MapLevel);
         Assert.True(MapManager.Instance.LevelUnlocker.gameObject.activeSelf);
         Assert.False(((GameObject)Inspector.Get(Point(2), "_lockedDisplay")).activeSelf);
+
+        // The level unlocked by the stage's last level lies on the next stage, which replaces this one.
+        PlayLevel(2);
+        EndFight(1);
+        Click("Canvas/WinPanel/Continue");
+        Host.Run(10);
+        Assert.Equal(new[] { false, true }, new[] { MapStageManager.Instance.Stages[0].Container.activeSelf, MapStageManager.Instance.Stages[1].Container.activeSelf });
     }
 
     [Fact]
@@ -180,6 +187,9 @@ public class MatchTests : GameTest
         Assert.Equal("Defeat the enemy! Tap to start.", description.text);
         Click("Canvas/Tutorial");
         Assert.Equal("Tap to attack", description.text);
+        // A tap while the indicator still moves to the button is ignored.
+        Click("Canvas/Tutorial/Indicator");
+        Assert.Equal(new object[] { true, null }, new object[] { TutorialManager.Instance.Activated, UFE.GetPlayer1ControlsScript().currentMove });
         Host.Run(90);
         Click("Canvas/Tutorial/Indicator");
         Assert.Equal("Arrow", UFE.GetPlayer1ControlsScript().currentMove.moveName);
@@ -201,6 +211,15 @@ public class MatchTests : GameTest
         Click("Canvas/LevelUpPanel/Close");
         RunUntil(() => UFE.IsPlaying);
         Assert.Equal("Hopeless Boss", GameManager.Instance.CurrentLevel.Name);
+    }
+
+    [Fact]
+    public void AStepAddedToTheRunningTutorialIsShownNext()
+    {
+        StartGame();
+        TutorialManager.Instance.CurrentTutorial.AddNextStep(new TutorialManager.Tutorial.TargetType(null, 1f, "Watch out", TutorialManager.Tutorial.TargetType.descriptionPosition.Top, false));
+        Click("Canvas/Tutorial");
+        Assert.Equal("Watch out", ((Text)Inspector.Get(TutorialManager.Instance, "_description")).text);
     }
 
     [Fact]
