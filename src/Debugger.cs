@@ -346,7 +346,8 @@ public class Debugger : MonoBehaviour
 
     public void DisplayParticles(bool display)
     {
-        var meshes = FindObjectsOfType<ParticleSystem>();
+        // Inactive ones too, so the particles hidden here are found to be shown again.
+        var meshes = FindObjectsOfType<ParticleSystem>(true);
         for (int i = 0; i < meshes.Length; i++)
         {
             meshes[i].gameObject.SetActive(display);

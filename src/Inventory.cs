@@ -317,8 +317,7 @@ public class Inventory : MonoBehaviour {
 					if (!crystal.WeaponParticles.AssetEmpty) {
 						var particles = (GameObject)crystal.WeaponParticles.LoadAsset ();
 						var offset = crystal.ParticlesOffset;
-						// Archers use a different particle offset. SetEquipment below always uses
-						// ParticlesOffset, so the two paths can differ for bows.
+						// Archers use a different particle offset, as in SetEquipment below.
 						if (_character.Class == GameSetup.characterClass.Archer)
 							offset = crystal.ParticlesOffsetBowClass;
 
@@ -453,7 +452,7 @@ public class Inventory : MonoBehaviour {
 
 				if (crystal && !crystal.WeaponParticles.AssetEmpty) {
 					var particles = (GameObject)crystal.WeaponParticles.LoadAsset ();
-					_character.RightWeapon.Attach (particles, crystal.ParticlesOffset);
+					_character.RightWeapon.Attach (particles, _character.Class == GameSetup.characterClass.Archer ? crystal.ParticlesOffsetBowClass : crystal.ParticlesOffset);
 				}
 			} else {
 				_character.RightWeapon.Unequip ();
@@ -865,7 +864,8 @@ public class Inventory : MonoBehaviour {
 
 	public void SetDefaultColor () {
 		if (_selectedEquipmentGroup == 5) {
-			SetColor (GameManager.Instance.GameSetup.DefaultHairColor.BlockColorId);
+			int colorIndex = GameManager.Instance.GameSetup.DefaultHairColor.BlockColorId;
+			SetColor (colorIndex, GameManager.Instance.GameSetup.ColorPickerColorList [colorIndex]);
 		} else {
 			// Needs a selected equipment item; outside the hair group, a null selection throws
 			// here.

@@ -20,21 +20,24 @@ public class YesNoBox : MonoBehaviour {
     public void AnswerYes()
     {
         GetComponent<Animator>().ResetTrigger("Open");
-        if (onReply != null)
-        {
-            onReply(true);
-        }
-        // The callback is cleared so a second press does not answer twice.
+        Action<bool> reply = onReply;
+        // The callback is cleared first so a second press does not answer twice, and a reply
+        // that asks again keeps its new callback.
         onReply = null;
+        if (reply != null)
+        {
+            reply(true);
+        }
     }
 
     public void AnswerNo()
     {
         GetComponent<Animator>().ResetTrigger("Open");
-        if (onReply != null)
-        {
-            onReply(false);
-        }
+        Action<bool> reply = onReply;
         onReply = null;
+        if (reply != null)
+        {
+            reply(false);
+        }
     }
 }

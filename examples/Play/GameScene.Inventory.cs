@@ -14,7 +14,9 @@ public partial class GameScene
     partial void CreateInventoryAssets()
     {
         // The fire crystal lights the weapon that carries it.
-        Inspector.Set(Crystals[0], "_weaponParticles", Inspector.Set(new ResourceAsset(), "_asset", Host.CreatePrefab("Fire Particles")));
+        GameObject fireParticles = Host.CreatePrefab("Fire Particles");
+        fireParticles.AddComponent<ParticleSystem>();
+        Inspector.Set(Crystals[0], "_weaponParticles", Inspector.Set(new ResourceAsset(), "_asset", fireParticles));
     }
 
     partial void BuildInventoryScreens(Canvas canvas)

@@ -99,20 +99,26 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (T found in FindAll<T>()) return found;
+            foreach (T found in FindAll<T>(false)) return found;
             return null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return new List<T>(FindAll<T>()).ToArray();
+            return FindObjectsOfType<T>(false);
         }
 
-        private static IEnumerable<T> FindAll<T>() where T : Object
+        /// <summary>With includeInactive, objects of inactive GameObjects too (never assets).</summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            return new List<T>(FindAll<T>(includeInactive)).ToArray();
+        }
+
+        private static IEnumerable<T> FindAll<T>(bool includeInactive) where T : Object
         {
             foreach (GameObject go in Host.s_Objects.ToArray())
             {
-                if (!go.IsLive || !go.activeInHierarchy) continue;
+                if (!go.IsLive || !includeInactive && !go.activeInHierarchy) continue;
                 if (go is T) yield return (T)(Object)go;
                 foreach (Component c in go.m_Components.ToArray())
                 {

@@ -123,6 +123,11 @@ public class InventoryTests : GameTest
         Category(5);
         Click(Row(Scene.HairStyles[1]).Toggle.gameObject);
         Assert.Equal(Scene.HairStyles[1], Part<Hair>(Preview, "_hair"));
+        Click("Colour");
+        ColorBlock("_equipmentColorBlocks", 3);
+        Assert.Equal(Color.blue, Part<Color>(Preview, "_hairColor"));
+        Click("Default Colour");
+        Assert.Equal(Color.white, Part<Color>(Preview, "_hairColor"));
 
         Inv.RotateCharacter(new PointerEventData(EventSystem.current) { delta = new Vector2(3f, 0f) });
         Host.Run(60);
@@ -153,6 +158,11 @@ public class InventoryTests : GameTest
         MenuClicks("Crystals");
         ClickRow<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon", "Next");
         Assert.Equal("Fire Crystal", Part<Text>(Row<DebugInventoryCrystalItem>("_inventoryCrystal", "Standard Weapon"), "_crystal").text);
+        Assert.True(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
+        // Hidden particles are shown again.
+        Click("_graphicsPanel/Particles");
+        Assert.False(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
+        Click("_graphicsPanel/Particles");
         Assert.True(GameObject.Find(Preview.name + "/_rightWeapon/Fire Particles(Clone)"));
         MenuClicks("FPS");
         // Back to the map: the story is not over, so the map start runs again in a new scene. The level-up is
@@ -211,6 +221,13 @@ public class InventoryTests : GameTest
         Click("YesNoBox/No");
         Host.Run(3);
         Assert.Equal(new[] { "Accepted" }, PlayFabServer.Tags(me, "FRIEND"));
+        // A reply that asks again gets the next answer.
+        YesNoBox box = GameObject.Find("YesNoBox").GetComponent<YesNoBox>();
+        bool? again = null;
+        box.ShowTextBox("Sure?", sure => box.ShowTextBox("Really?", really => again = really));
+        Click("YesNoBox/Yes");
+        Click("YesNoBox/No");
+        Assert.False(again);
 
         MenuClicks("FPS");
         Host.Run(125);
