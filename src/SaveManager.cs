@@ -1702,7 +1702,7 @@ public class SaveManager : MonoBehaviour
             _currentSaveFrequency = 0;
         }
 
-        // Calls inside the throttle window are merged into one pending write that FixedUpdate
+        // Calls inside the throttle window are merged into one pending write that Update
         // makes later.
         if (_currentSaveFrequency > 0)
         {
@@ -1833,6 +1833,7 @@ public class SaveManager : MonoBehaviour
                 }
             }
         }
+        _data.Hair = hairId;
         ES2.Save(hairId, PathTag + _hairPath);
 
         ColorSettings newColor = new ColorSettings(hairColor.Color, hairColor.ColorIndex);
@@ -2021,10 +2022,10 @@ public class SaveManager : MonoBehaviour
 
     #region TOOLS
 
-    private void FixedUpdate()
+    private void Update()
     {
-        // Counts unscaled time so the throttle keeps running while Time.timeScale is 0, for
-        // example when the game is paused.
+        // Counts unscaled time each frame so the throttle keeps running while Time.timeScale is
+        // 0, for example when the game is paused.
         if (_currentSaveFrequency > 0)
         {
             _currentSaveFrequency -= Time.unscaledDeltaTime;

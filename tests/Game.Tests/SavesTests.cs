@@ -283,6 +283,17 @@ public class SavesTests : GameTest
         Assert.False(File.Exists(SlotFile(3)));
     }
 
+    // The looks the customization saves stay in the loaded data, so the next full save keeps them.
+    [Fact]
+    public void CustomizationIsKeptByTheNextFullSave()
+    {
+        StartGame();
+        FileSelectionManager.ColorData white = new FileSelectionManager.ColorData(Color.white, 0);
+        SaveManager.Instance.SaveCustomization(Scene.HairStyles[1], white, white, white, white, white, white, white);
+        Host.Quit();
+        Assert.Equal(1, FileInt("Hair"));
+    }
+
     // A slot written by the file selection holds a few tags; the rest load as defaults (the
     // class's default equipment owned at level 1), and inventories are sized to the database.
     [Fact]
