@@ -22,6 +22,15 @@ public class LanDiscoveryClient : MonoBehaviour {
             Debug.Log(ex.Message);
         }
     }
+    // Closing the socket frees remotePort for a later client. receiver is cleared first, so the
+    // receive that the close ends stops at the check in ReceiveData.
+    protected void OnDestroy() {
+        UdpClient closing = receiver;
+        receiver = null;
+        if (closing != null) {
+            closing.Close();
+        }
+    }
     protected void ReceiveData(IAsyncResult result) {
         if (receiver == null) {
             return;

@@ -20,6 +20,13 @@ public class LanDiscoveryServer : MonoBehaviour {
         InvokeRepeating("SendData", 0, timeBetweenBroadcasts);
     }
 
+    // Closing the socket frees localPort, so a later server (after a scene reload, say) can bind it.
+    protected virtual void OnDestroy() {
+        if (sender != null) {
+            sender.Close();
+        }
+    }
+
     protected virtual void SendData() {
         byte[] data = new byte[0];
         sender.Send(data, data.Length);

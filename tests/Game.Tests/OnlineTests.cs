@@ -406,7 +406,7 @@ public class OnlineTests : GameTest
         Assert.All(rows, row => Assert.False(row));
     }
 
-    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in.
+    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in; destroyed, both free their ports.
     [Fact]
     public void LanServerPacketsReachTheClient()
     {
@@ -431,5 +431,11 @@ public class OnlineTests : GameTest
             Thread.Sleep(100);
         }
         Assert.False(receiver.Poll(0, SelectMode.SelectRead), "a packet waits unread");
+
+        UnityEngine.Object.Destroy(Scene.LanServer.gameObject);
+        UnityEngine.Object.Destroy(Scene.LanClient.gameObject);
+        Host.Step(1f / 60f);
+        new UdpClient(1234).Close();
+        new UdpClient(Scene.LanClient.remotePort).Close();
     }
 }
