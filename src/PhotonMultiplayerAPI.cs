@@ -500,14 +500,15 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        // During an invite, the other player leaving counts as a rejection and returns to the
-        // player's own lobby; in other games it ends the session.
+        // During an invite, the other player leaving counts as a rejection and the player leaves the
+        // room, back to the master server, where OnConnectedToMaster joins the player's own lobby;
+        // in other games it ends the session.
         if (gameType == GameType.Inviting || gameType == GameType.Invited)
         {
             if (onInviteRejected != null)
                 onInviteRejected();
 
-            JoinIndividualLobby();
+            PhotonNetwork.LeaveRoom();
         }
         else
         {

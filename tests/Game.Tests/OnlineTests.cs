@@ -248,9 +248,11 @@ public class OnlineTests : GameTest
         Host.Run(150);
     }
 
-    // Job 17: the player invites a friend; the friend's refusal frees the invite buttons.
-    [Fact]
-    public void InvitedFriendRefusesAndTheInviterIsTold()
+    // Job 17: the player invites a friend; the friend's refusal, or leaving, frees the invite buttons and returns the player to their lobby.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void InvitedFriendRefusesOrLeavesAndTheInviterIsTold(bool leaves)
     {
         OpenLobby();
         PhotonRemotePeer friend = Rival("F1");
@@ -263,9 +265,11 @@ public class OnlineTests : GameTest
         Assert.Equal(("INVITE", false), (Row("F2").inviteButtonText.text, Row("F2").inviteButton.interactable));
         Assert.True(friend.JoinRandomRoom(new TypedLobby("F1", LobbyType.Default)));
 
-        friend.SetRoomProperties(new Hashtable { { "Invite", false } });
+        if (leaves) friend.Leave();
+        else friend.SetRoomProperties(new Hashtable { { "Invite", false } });
 
         Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
         Assert.Equal(("INVITE", true), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
         Assert.True(Row("F2").inviteButton.interactable);
         Assert.False(MultiplayerStarted());
