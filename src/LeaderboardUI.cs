@@ -182,9 +182,9 @@ public class LeaderboardUI : MonoBehaviour
             LeaderboardEntry entry = entries[i];
             var playerResult = playersToShow[i];
 
-            // The rank shown is the position in this list, so in the around-player view it starts
-            // at 1 rather than the player's real position.
-            entry.nameText.text = (i + 1) + ". " + playerResult.DisplayName;
+            // The rank shown is the player's place on the whole board (Position counts from 0), so
+            // the around-player view shows real ranks too.
+            entry.nameText.text = (playerResult.Position + 1) + ". " + playerResult.DisplayName;
             entry.scoreText.text = playerResult.StatValue.ToString();
             entries[i].gameObject.SetActive(true);
             if (playerResult.PlayFabId == PlayFabManager.Instance.PlayFabID)

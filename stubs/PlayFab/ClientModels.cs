@@ -40,7 +40,8 @@ namespace PlayFab.ClientModels
     /// <summary>Around the signed-in player.</summary>
     public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int StatValue; }
+    /// <summary>Position: the place on the whole board, from 0.</summary>
+    public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int StatValue; public int Position; }
 
     public class GetPhotonAuthenticationTokenRequest { public string PhotonApplicationId; }
     public class GetPhotonAuthenticationTokenResult { public string PhotonCustomAuthenticationToken; }

@@ -188,6 +188,7 @@ namespace PlayFab
             {
                 board.Add(new PlayerLeaderboardEntry { PlayFabId = included.Id, DisplayName = included.DisplayName, StatValue = 0 });
             }
+            for (int i = 0; i < board.Count; i++) board[i].Position = i;
             return board;
         }
 

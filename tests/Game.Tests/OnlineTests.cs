@@ -410,6 +410,24 @@ public class OnlineTests : GameTest
         Assert.All(rows, row => Assert.False(row));
     }
 
+    // Job 20: past the top hundred, the around-player rows show their places on the whole board.
+    [Fact]
+    public void AroundPlayerRowsShowTheirRanksOnTheWholeBoard()
+    {
+        StartGame();
+        for (int i = 0; i < 150; i++)
+        {
+            PlayFabServer.AddPlayer("P" + i, "Player " + i);
+            PlayFabServer.SetStatistic("P" + i, "Points", 1000 - i);
+        }
+
+        Click(Scene.LeaderboardButton.gameObject);
+        Host.Run(2);
+        Click(Scene.AroundPlayerToggle.gameObject);
+
+        Assert.Equal("52. Player 51", Scene.Leaderboard.contentPanel.GetComponentsInChildren<LeaderboardEntry>().First(e => e.gameObject.activeSelf).nameText.text);
+    }
+
     // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in; destroyed, both free their ports.
     [Fact]
     public void LanServerPacketsReachTheClient()
