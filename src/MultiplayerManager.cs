@@ -225,8 +225,8 @@ public class MultiplayerManager : MonoBehaviour {
 		Debug.Log ("RETRY");
 		if (!PlayFabManager.Instance.IsLoggedInPlayfab)
 		{
-			// Subscribed on every retry that reaches here; the handlers below unsubscribe only the
-			// PlayFab events, not the Photon ones added further down.
+			// Subscribed on every retry that reaches here; the handlers below unsubscribe these and
+			// the Photon ones added further down.
 			PlayFabManager.Instance.onProgressConnected += OnProgressConnected;
 			PlayFabManager.Instance.onProgressFailedToConnect  += OnProgressFailedToConnect;
 			if (PlayFabManager.Instance.IsLoggingInPlayfab || PlayFabManager.Instance.IsLoggingInSocial)
@@ -355,6 +355,8 @@ public class MultiplayerManager : MonoBehaviour {
 	{
 		PlayFabManager.Instance.onProgressConnected -= OnProgressConnected;
 		PlayFabManager.Instance.onProgressFailedToConnect  -= OnProgressFailedToConnect;
+		PhotonMultiplayerAPI.Instance.onProgressConnected -= OnProgressConnected;
+		PhotonMultiplayerAPI.Instance.onProgressFailedToConnect  -= OnProgressFailedToConnect;
 		ShowDisconnected();
 	}
 
@@ -362,6 +364,8 @@ public class MultiplayerManager : MonoBehaviour {
 	{
 		PlayFabManager.Instance.onProgressConnected -= OnProgressConnected;
 		PlayFabManager.Instance.onProgressFailedToConnect  -= OnProgressFailedToConnect;
+		PhotonMultiplayerAPI.Instance.onProgressConnected -= OnProgressConnected;
+		PhotonMultiplayerAPI.Instance.onProgressFailedToConnect  -= OnProgressFailedToConnect;
 		OnRetryPressed();
 	}
 
