@@ -300,11 +300,14 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
     {
         Debug.Log("OnConnectedToMaster");
 
-        // Disconnect was requested while the connection was still being made.
+        // Disconnect was requested while the connection was still being made: nothing more is
+        // done on the closing client.
         if (killASAP)
         {
             PhotonNetwork.Disconnect();
             killASAP = false;
+            IsConnecting = false;
+            return;
         }
 
         IsConnecting = false;
@@ -435,6 +438,7 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
             PhotonNetwork.room.IsOpen = false;
             if (gameType == GameType.Ranked)
             {
+                isMatchmaking = false;
                 RaiseOnPlayerConnectedToServer(new NetworkPlayer());
             }
             else
