@@ -56,12 +56,12 @@ public class LeaderboardUI : MonoBehaviour
             // The prefab lives in the scene as a template and stays hidden except while being
             // cloned.
             entryPrefab.gameObject.SetActive(false);
-            global.isOn = true;
-            leaderboardType = LeaderboardType.Global;
             // Both flags reset so Show waits for fresh results of both requests before drawing
-            // anything.
+            // anything, also when the toggle below fires.
             fetchedGlobal = false;
             fetchedPlayer = false;
+            global.isOn = true;
+            leaderboardType = LeaderboardType.Global;
 
             StartCoroutine(WaitUntilLoggdInAndGetDataCr());
         }
