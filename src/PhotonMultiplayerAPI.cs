@@ -300,11 +300,14 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
     {
         Debug.Log("OnConnectedToMaster");
 
-        // Disconnect was requested while the connection was still being made.
+        // Disconnect was requested while the connection was still being made: nothing more is
+        // done on the closing client.
         if (killASAP)
         {
             PhotonNetwork.Disconnect();
             killASAP = false;
+            IsConnecting = false;
+            return;
         }
 
         IsConnecting = false;
@@ -435,6 +438,7 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
             PhotonNetwork.room.IsOpen = false;
             if (gameType == GameType.Ranked)
             {
+                isMatchmaking = false;
                 RaiseOnPlayerConnectedToServer(new NetworkPlayer());
             }
             else
@@ -500,14 +504,15 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        // During an invite, the other player leaving counts as a rejection and returns to the
-        // player's own lobby; in other games it ends the session.
+        // During an invite, the other player leaving counts as a rejection and the player leaves the
+        // room, back to the master server, where OnConnectedToMaster joins the player's own lobby;
+        // in other games it ends the session.
         if (gameType == GameType.Inviting || gameType == GameType.Invited)
         {
             if (onInviteRejected != null)
                 onInviteRejected();
 
-            JoinIndividualLobby();
+            PhotonNetwork.LeaveRoom();
         }
         else
         {

@@ -248,9 +248,11 @@ public class OnlineTests : GameTest
         Host.Run(150);
     }
 
-    // Job 17: the player invites a friend; the friend's refusal frees the invite buttons.
-    [Fact]
-    public void InvitedFriendRefusesAndTheInviterIsTold()
+    // Job 17: the player invites a friend; the friend's refusal, or leaving, frees the invite buttons and returns the player to their lobby.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void InvitedFriendRefusesOrLeavesAndTheInviterIsTold(bool leaves)
     {
         OpenLobby();
         PhotonRemotePeer friend = Rival("F1");
@@ -263,9 +265,11 @@ public class OnlineTests : GameTest
         Assert.Equal(("INVITE", false), (Row("F2").inviteButtonText.text, Row("F2").inviteButton.interactable));
         Assert.True(friend.JoinRandomRoom(new TypedLobby("F1", LobbyType.Default)));
 
-        friend.SetRoomProperties(new Hashtable { { "Invite", false } });
+        if (leaves) friend.Leave();
+        else friend.SetRoomProperties(new Hashtable { { "Invite", false } });
 
         Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
         Assert.Equal(("INVITE", true), (Row("F1").inviteButtonText.text, Row("F1").inviteButton.interactable));
         Assert.True(Row("F2").inviteButton.interactable);
         Assert.False(MultiplayerStarted());
@@ -406,7 +410,25 @@ public class OnlineTests : GameTest
         Assert.All(rows, row => Assert.False(row));
     }
 
-    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in.
+    // Job 20: past the top hundred, the around-player rows show their places on the whole board.
+    [Fact]
+    public void AroundPlayerRowsShowTheirRanksOnTheWholeBoard()
+    {
+        StartGame();
+        for (int i = 0; i < 150; i++)
+        {
+            PlayFabServer.AddPlayer("P" + i, "Player " + i);
+            PlayFabServer.SetStatistic("P" + i, "Points", 1000 - i);
+        }
+
+        Click(Scene.LeaderboardButton.gameObject);
+        Host.Run(2);
+        Click(Scene.AroundPlayerToggle.gameObject);
+
+        Assert.Equal("52. Player 51", Scene.Leaderboard.contentPanel.GetComponentsInChildren<LeaderboardEntry>().First(e => e.gameObject.activeSelf).nameText.text);
+    }
+
+    // Job 21: the LAN server sends to its address every few seconds; the client takes every packet in; destroyed, both free their ports.
     [Fact]
     public void LanServerPacketsReachTheClient()
     {
@@ -431,5 +453,11 @@ public class OnlineTests : GameTest
             Thread.Sleep(100);
         }
         Assert.False(receiver.Poll(0, SelectMode.SelectRead), "a packet waits unread");
+
+        UnityEngine.Object.Destroy(Scene.LanServer.gameObject);
+        UnityEngine.Object.Destroy(Scene.LanClient.gameObject);
+        Host.Step(1f / 60f);
+        new UdpClient(1234).Close();
+        new UdpClient(Scene.LanClient.remotePort).Close();
     }
 }
