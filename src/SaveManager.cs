@@ -110,26 +110,22 @@ public class SaveManager : MonoBehaviour
             set {
                 // The old value has to be captured before the overwrite so CheckLevelUp can
                 // measure how many levels were gained.
-                int e = _experience;
+                int previousExperience = _experience;
                 _experience = value;
-                SaveManager.Instance.CheckLevelUp(e);
+                SaveManager.Instance.CheckLevelUp(previousExperience);
             }
         }
         public int CurrentLevelExperience
         { get {
-                int exp = 0;
                 // This is the experience at which the current level starts. With
                 // NextLevelExperience it bounds the progress bar for this level.
-                exp = SaveManager.Instance.Setup.PlayerLevelProgress.GetExperienceByLevel(PlayerLevel, false);                
-                    return exp;
+                return SaveManager.Instance.Setup.PlayerLevelProgress.GetExperienceByLevel(PlayerLevel, false);
             }
         }
         public int NextLevelExperience
         { get
             {
-                int exp = 0;
-                exp = SaveManager.Instance.Setup.PlayerLevelProgress.GetExperienceByLevel(PlayerLevel+1, false);             
-                return exp;
+                return SaveManager.Instance.Setup.PlayerLevelProgress.GetExperienceByLevel(PlayerLevel+1, false);
             } }
         public int Gold
         {
@@ -985,7 +981,7 @@ public class SaveManager : MonoBehaviour
     private const string _tutorialPassedPath = "TutorialPassedT";
     private const string _hopelessBossPassedPath = "HopelessBossPassed";
     private const string _bestAllCategoriesPath = "BestAllCategories";
-    private const string _iapCahesPath = "IapCahes";
+    private const string _iapCachesPath = "IapCahes";
     private const string _cachedIapPath = "CachedIap";
     //#ENDSAVEPATHS
 
@@ -1122,9 +1118,7 @@ public class SaveManager : MonoBehaviour
 
     public bool SaveFileExist(int fileId)
     {
-        bool exist = false;
-        exist = ES2.Exists(_savePath + fileId);        
-        return exist;
+        return ES2.Exists(_savePath + fileId);
     }
     public bool ExistSaveFiles()
     {        
@@ -1169,7 +1163,7 @@ public class SaveManager : MonoBehaviour
         Save();
     }
 
-    public void Load( ES2Reader _saveReader)
+    public void Load( ES2Reader reader)
     {        
         // Set first so saves triggered while reading can pass the loaded check. They are still
         // deferred by the throttle.
@@ -1177,33 +1171,33 @@ public class SaveManager : MonoBehaviour
 
         // Each tag that is missing falls back to a default. Older or new files therefore load
         // without errors, and the next save writes every tag.
-        if (_saveReader.TagExists(_fireCrystalPath))
+        if (reader.TagExists(_fireCrystalPath))
         {
-            _data.fireCrystalAmount = _saveReader.Read<int>(_fireCrystalPath);
+            _data.fireCrystalAmount = reader.Read<int>(_fireCrystalPath);
         }
         else
         {
             _data.fireCrystalAmount = 0;
         }
-        if (_saveReader.TagExists(_iceCrystalPath))
+        if (reader.TagExists(_iceCrystalPath))
         {
-            _data.iceCrystalAmount = _saveReader.Read<int>(_iceCrystalPath);
+            _data.iceCrystalAmount = reader.Read<int>(_iceCrystalPath);
         }
         else
         {
             _data.iceCrystalAmount = 0;
         }
-        if (_saveReader.TagExists(_poisonCrystalPath))
+        if (reader.TagExists(_poisonCrystalPath))
         {
-            _data.poisonCrystalAmount = _saveReader.Read<int>(_poisonCrystalPath);
+            _data.poisonCrystalAmount = reader.Read<int>(_poisonCrystalPath);
         }
         else
         {
             _data.poisonCrystalAmount = 0;
         }
-        if (_saveReader.TagExists(_lightCrystalPath))
+        if (reader.TagExists(_lightCrystalPath))
         {
-            _data.lightCrystalAmount = _saveReader.Read<int>(_lightCrystalPath);
+            _data.lightCrystalAmount = reader.Read<int>(_lightCrystalPath);
         }
         else
         {
@@ -1211,9 +1205,9 @@ public class SaveManager : MonoBehaviour
         }
 
         //SKILLS
-        if (_saveReader.TagExists(_skillsStatePath))
+        if (reader.TagExists(_skillsStatePath))
         {
-            _data.SkillsStateArray = _saveReader.Read2DArray<bool>(_skillsStatePath);
+            _data.SkillsStateArray = reader.Read2DArray<bool>(_skillsStatePath);
         }
         else
         {
@@ -1221,9 +1215,9 @@ public class SaveManager : MonoBehaviour
             _data.SkillsStateArray = new bool[1,2];
         }
 
-        if (_saveReader.TagExists(_skillPointsPath))
+        if (reader.TagExists(_skillPointsPath))
         {
-            _data.SkillPoints = _saveReader.Read<int>(_skillPointsPath);
+            _data.SkillPoints = reader.Read<int>(_skillPointsPath);
         }
         else
         {
@@ -1231,18 +1225,18 @@ public class SaveManager : MonoBehaviour
         }
 
         //LEVEL CONTROL
-        if (_saveReader.TagExists(_mapLevelPath))
+        if (reader.TagExists(_mapLevelPath))
         {
-            _data.MapLevel = _saveReader.Read<int>(_mapLevelPath);
+            _data.MapLevel = reader.Read<int>(_mapLevelPath);
         }
         else
         {
             _data.MapLevel = 0;
         }
 
-        if (_saveReader.TagExists(_mapLevelsDataPath))
+        if (reader.TagExists(_mapLevelsDataPath))
         {
-            _data.LevelsData = _saveReader.ReadArray<LevelSaveData>(_mapLevelsDataPath);
+            _data.LevelsData = reader.ReadArray<LevelSaveData>(_mapLevelsDataPath);
         }
         else
         {
@@ -1254,9 +1248,9 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        if (_saveReader.TagExists(_infiniteLevelPath))
+        if (reader.TagExists(_infiniteLevelPath))
         {
-            _data.InfiniteLevel = _saveReader.Read<int>(_infiniteLevelPath);
+            _data.InfiniteLevel = reader.Read<int>(_infiniteLevelPath);
         }
         else
         {
@@ -1265,27 +1259,27 @@ public class SaveManager : MonoBehaviour
 
         #region CharacterStats
         //CHARACTER STATS
-        if (_saveReader.TagExists(_upgradePath))
+        if (reader.TagExists(_upgradePath))
         {
-            _data.Upgrade = _saveReader.Read<StatsUpgrade>(_upgradePath);
+            _data.Upgrade = reader.Read<StatsUpgrade>(_upgradePath);
         }
         else
         {            
             // A new character starts from the configured start upgrade.
             _data.Upgrade = Setup.StartPlayerUpgrade;
         }
-        if (_saveReader.TagExists(_upgradePercentPath))
+        if (reader.TagExists(_upgradePercentPath))
         {
-            _data.UpgradeBoostPercent = _saveReader.Read<StatsUpgrade>(_upgradePercentPath);
+            _data.UpgradeBoostPercent = reader.Read<StatsUpgrade>(_upgradePercentPath);
         }
         else
         {            
             _data.UpgradeBoostPercent = new StatsUpgrade();
         }
 
-        if (_saveReader.TagExists(_extraStatsCapPath))
+        if (reader.TagExists(_extraStatsCapPath))
         {
-            _data.ExtraCapStats = _saveReader.Read<StatsUpgrade>(_extraStatsCapPath);
+            _data.ExtraCapStats = reader.Read<StatsUpgrade>(_extraStatsCapPath);
         }
         else
         {            
@@ -1294,18 +1288,18 @@ public class SaveManager : MonoBehaviour
         #endregion
 
         #region Currency
-        if (_saveReader.TagExists(_goldPath))
+        if (reader.TagExists(_goldPath))
         {
-            _data.Gold = _saveReader.Read<int>(_goldPath);
+            _data.Gold = reader.Read<int>(_goldPath);
         }
         else
         {
             _data.Gold = 0;
         }
 
-        if (_saveReader.TagExists(_gemsPath))
+        if (reader.TagExists(_gemsPath))
         {
-            _data.Gems = _saveReader.Read<int>(_gemsPath);
+            _data.Gems = reader.Read<int>(_gemsPath);
         }
         else
         {
@@ -1314,8 +1308,8 @@ public class SaveManager : MonoBehaviour
         #endregion
 
         #region Customization
-        if (_saveReader.TagExists(_skinPath)) {
-			_data.Skin = _saveReader.Read<ColorSettings>(_skinPath);
+        if (reader.TagExists(_skinPath)) {
+			_data.Skin = reader.Read<ColorSettings>(_skinPath);
 		} else {
             // Default colours are looked up by index in the colour picker list, so the index must
             // be valid for ColorPickerColorList.
@@ -1325,14 +1319,14 @@ public class SaveManager : MonoBehaviour
             _data.Skin.ColorIndex = id;
 		}		
 
-		if (_saveReader.TagExists (_skinColorModePath)) {
-			_data.SkinColorMode = _saveReader.Read<bool>(_skinColorModePath);
+		if (reader.TagExists (_skinColorModePath)) {
+			_data.SkinColorMode = reader.Read<bool>(_skinColorModePath);
 		} else {
 			_data.SkinColorMode = false;
 		}
 
-		if (_saveReader.TagExists(_equipmentColorPath)) {
-			_data.EquipmentColor = _saveReader.ReadArray<ColorSettings>(_equipmentColorPath);
+		if (reader.TagExists(_equipmentColorPath)) {
+			_data.EquipmentColor = reader.ReadArray<ColorSettings>(_equipmentColorPath);
 		} else {
 			// One colour per equipment slot. The five entries match the equipmentArrayPosition
 			// positions that SaveCustomization uses.
@@ -1350,26 +1344,25 @@ public class SaveManager : MonoBehaviour
             }
 		}
 
-		if (_saveReader.TagExists(_classPath)) {
+		if (reader.TagExists(_classPath)) {
 			// Stored as an int. A stored value outside the enum is cast without any check.
-			_data.Class = (GameSetup.characterClass)_saveReader.Read<int>(_classPath);			
+			_data.Class = (GameSetup.characterClass)reader.Read<int>(_classPath);			
 		} else {
 			_data.Class = GameSetup.characterClass.Sword;			
 		}
 
-		if (_saveReader.TagExists(_hairPath)) {
-			_data.Hair = _saveReader.Read<int>(_hairPath);
+		if (reader.TagExists(_hairPath)) {
+			_data.Hair = reader.Read<int>(_hairPath);
 		} else {
 			// -1 is the default hair, the same value SaveCustomization writes when no style
 			// matches.
 			_data.Hair = -1;
 		}
 
-		if (_saveReader.TagExists(_hairColorPath)) {
-			_data.HairColor = _saveReader.Read<ColorSettings>(_hairColorPath);			
+		if (reader.TagExists(_hairColorPath)) {
+			_data.HairColor = reader.Read<ColorSettings>(_hairColorPath);			
 		} else {
 			int id = Setup.DefaultHairColor.BlockColorId;
-			_data.HairColor = new ColorSettings();
             ColorSettings newColor = new ColorSettings();
             newColor.Color = Setup.ColorPickerColorList[id];
             newColor.Slider1 = 0.5f;
@@ -1382,31 +1375,23 @@ public class SaveManager : MonoBehaviour
         //EQUIPMENT INVENTORY
         int[] inventory = new int[Setup.Database.Equipments.Length];
         int[] crystalsInventory = new int[Setup.Database.Equipments.Length];
-        if (_saveReader.TagExists(_inventoryPath))
+        if (reader.TagExists(_inventoryPath))
         {
-            int[] loadedInventory = _saveReader.ReadArray<int>(_inventoryPath);
+            int[] loadedInventory = reader.ReadArray<int>(_inventoryPath);
             int length = Mathf.Min(inventory.Length, loadedInventory.Length);
             for (int i = 0; i < length; i++)
             {
                 inventory[i] = loadedInventory[i];
             }
         }
-        else
+        if (reader.TagExists(_inventoryCrystalPath))
         {
-
-        }
-        if (_saveReader.TagExists(_inventoryCrystalPath))
-        {
-            int[] loadedInventory = _saveReader.ReadArray<int>(_inventoryCrystalPath);
+            int[] loadedInventory = reader.ReadArray<int>(_inventoryCrystalPath);
             int length = Mathf.Min(crystalsInventory.Length, loadedInventory.Length);
             for (int i = 0; i < length; i++)
             {
                 crystalsInventory[i] = loadedInventory[i];
             }
-        }
-        else
-        {
-
         }
         _data.Inventory = inventory;
         _data.InventoryCrystals = crystalsInventory;
@@ -1416,9 +1401,9 @@ public class SaveManager : MonoBehaviour
         GameDatabase.CharacterClassSettings characterClassSettings = Setup.Database.GetClassData(characterClass);
         EquipmentSet characterClassEquipment = characterClassSettings.DefaultEquipment;
 
-        if (_saveReader.TagExists(_helmetPath))
+        if (reader.TagExists(_helmetPath))
         {
-            _data.Helmet = _saveReader.Read<int>(_helmetPath);
+            _data.Helmet = reader.Read<int>(_helmetPath);
         }
         else
         {
@@ -1437,9 +1422,9 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        if (_saveReader.TagExists(_leftWeaponPath))
+        if (reader.TagExists(_leftWeaponPath))
         {
-            _data.LeftWeapon = _saveReader.Read<int>(_leftWeaponPath);
+            _data.LeftWeapon = reader.Read<int>(_leftWeaponPath);
         }
         else
         {
@@ -1456,9 +1441,9 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        if (_saveReader.TagExists(_rightWeaponPath))
+        if (reader.TagExists(_rightWeaponPath))
         {
-            _data.RightWeapon = _saveReader.Read<int>(_rightWeaponPath);
+            _data.RightWeapon = reader.Read<int>(_rightWeaponPath);
         }
         else
         {
@@ -1475,9 +1460,9 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        if (_saveReader.TagExists(_armorPath))
+        if (reader.TagExists(_armorPath))
         {
-            _data.Armor = _saveReader.Read<int>(_armorPath);
+            _data.Armor = reader.Read<int>(_armorPath);
         }
         else
         {
@@ -1494,9 +1479,9 @@ public class SaveManager : MonoBehaviour
             }
         }
 
-        if (_saveReader.TagExists(_accessoryPath))
+        if (reader.TagExists(_accessoryPath))
         {
-            _data.Accessory = _saveReader.Read<int>(_accessoryPath);
+            _data.Accessory = reader.Read<int>(_accessoryPath);
         }
         else
         {
@@ -1514,11 +1499,11 @@ public class SaveManager : MonoBehaviour
         }
         //#IAPS
         //COOLDOWN
-        if (_saveReader.TagExists(_lastRewardAdPath))
+        if (reader.TagExists(_lastRewardAdPath))
         {
             // Dates are stored as DateTime.ToBinary longs so FromBinary restores both the ticks
             // and the Kind.
-            long loaded = _saveReader.Read<long>(_lastRewardAdPath);
+            long loaded = reader.Read<long>(_lastRewardAdPath);
             _data.LastRewardAd = DateTime.FromBinary(loaded);
             print("Last ad: " + _data.LastRewardAd);
         }
@@ -1528,9 +1513,9 @@ public class SaveManager : MonoBehaviour
             _data.LastRewardAd = DateTime.MinValue;
         }
         //DOUBLEREWARDCOOLDOWN
-        if (_saveReader.TagExists(_lastDoubleRewardAdPath))
+        if (reader.TagExists(_lastDoubleRewardAdPath))
         {
-            long loaded = _saveReader.Read<long>(_lastDoubleRewardAdPath);
+            long loaded = reader.Read<long>(_lastDoubleRewardAdPath);
             _data.LastDoubleRewardAd = DateTime.FromBinary(loaded);
             print("Last double reward ad: " + _data.LastDoubleRewardAd);
         }
@@ -1540,9 +1525,9 @@ public class SaveManager : MonoBehaviour
         }
 
         //CHESTREWARDCOOLDOWN
-        if (_saveReader.TagExists(_lastChestRewardAdPath))
+        if (reader.TagExists(_lastChestRewardAdPath))
         {
-            long loaded = _saveReader.Read<long>(_lastChestRewardAdPath);
+            long loaded = reader.Read<long>(_lastChestRewardAdPath);
             _data.LastChestRewardAd = DateTime.FromBinary(loaded);
             print("Last chest reward ad: " + _data.LastChestRewardAd);
         }
@@ -1552,9 +1537,9 @@ public class SaveManager : MonoBehaviour
         }
 
         //OFFERPURCHASECOOLDOWN
-        if (_saveReader.TagExists(_lastOfferPurchasePath))
+        if (reader.TagExists(_lastOfferPurchasePath))
         {
-            long loaded = _saveReader.Read<long>(_lastOfferPurchasePath);
+            long loaded = reader.Read<long>(_lastOfferPurchasePath);
             _data.LastOfferPurchase = DateTime.FromBinary(loaded);
             print("Last offer purchase: " + _data.LastOfferPurchase);
         }
@@ -1564,9 +1549,9 @@ public class SaveManager : MonoBehaviour
         }
 
         //HSTORY
-        if (_saveReader.TagExists(_historyPhasePath))
+        if (reader.TagExists(_historyPhasePath))
         {
-            _data.HistoryPhase = _saveReader.Read<GameManager.historyPhase>(_historyPhasePath);
+            _data.HistoryPhase = reader.Read<GameManager.historyPhase>(_historyPhasePath);
         }
         else
         {
@@ -1589,37 +1574,37 @@ public class SaveManager : MonoBehaviour
 
         GameData.LevelsData = newLevelArray;
 
-        if (_saveReader.TagExists(_expMultiplierPath))
+        if (reader.TagExists(_expMultiplierPath))
         {
-            _data.ExpMultiplier = _saveReader.Read<float>(_expMultiplierPath);
+            _data.ExpMultiplier = reader.Read<float>(_expMultiplierPath);
         }
         else
         {
             // 1 means no bonus. Buffs add to this base.
             _data.ExpMultiplier = 1;
         }
-        if (_saveReader.TagExists(_goldMultiplierPath))
+        if (reader.TagExists(_goldMultiplierPath))
         {
-            _data.GoldMultiplier = _saveReader.Read<float>(_goldMultiplierPath);
+            _data.GoldMultiplier = reader.Read<float>(_goldMultiplierPath);
         }
         else
         {
             _data.GoldMultiplier = 1;
         }
-        if (_saveReader.TagExists(_gemsMultiplierPath))
+        if (reader.TagExists(_gemsMultiplierPath))
         {
-            _data.GemsMultiplier = _saveReader.Read<float>(_gemsMultiplierPath);
+            _data.GemsMultiplier = reader.Read<float>(_gemsMultiplierPath);
         }
         else
         {
             _data.GemsMultiplier = 1;
         }
-        if (_saveReader.TagExists(_experiencePath))
+        if (reader.TagExists(_experiencePath))
         {
             // Experience is loaded after the multipliers, at the end of the load. Seeding with
             // SetStartExperience first makes the old value equal the new one in CheckLevelUp, so
             // loading grants no level-up rewards.
-            int loadedExperience = _saveReader.Read<int>(_experiencePath);
+            int loadedExperience = reader.Read<int>(_experiencePath);
             _data.SetStartExperience(loadedExperience);
             _data.Experience = loadedExperience;
         }
@@ -1629,50 +1614,50 @@ public class SaveManager : MonoBehaviour
         }
 
         //MULTIPLAYER
-        if (_saveReader.TagExists(_multiplayerXPPath))
+        if (reader.TagExists(_multiplayerXPPath))
         {
-            _data.MultiplayerXP = _saveReader.Read<int>(_multiplayerXPPath);
+            _data.MultiplayerXP = reader.Read<int>(_multiplayerXPPath);
         }
         else
         {
             _data.MultiplayerXP = 0;
         }
-        if (_saveReader.TagExists(_winsPath))
+        if (reader.TagExists(_winsPath))
         {
-            _data.Wins = _saveReader.Read<int>(_winsPath);
+            _data.Wins = reader.Read<int>(_winsPath);
         }
         else
         {
             _data.Wins = 0;
         }
-        if (_saveReader.TagExists(_lossesPath))
+        if (reader.TagExists(_lossesPath))
         {
-            _data.Losses = _saveReader.Read<int>(_lossesPath);
+            _data.Losses = reader.Read<int>(_lossesPath);
         }
         else
         {
             _data.Losses = 0;
         }
-        if (_saveReader.TagExists(_winstreakPath))
+        if (reader.TagExists(_winstreakPath))
         {
-            _data.Winstreak = _saveReader.Read<int>(_winstreakPath);
+            _data.Winstreak = reader.Read<int>(_winstreakPath);
         }
         else
         {
             _data.Winstreak = 0;
         }
-        if (_saveReader.TagExists(_bestWinstreakPath))
+        if (reader.TagExists(_bestWinstreakPath))
         {
-            _data.BestWinstreak = _saveReader.Read<int>(_bestWinstreakPath);
+            _data.BestWinstreak = reader.Read<int>(_bestWinstreakPath);
         }
         else
         {
             _data.BestWinstreak = 0;
         }
 
-        if (_saveReader.TagExists(_multiplayerInProgressPath))
+        if (reader.TagExists(_multiplayerInProgressPath))
         {
-            _data.MultiplayerGameInProgress = _saveReader.Read<bool>(_multiplayerInProgressPath);
+            _data.MultiplayerGameInProgress = reader.Read<bool>(_multiplayerInProgressPath);
         }
         else
         {
@@ -1725,91 +1710,91 @@ public class SaveManager : MonoBehaviour
             OnSave();
         }
     }    
-    public void Save(ES2Writer _saveWriter)
+    public void Save(ES2Writer writer)
     {
         //CRYSTALS
-        _saveWriter.Write<int>(_data.fireCrystalAmount, _fireCrystalPath);
-        _saveWriter.Write<int>(_data.iceCrystalAmount, _iceCrystalPath);
-        _saveWriter.Write<int>(_data.poisonCrystalAmount, _poisonCrystalPath);
-        _saveWriter.Write<int>(_data.lightCrystalAmount, _lightCrystalPath);
+        writer.Write<int>(_data.fireCrystalAmount, _fireCrystalPath);
+        writer.Write<int>(_data.iceCrystalAmount, _iceCrystalPath);
+        writer.Write<int>(_data.poisonCrystalAmount, _poisonCrystalPath);
+        writer.Write<int>(_data.lightCrystalAmount, _lightCrystalPath);
 
         //SKILLS
-        _saveWriter.Write<bool>(_data.SkillsStateArray, _skillsStatePath);
-        _saveWriter.Write<int>(_data.SkillPoints, _skillPointsPath);
+        writer.Write<bool>(_data.SkillsStateArray, _skillsStatePath);
+        writer.Write<int>(_data.SkillPoints, _skillPointsPath);
 
         //LEVEL
-        _saveWriter.Write<int>(_data.PlayerLevel, _playerLevelPath);        
-        _saveWriter.Write<int>(_data.MapLevel, _mapLevelPath);
-        _saveWriter.Write<LevelSaveData>(_data.LevelsData, _mapLevelsDataPath);
-        _saveWriter.Write<int>(_data.InfiniteLevel, _infiniteLevelPath);
+        writer.Write<int>(_data.PlayerLevel, _playerLevelPath);        
+        writer.Write<int>(_data.MapLevel, _mapLevelPath);
+        writer.Write<LevelSaveData>(_data.LevelsData, _mapLevelsDataPath);
+        writer.Write<int>(_data.InfiniteLevel, _infiniteLevelPath);
 
-        _saveWriter.Write<int>(_data.Experience, _experiencePath);
-        _saveWriter.Write<StatsUpgrade>(_data.Upgrade, _upgradePath);
-        _saveWriter.Write<StatsUpgrade>(_data.UpgradeBoostPercent, _upgradePercentPath);
-        _saveWriter.Write<StatsUpgrade>(_data.ExtraCapStats, _extraStatsCapPath);
+        writer.Write<int>(_data.Experience, _experiencePath);
+        writer.Write<StatsUpgrade>(_data.Upgrade, _upgradePath);
+        writer.Write<StatsUpgrade>(_data.UpgradeBoostPercent, _upgradePercentPath);
+        writer.Write<StatsUpgrade>(_data.ExtraCapStats, _extraStatsCapPath);
 
         //CURRENCY
-        _saveWriter.Write<int>(_data.Gold, _goldPath);
-        _saveWriter.Write<int>(_data.Gems, _gemsPath);
+        writer.Write<int>(_data.Gold, _goldPath);
+        writer.Write<int>(_data.Gems, _gemsPath);
 
         //CUSTOMIZATION//
-        _saveWriter.Write<ColorSettings>(_data.Skin, _skinPath);
-        _saveWriter.Write<bool>(_data.SkinColorMode, _skinColorModePath);
+        writer.Write<ColorSettings>(_data.Skin, _skinPath);
+        writer.Write<bool>(_data.SkinColorMode, _skinColorModePath);
 
-        _saveWriter.Write<ColorSettings>(_data.EquipmentColor, _equipmentColorPath);
+        writer.Write<ColorSettings>(_data.EquipmentColor, _equipmentColorPath);
 
-        _saveWriter.Write<int>((int)_data.Class, _classPath);
+        writer.Write<int>((int)_data.Class, _classPath);
 
-        _saveWriter.Write<int>(_data.Hair, _hairPath);
-        _saveWriter.Write<ColorSettings>(_data.HairColor, _hairColorPath);
+        writer.Write<int>(_data.Hair, _hairPath);
+        writer.Write<ColorSettings>(_data.HairColor, _hairColorPath);
 
         //INVENTORY
-        _saveWriter.Write<int>(_data.Inventory, _inventoryPath);
+        writer.Write<int>(_data.Inventory, _inventoryPath);
 
-        _saveWriter.Write<int>(_data.InventoryCrystals, _inventoryCrystalPath);
+        writer.Write<int>(_data.InventoryCrystals, _inventoryCrystalPath);
 
         //EQUIPMENT
-        _saveWriter.Write<int>(_data.Helmet, _helmetPath);
-        _saveWriter.Write<int>(_data.LeftWeapon, _leftWeaponPath);
-        _saveWriter.Write<int>(_data.RightWeapon, _rightWeaponPath);
-        _saveWriter.Write<int>(_data.Armor, _armorPath);
-        _saveWriter.Write<int>(_data.Accessory, _accessoryPath);
+        writer.Write<int>(_data.Helmet, _helmetPath);
+        writer.Write<int>(_data.LeftWeapon, _leftWeaponPath);
+        writer.Write<int>(_data.RightWeapon, _rightWeaponPath);
+        writer.Write<int>(_data.Armor, _armorPath);
+        writer.Write<int>(_data.Accessory, _accessoryPath);
 
         //IAPS
-        _saveWriter.Write<long>(_data.LastRewardAd.ToBinary(), _lastRewardAdPath);
-        _saveWriter.Write<long>(_data.LastDoubleRewardAd.ToBinary(), _lastDoubleRewardAdPath);
-        _saveWriter.Write<long>(_data.LastChestRewardAd.ToBinary(), _lastChestRewardAdPath);
+        writer.Write<long>(_data.LastRewardAd.ToBinary(), _lastRewardAdPath);
+        writer.Write<long>(_data.LastDoubleRewardAd.ToBinary(), _lastDoubleRewardAdPath);
+        writer.Write<long>(_data.LastChestRewardAd.ToBinary(), _lastChestRewardAdPath);
 
         //OPTIONAL OFFERS
-        _saveWriter.Write<long>(_data.LastOfferPurchase.ToBinary(), _lastOfferPurchasePath);
+        writer.Write<long>(_data.LastOfferPurchase.ToBinary(), _lastOfferPurchasePath);
 
         //TUTORIAL
-        _saveWriter.Write<GameManager.historyPhase>(_data.HistoryPhase, _historyPhasePath);
+        writer.Write<GameManager.historyPhase>(_data.HistoryPhase, _historyPhasePath);
 
 		//CONSUMABLES
-        _saveWriter.Write<float>(_data.ExpMultiplier, _expMultiplierPath);
-        _saveWriter.Write<float>(_data.GoldMultiplier, _goldMultiplierPath);
-        _saveWriter.Write<float>(_data.GemsMultiplier, _gemsMultiplierPath);
+        writer.Write<float>(_data.ExpMultiplier, _expMultiplierPath);
+        writer.Write<float>(_data.GoldMultiplier, _goldMultiplierPath);
+        writer.Write<float>(_data.GemsMultiplier, _gemsMultiplierPath);
 
         #region MultiplayerSave
-        _saveWriter.Write<int>(_data.MultiplayerXP, _multiplayerXPPath);
-        _saveWriter.Write<int>(_data.Wins, _winsPath);
-        _saveWriter.Write<int>(_data.Losses, _lossesPath);
-        _saveWriter.Write<int>(_data.Winstreak, _winstreakPath);
-        _saveWriter.Write<int>(_data.BestWinstreak, _bestWinstreakPath);
-        _saveWriter.Write<bool>(_data.MultiplayerGameInProgress, _multiplayerInProgressPath);
+        writer.Write<int>(_data.MultiplayerXP, _multiplayerXPPath);
+        writer.Write<int>(_data.Wins, _winsPath);
+        writer.Write<int>(_data.Losses, _lossesPath);
+        writer.Write<int>(_data.Winstreak, _winstreakPath);
+        writer.Write<int>(_data.BestWinstreak, _bestWinstreakPath);
+        writer.Write<bool>(_data.MultiplayerGameInProgress, _multiplayerInProgressPath);
 
         #endregion MultiplayerSave        
 
         // Easy Save writes the buffered tags to the file here. Until this call nothing above is on
         // disk.
-        _saveWriter.Save();    
+        writer.Save();    
     } 
     public void SaveClass()
     {
         // Writes only the class tag into the active slot file. Unlike Save, it doesn't check
         // whether a slot is loaded.
-        ES2.Save(((int)_data.Class), PathTag + _classPath);
+        ES2.Save((int)_data.Class, PathTag + _classPath);
     }
     public void SaveColorMode(bool mode)
     {
@@ -1977,15 +1962,15 @@ public class SaveManager : MonoBehaviour
         int levelDivider = Setup.LevelUpRewardDivider;
         // Every level gained is paid at the rate of the level reached. For example, going from
         // level 3 to 7 with divider 5 gives floor(7/5)+1 = 2, so gold = GoldByLevelUp × 2 × 4.
-        int levelApplicator = (Mathf.FloorToInt((float)finalLevel/(float)levelDivider)+1);
-        int goldReward = Setup.GoldByLevelUp * (levelApplicator) * levelIncreases;
-        int gemReward = Setup.GemsByLevelUp * (levelApplicator) * levelIncreases;
+        int levelApplicator = Mathf.FloorToInt((float)finalLevel / levelDivider) + 1;
+        int goldReward = Setup.GoldByLevelUp * levelApplicator * levelIncreases;
+        int gemReward = Setup.GemsByLevelUp * levelApplicator * levelIncreases;
         int skillDivider = Setup.SkillPointsDivider;
         // This uses a ceiling on the level after the one reached. For example, level 7 with
         // divider 5 gives ceil(8/5) = 2, so points = SkillPointsMultiplier × 2 × increases.
-        int skillApplicator = Mathf.CeilToInt((float)(finalLevel + 1) / (float)skillDivider);
-        int skillPointReward = Setup.SkillPointsMultiplier * (skillApplicator) * levelIncreases;        
-        Debug.Log("Level up Reward (Multiplier: " + (levelApplicator) + ", Gold: " + goldReward + ", Gems: " + gemReward + ", Skill Points: " + skillPointReward + ")");
+        int skillApplicator = Mathf.CeilToInt((float)(finalLevel + 1) / skillDivider);
+        int skillPointReward = Setup.SkillPointsMultiplier * skillApplicator * levelIncreases;        
+        Debug.Log("Level up Reward (Multiplier: " + levelApplicator + ", Gold: " + goldReward + ", Gems: " + gemReward + ", Skill Points: " + skillPointReward + ")");
 
         GameData.Gold += goldReward;
         GameData.Gems += gemReward;
@@ -2048,10 +2033,10 @@ public class SaveManager : MonoBehaviour
         _globalData.MusicVolume = PlayerPrefs.GetFloat(_musicVolumePath);
         _globalData.Resolution = PlayerPrefs.GetInt(_resolutionPath);
         // Booleans are stored as 0 and 1. Any other stored value reads as false.
-        _globalData.TutorialPassed = (PlayerPrefs.GetInt(_tutorialPassedPath) == 1) ? true : false;
-        _globalData.HopelessBossPassed = (PlayerPrefs.GetInt(_hopelessBossPassedPath) == 1) ? true : false;
-        _globalData.BestAllCategories = (PlayerPrefs.GetInt(_bestAllCategoriesPath) == 1) ? true : false;
-        _globalData.IapCached = (PlayerPrefs.GetInt(_cachedIapPath) == 1) ? true : false;
+        _globalData.TutorialPassed = PlayerPrefs.GetInt(_tutorialPassedPath) == 1;
+        _globalData.HopelessBossPassed = PlayerPrefs.GetInt(_hopelessBossPassedPath) == 1;
+        _globalData.BestAllCategories = PlayerPrefs.GetInt(_bestAllCategoriesPath) == 1;
+        _globalData.IapCached = PlayerPrefs.GetInt(_cachedIapPath) == 1;
         if (_globalData.IapCached)
         {
             // The cache is read by product index, with one string key per product in
@@ -2059,7 +2044,7 @@ public class SaveManager : MonoBehaviour
             _globalData.CachedIAPs = new string[Database.IapProducts.Length];
             for (int i = 0; i < _globalData.CachedIAPs.Length; i++)
             {
-                _globalData.CachedIAPs[i] = PlayerPrefs.GetString(_iapCahesPath+i);
+                _globalData.CachedIAPs[i] = PlayerPrefs.GetString(_iapCachesPath+i);
             }
         }
     }
@@ -2077,7 +2062,7 @@ public class SaveManager : MonoBehaviour
         {           
             for (int i = 0; i < _globalData.CachedIAPs.Length; i++)
             {
-                PlayerPrefs.SetString(_iapCahesPath + i, _globalData.CachedIAPs[i]);
+                PlayerPrefs.SetString(_iapCachesPath + i, _globalData.CachedIAPs[i]);
             }
         }
         else
@@ -2085,7 +2070,7 @@ public class SaveManager : MonoBehaviour
             // With no cache, each product's key is set to empty so stale prices don't remain.
             for (int i = 0; i < Database.IapProducts.Length; i++)
             {
-                PlayerPrefs.SetString(_iapCahesPath + i, string.Empty);
+                PlayerPrefs.SetString(_iapCachesPath + i, string.Empty);
             }
         }
     }
