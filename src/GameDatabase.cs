@@ -215,15 +215,15 @@ public class GameDatabase : ScriptableObject {
 	/// null when no entry matches; callers must handle that.
 	/// </summary>
 	public CharacterClassSettings GetClassData(GameSetup.characterClass characterClass) {
-		CharacterClassSettings temp = null;
+		CharacterClassSettings classData = null;
 		for (int i = 0; i < _classes.Length; i++) {
 			CharacterClassSettings charClass = _classes[i];
 			if (charClass.Class == characterClass) {
-				temp = charClass;
+				classData = charClass;
 				break;
 			}
 		}
-		return temp;
+		return classData;
 	}
 
 	/// <summary>
@@ -231,15 +231,15 @@ public class GameDatabase : ScriptableObject {
 	/// entry, and an unlisted rank gives null.
 	/// </summary>
 	public RankSettings GetRankData(EquipmentData.rank rank) {
-		RankSettings temp = null;
+		RankSettings rankData = null;
 		for (int i = 0; i < Ranks.Length; i++) {
 			RankSettings rankSet = Ranks[i];
 			if (rankSet.Rank == rank) {
-				temp = rankSet;
+				rankData = rankSet;
 				break;
 			}
 		}
-		return temp;
+		return rankData;
 	}
 
 	/// <summary>
