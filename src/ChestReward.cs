@@ -179,8 +179,8 @@ public class ChestReward : ScriptableObject
         {
             // The roll tops out at 0.99, so a crystal chance of 0.99 or more always gives a
             // crystal.
-            var crystalChance = UnityEngine.Random.Range (0, 0.99f);
-            if (crystalChance < _crystalChance)
+            var crystalRoll = UnityEngine.Random.Range (0, 0.99f);
+            if (crystalRoll < _crystalChance)
             {
                 crystal = SaveManager.Instance.Database.Crystals[UnityEngine.Random.Range(0, SaveManager.Instance.Database.Crystals.Length)];
             }
@@ -229,8 +229,7 @@ public class ChestReward : ScriptableObject
 
         Debug.Log("Item reward: " + (equipment ? equipment.Name : null) + ", Crystal reward: " + crystal);
 
-        var item = new ItemReward(equipment, level, crystal);
-        return item;
+        return new ItemReward(equipment, level, crystal);
     }
 
     private EquipmentData GetItemByRank(EquipmentData.rank rank)
