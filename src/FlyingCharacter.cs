@@ -115,8 +115,8 @@ public class FlyingCharacter : MonoBehaviour
                 foreach (var move in _control.inputHeldDown)
                 {
                     var button = move.Key;
-                    var p1CurrentInput = move.Value;
-                    var movement = _flySpeed * Time.deltaTime * p1CurrentInput;
+                    var heldValue = move.Value;
+                    var movement = _flySpeed * Time.deltaTime * heldValue;
                     // Only positive held values move; Up and Down each translate by their own held
                     // value, so holding both can cancel out.
                     if (button == ButtonPress.Up && movement > 0)
