@@ -10,7 +10,6 @@ public class ForceGround : MonoBehaviour
         _transform = transform;
     }
 
-    // Update is called once per frame
     void FixedUpdate()
     {
         // Keeps x and z and forces world height to _verticalOffset on every physics step.

@@ -66,7 +66,6 @@ public class ProjectileChaserB : MonoBehaviour
         _velocity *= _speed;
     }
 
-    // Update is called once per frame
     void FixedUpdate()
     {
         // Inside FixedUpdate, Time.deltaTime returns the fixed step, so speed stays in units per
