@@ -18,8 +18,6 @@ public class CharacterFreezer : MonoBehaviour
 
     private void Start()
     {
-        var p = Vector3.zero;
-
         // Chosen once at Start, with player 1 taking precedence. If no one is stunned then,
         // nothing is frozen later.
         if (_target == playerType.Opponent)
