@@ -47,8 +47,5 @@ public class ProjectileChaser : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (_target)
-        {
-        }
     }
 }
