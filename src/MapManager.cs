@@ -100,34 +100,34 @@ public class MapManager : MonoBehaviour
     [SerializeField] private Animator _lastLevelButton;
     /// <summary>
     /// Finds the map point whose LevelId matches the saved MapLevel, searching stages in order.
-    /// With no match it falls back to the last point of the last stage scanned, because FirstLevel
+    /// With no match it falls back to the last point of the last stage scanned, because lastScanned
     /// is overwritten on every iteration. Returns null only when no stage has points.
     /// </summary>
     public MapPoint LastLevel {
         get {
-            MapPoint LastLevel = null;
-            MapPoint FirstLevel = null;
-            int LevelID = SaveManager.Instance.GameData.MapLevel;
+            MapPoint lastLevel = null;
+            MapPoint lastScanned = null;
+            int levelId = SaveManager.Instance.GameData.MapLevel;
             for (int q = 0; q < MapStageManager.Instance.Stages.Length; q++)
             {
                 // Stops the outer loop once the inner loop has found a match.
-                if (LastLevel) break;
+                if (lastLevel) break;
                 MapStageManager.Stage stage = MapStageManager.Instance.Stages[q];
                 for (int level = 0; level < stage.MapPoints.Count; level++)
                 {
                     MapPoint mapPoint = stage.MapPoints[level];
-                    FirstLevel = mapPoint;
-                    if (mapPoint.Info.LevelId == LevelID)
+                    lastScanned = mapPoint;
+                    if (mapPoint.Info.LevelId == levelId)
                     {
-                        LastLevel = mapPoint;
+                        lastLevel = mapPoint;
                         break;
                     }
                 }
             }
-            if (!LastLevel && FirstLevel) {
-                LastLevel = FirstLevel;
+            if (!lastLevel && lastScanned) {
+                lastLevel = lastScanned;
             }
-            return LastLevel;
+            return lastLevel;
         }
     }
 
@@ -167,14 +167,14 @@ public class MapManager : MonoBehaviour
 
         _levelUpPanel.Hide();
 
-        StartCoroutine(afterStar());
+        StartCoroutine(afterStart());
 	}
     
     /// <summary>
     /// Waits a frame so map points and stage data initialised in other Start methods are ready
     /// before Visible and LastLevel are read.
     /// </summary>
-    private IEnumerator afterStar() {
+    private IEnumerator afterStart() {
         yield return new WaitForEndOfFrame();
 
         if (_lastLevelButton) {
@@ -223,7 +223,7 @@ public class MapManager : MonoBehaviour
     /// </summary>
     public MapPoint GetMapPoint(int levelId) {
         MapPoint mapPoint = null;
-        MapPoint FirstLevel = null;
+        MapPoint lastScanned = null;
         for (int q = 0; q < MapStageManager.Instance.Stages.Length; q++)
         {
             if (mapPoint) break;
@@ -231,7 +231,7 @@ public class MapManager : MonoBehaviour
             for (int level = 0; level < stage.MapPoints.Count; level++)
             {
                 MapPoint point = stage.MapPoints[level];
-                FirstLevel = point;
+                lastScanned = point;
                 if (point.Info.LevelId == levelId)
                 {
                     mapPoint = point;
@@ -239,8 +239,8 @@ public class MapManager : MonoBehaviour
                 }
             }
         }
-        if (mapPoint == false && FirstLevel) { //No se encontró, pasa al primer nivel
-            mapPoint = FirstLevel;
+        if (!mapPoint && lastScanned) { //Not found, falls back to the last point scanned
+            mapPoint = lastScanned;
         }
         return mapPoint;
 
@@ -366,30 +366,30 @@ public class MapManager : MonoBehaviour
             level = GameManager.Instance.GameSetup.Database.Levels.Length - 1;
         }
 
-        MapStageManager.Stage mapstage = null;
-        MapPoint mappoint = null;
-        int stage_id = -1;
+        MapStageManager.Stage targetStage = null;
+        MapPoint targetPoint = null;
+        int stageIndex = -1;
         for (int q = 0; q < MapStageManager.Instance.Stages.Length; q++)
         {
-            if (mappoint) break;
+            if (targetPoint) break;
             MapStageManager.Stage stage = MapStageManager.Instance.Stages[q];
             foreach (var mapPoint in stage.MapPoints)
             {
                 if (mapPoint.Info.LevelId == level)
                 {
-                    mappoint = mapPoint;
-                    mapstage = stage;
-                    stage_id = q;
+                    targetPoint = mapPoint;
+                    targetStage = stage;
+                    stageIndex = q;
                     break;
                 }
             }
         }
-        if (mappoint) {
+        if (targetPoint) {
             if (instant) {
-                TransitionToLevel(mapstage, stage_id, mappoint);
+                TransitionToLevel(targetStage, stageIndex, targetPoint);
             }
             else {
-                StartCoroutine(transitionToLevelAnim(mapstage, stage_id, mappoint));
+                StartCoroutine(transitionToLevelAnim(targetStage, stageIndex, targetPoint));
             }
         }
     }
@@ -422,10 +422,6 @@ public class MapManager : MonoBehaviour
             // compare equal. It then switches stage right away.
             Vector3 target = camera.position;
             Vector3 start = camera.position;
-            if (direction == Extras.direction.Next) {
-            }
-            else if (direction == Extras.direction.Previous) {
-            }
 
             float time = 0;
             while (camera.position.x != target.x) {
@@ -445,13 +441,13 @@ public class MapManager : MonoBehaviour
     /// <summary>
     /// Hides the stage shown and activates the new one at once, with no fade.
     /// </summary>
-    private void TransitionToLevel(MapStageManager.Stage mapstage, int stageId, MapPoint mappoint) {
+    private void TransitionToLevel(MapStageManager.Stage stage, int stageId, MapPoint point) {
         CurrentStage.Container.SetActive(false);
-        mapstage.Container.SetActive(true);
+        stage.Container.SetActive(true);
 
         Transform camera = GameManager.Instance.Camera.transform;
         Vector3 cameraPos = camera.position;
-        cameraPos.x = mappoint.transform.position.x;
+        cameraPos.x = point.transform.position.x;
         camera.position = cameraPos;
 
         _currentStage = stageId;
@@ -465,7 +461,7 @@ public class MapManager : MonoBehaviour
 
         UIManager.Instance.RefreshMapUI();
     }
-    private IEnumerator transitionToLevelAnim(MapStageManager.Stage mapstage, int stageId, MapPoint mappoint) {
+    private IEnumerator transitionToLevelAnim(MapStageManager.Stage stage, int stageId, MapPoint point) {
         _transitioning = true;
 
         yield return new WaitForEndOfFrame();
@@ -477,11 +473,11 @@ public class MapManager : MonoBehaviour
 
         //Desactiva stage anterior y activa el actual
         CurrentStage.Container.SetActive(false);
-        mapstage.Container.SetActive(true);
+        stage.Container.SetActive(true);
 
         Transform camera = GameManager.Instance.Camera.transform;
         Vector3 cameraPos = camera.position;
-        cameraPos.x = mappoint.transform.position.x;
+        cameraPos.x = point.transform.position.x;
         camera.position = cameraPos;
         
         yield return new WaitForSeconds(delayDuration);
@@ -594,7 +590,7 @@ public class MapManager : MonoBehaviour
     private inputState _input;
     public enum inputState {None, Press, Release, Drag}
     public enum transitionType { Fade, Move}
-    const float _dragThresold = 1;
+    const float _dragThreshold = 1;
     private Vector3 _pressPoint = new Vector3();
     private Vector3 _lastPosition = new Vector3();
     private float _inputDragDelta;
@@ -633,7 +629,7 @@ public class MapManager : MonoBehaviour
         if (_input == inputState.Press || _input == inputState.Drag) {
             drag = Input.mousePosition - _lastPosition;
             // Movement over 1 pixel in a frame turns a press into a drag.
-            if (drag.magnitude > _dragThresold) {
+            if (drag.magnitude > _dragThreshold) {
                 _input = inputState.Drag;
             }
         }
