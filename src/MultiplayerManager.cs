@@ -117,9 +117,9 @@ public class MultiplayerManager : MonoBehaviour {
 				// Progress within the current band, e.g. ranks at 100 and 300 with 160 XP: 60/200,
 				// slider 30. The slider value is 0-100, so its range must match.
 				int xpGainedSinceLastRank = currentXP - currentRank.xp;
-				int xpLeftToGet = nextRank.xp - currentRank.xp;
-				rankSlider.value = 100f * xpGainedSinceLastRank / xpLeftToGet;
-				rankSliderText.text = xpGainedSinceLastRank + "/" + xpLeftToGet;
+				int xpBetweenRanks = nextRank.xp - currentRank.xp;
+				rankSlider.value = 100f * xpGainedSinceLastRank / xpBetweenRanks;
+				rankSliderText.text = xpGainedSinceLastRank + "/" + xpBetweenRanks;
 			}
 			
 			List<EquipmentData> startEquipment = new List<EquipmentData>();
@@ -469,7 +469,7 @@ public class MultiplayerManager : MonoBehaviour {
 			return;
 		}
 
-		GameSetup.characterClass c = (GameSetup.characterClass)classValue;
+		GameSetup.characterClass opponentClass = (GameSetup.characterClass)classValue;
 
 		Color[] colorNew = null;
 		
@@ -511,17 +511,17 @@ public class MultiplayerManager : MonoBehaviour {
 		Color hairColor = PhotonMultiplayerAPI.Vector3ToColor(hairColorValue);
 		Color skinColor = PhotonMultiplayerAPI.Vector3ToColor(skinColorValue);
 
-		bool hasXP = false;
+		bool opponentHasMoreXP = false;
 		// True only when the opponent's points are strictly above ours.
 		if (otherPlayerXP > SaveManager.Instance.GameData.MultiplayerXP)
 		{
-			hasXP = true;
+			opponentHasMoreXP = true;
 		}
 
 		this.GetComponent<Animator>().ResetTrigger("Open");
 		bool isInvite = PhotonMultiplayerAPI.Instance.gameType == PhotonMultiplayerAPI.GameType.Invited || PhotonMultiplayerAPI.Instance.gameType == PhotonMultiplayerAPI.GameType.Inviting;
 
-		GameManager.Instance.SetupMultiplayerGame(index, stageIndex, c, colorNew, helmetData, leftData, rightData, armorData, accessoryData, hair, hairColor, skinColor, hasXP, isInvite);
+		GameManager.Instance.SetupMultiplayerGame(index, stageIndex, opponentClass, colorNew, helmetData, leftData, rightData, armorData, accessoryData, hair, hairColor, skinColor, opponentHasMoreXP, isInvite);
 	}
 
 	/// <summary>
