@@ -501,12 +501,12 @@ public class TutorialManager : MonoBehaviour, IPointerClickHandler
 				}
 			}
 
-			public TargetType(Transform target, float size, string description, descriptionPosition Textposition, bool executable)
+			public TargetType(Transform target, float size, string description, descriptionPosition textPosition, bool executable)
 			{
 				_target = target;
 				_size = size;
 				_description = description;
-				_textPosition = Textposition;
+				_textPosition = textPosition;
 				
 				_executable = executable;
 			}
