@@ -41,7 +41,7 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
     private TutorialManager _manager;
 
     private Image _image;
-    private float _oringalAlpha;
+    private float _originalAlpha;
 
     private bool _executable;
 
@@ -50,7 +50,7 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
         _image = GetComponent<Image>();
         if (_image)
         {
-            _oringalAlpha = _image.color.a;
+            _originalAlpha = _image.color.a;
         }
         _transform = transform;
     }
@@ -84,11 +84,11 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
     {
         StopAllCoroutines();
 
-        Color _color = _image.color;
-        _color.a = _oringalAlpha;
+        Color color = _image.color;
+        color.a = _originalAlpha;
         // Alpha is restored first so a previous targetless step does not leave the indicator
         // invisible.
-        _image.color = _color;
+        _image.color = color;
 
         _target = target;
         if (!_target)
@@ -96,8 +96,8 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
             _targetRect = null;
             // With no target the indicator is made transparent and _executable keeps its previous
             // value.
-            _color.a = 0;
-            _image.color = _color;
+            color.a = 0;
+            _image.color = color;
             return;
         }
 
@@ -123,7 +123,7 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
         _interactable = false;
         Vector2 start = _manager.Position;
         Vector2 startSize = _manager.Size;
-        Vector2 targetgSize = Vector2.one * size;
+        Vector2 targetSize = Vector2.one * size;
         float time = 0;
 
         while (time < 1)
@@ -146,7 +146,7 @@ public class TutorialTarget : MonoBehaviour,  IPointerClickHandler {
             _manager.Position = newPos;
 
 
-            Vector2 newSize = Vector2.Lerp(startSize, targetgSize, time);
+            Vector2 newSize = Vector2.Lerp(startSize, targetSize, time);
             _manager.Size = newSize;
 
             yield return null;
