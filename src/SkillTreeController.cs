@@ -92,7 +92,7 @@ public class SkillTreeController : MonoBehaviour
         {
             // A saved array has two bools per skill, so Length / 2 is the number of saved skills.
             // Skills added since the last save start locked and inactive.
-            if (((skillsStateArray.Length / 2) > i))
+            if (skillsStateArray.Length / 2 > i)
             {
                 skillInfos[i].ChangeState(skillsStateArray[i, 0], skillsStateArray[i, 1]);
                 if (skillsStateArray[i, 1])
@@ -155,30 +155,30 @@ public class SkillTreeController : MonoBehaviour
         // Revert is offered only for an active skill whose unlocked skills are all still inactive,
         // so undoing it never strands a skill that depends on it. A skill that unlocks nothing
         // always qualifies.
-        bool allAreActive = false;
+        bool canRevert = false;
         if (currentSkillInfo.isActive)
         {
             foreach (var unlockSkill in currentSkillInfo.skillsToUnlock)
             {
                 if (!unlockSkill.isActive)
                 {
-                    allAreActive = true;
+                    canRevert = true;
                 }
                 else
                 {
-                    allAreActive = false;
+                    canRevert = false;
                     break;
                 }
             }
 
             // The loop leaves the flag false when the list is empty, so the empty case is handled
             // here.
-            allAreActive = allAreActive || currentSkillInfo.skillsToUnlock.Length == 0;
+            canRevert = canRevert || currentSkillInfo.skillsToUnlock.Length == 0;
         }
 
         // The revert button also needs a rewarded video to be ready right now; otherwise it stays
         // hidden.
-        if (allAreActive && AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
+        if (canRevert && AppAdvisory.Ads.AdsManager.instance.IsReadyRewardedVideo())
         {
             revertButton.SetActive(true);
         }
@@ -216,7 +216,7 @@ public class SkillTreeController : MonoBehaviour
             currentSkillInfo.Activate();
 
             buyButton.SetActive(false);
-            if (AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
+            if (AppAdvisory.Ads.AdsManager.instance.IsReadyRewardedVideo())
             {
                 revertButton.SetActive(true);
             }
@@ -255,10 +255,10 @@ public class SkillTreeController : MonoBehaviour
 
     public void ShowRewardedAd()
     {
-        if (AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
+        if (AppAdvisory.Ads.AdsManager.instance.IsReadyRewardedVideo())
         {
             UFE.StopMusic();
-            AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
+            AppAdvisory.Ads.AdsManager.instance.ShowRewardedVideo(AdRewardComplete);
             _adRewardState = adRewardState.Showing;
         }
     }
