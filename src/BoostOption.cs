@@ -66,10 +66,10 @@ public class BoostOption : MonoBehaviour
 
     public void SelectAds()
     {
-        if (AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.IsReadyRewardedVideo())
+        if (AppAdvisory.Ads.AdsManager.instance.IsReadyRewardedVideo())
         {
             _selected = true;
-            AppAdvisory.Ads.Singleton<AppAdvisory.Ads.AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
+            AppAdvisory.Ads.AdsManager.instance.ShowRewardedVideo(AdRewardComplete);
         }
     }
 
