@@ -31,7 +31,7 @@ public class FightReporter : MonoBehaviour
     [SerializeField]
     private float _simulationSpeed = 2;
     private int _currentRoundLoop;
-    private int _currentStrenght;
+    private int _currentStrength;
     [SerializeField]
     private string _reportOutputPath;
     private string _fileName;
@@ -43,7 +43,7 @@ public class FightReporter : MonoBehaviour
     private int _player2Wins;
 
     private float _simulationTime;
-    private int _matchStrenght;
+    private int _matchStrength;
 
     // Use this for initialization
     void Start()
@@ -56,8 +56,8 @@ public class FightReporter : MonoBehaviour
         // directly to the file name, so it needs its own trailing separator.
         System.IO.File.WriteAllText(_reportOutputPath + _fileName, string.Empty);
 
-        UFE.OnGameEnds += new UFE.GameEndsHandler(UFE_OnGameEnds);
-        _currentStrenght = _startStrenght;
+        UFE.OnGameEnds += UFE_OnGameEnds;
+        _currentStrength = _startStrenght;
 
         SetupNewMatch();
     }
@@ -73,8 +73,8 @@ public class FightReporter : MonoBehaviour
         GameManager.Instance.CustomEquipment = _player1.Equipment;
         // These generated upgrades are given both to player 2 in the map info and to player 1 as
         // CustomUpgrade, so both fight at the same strength.
-        StatsUpgrade playerUpgrades = GameManager.Instance.GameSetup.GenerateStats(_currentStrenght);
-        _matchStrenght = _currentStrenght;
+        StatsUpgrade playerUpgrades = GameManager.Instance.GameSetup.GenerateStats(_currentStrength);
+        _matchStrength = _currentStrength;
         Hair randomHair = GameManager.Instance.GameSetup.Database.HairStyles[UnityEngine.Random.Range(0, GameManager.Instance.GameSetup.Database.HairStyles.Length)];
 
         MapPoint.MapPointInfo mapPointInfo = new MapPoint.MapPointInfo(
@@ -112,7 +112,7 @@ public class FightReporter : MonoBehaviour
         UFE.config.roundOptions.totalRounds = 1;
         UFE.config.gameSpeed = _simulationSpeed;
         UFE.gameMode = GameMode.None;
-        StartCoroutine(begingGame());
+        StartCoroutine(beginGame());
     }
 
     private void UFE_OnGameEnds(CharacterInfo winner, CharacterInfo loser)
@@ -125,7 +125,7 @@ public class FightReporter : MonoBehaviour
         {
             // The growth is applied before RoundEnd sets up the next match; RoundEnd logs the
             // strength the ended match was fought at.
-            _currentStrenght += _strenghtGrowth;
+            _currentStrength += _strenghtGrowth;
             _currentRoundLoop = 1;
         }
 
@@ -138,12 +138,12 @@ public class FightReporter : MonoBehaviour
             RoundEnd(winner, loser, false);
 
             string result = string.Empty;
-            result = result + "Simulation time: " + _simulationTime;
-            result = result + ", Simulation speed: " + _simulationSpeed;
-            result = result + ", Simulation rounds: " + _rounds;
+            result += "Simulation time: " + _simulationTime;
+            result += ", Simulation speed: " + _simulationSpeed;
+            result += ", Simulation rounds: " + _rounds;
             result += "\nResults:\n";
-            result = result + _playerSettings1.Name + " wins: " + _player1Wins + "\n";
-            result = result + _playerSettings2.Name + " wins: " + _player2Wins;
+            result += _playerSettings1.Name + " wins: " + _player1Wins + "\n";
+            result += _playerSettings2.Name + " wins: " + _player2Wins;
 
             GameDatabase.CharacterClassSettings winnerSettings = null;
             int winnerRounds = 0;
@@ -163,8 +163,8 @@ public class FightReporter : MonoBehaviour
 
             // Percentage lead of the winner: 60 wins against 40 gives (1 - 40/60) * 100, which
             // truncates to 33. A tie counts player 2 as the winner.
-            int ratio = (int)((1 - ((float)loserRounds / (float)winnerRounds)) * 100);
-            result = result + "\nWinner: " + winnerSettings.Name + ", Ratio: " + ratio + "%";
+            int ratio = (int)((1 - ((float)loserRounds / winnerRounds)) * 100);
+            result += "\nWinner: " + winnerSettings.Name + ", Ratio: " + ratio + "%";
 
             System.IO.File.AppendAllText(_reportOutputPath + _fileName, result);
         }
@@ -187,7 +187,7 @@ public class FightReporter : MonoBehaviour
         }
 
         System.IO.File.AppendAllText(_reportOutputPath + _fileName, "Round " + _currentRound + " winner: " + winnerSettings.Name
-         + " (Strenght " + _matchStrenght + ")\n");
+         + " (Strenght " + _matchStrength + ")\n");
 
         UFE.EndGame(true);
 
@@ -200,7 +200,7 @@ public class FightReporter : MonoBehaviour
     /// <summary>
     /// Waits 2 seconds so the match setup can settle before the game starts.
     /// </summary>
-    private IEnumerator begingGame()
+    private IEnumerator beginGame()
     {
         yield return new WaitForSeconds(2);
         UFE.StartGame(false);
