@@ -233,15 +233,15 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     byte[] SerializeMessage(object customObject)
     {
-        PNetworkMessage customType = (PNetworkMessage)customObject;
+        PNetworkMessage message = (PNetworkMessage)customObject;
         using(var m = new MemoryStream())
         {
             using(var bw = new BinaryWriter(m))
             {
                 // Layout is a 4-byte timestamp, then the message bytes with no length prefix. A
                 // 10-byte message becomes 14 bytes.
-                bw.Write(customType.timestamp);
-                bw.Write(customType.message);
+                bw.Write(message.timestamp);
+                bw.Write(message.message);
             }
 
             return m.ToArray();
@@ -250,20 +250,20 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     object DeserializeMessage(byte[] serializedCustomObject)
     {
-        PNetworkMessage customType = new PNetworkMessage();
+        PNetworkMessage message = new PNetworkMessage();
         using(var m = new MemoryStream(serializedCustomObject))
         {
             using(var br = new BinaryReader(m))
             {
-                customType.timestamp = br.ReadInt32();
+                message.timestamp = br.ReadInt32();
                 // The rest of the buffer is the message; the read order must match
                 // SerializeMessage.
-                customType.message = br.ReadBytes((int)(m.Length - m.Position));
+                message.message = br.ReadBytes((int)(m.Length - m.Position));
             }
 
         }
 
-        return customType;
+        return message;
     }
 
     void JoinIndividualLobby()
@@ -325,7 +325,7 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
         }
 
         // -1 marks an empty equipment slot.
-        ExitGames.Client.Photon.Hashtable info = new ExitGames.Client.Photon.Hashtable()
+        Hashtable info = new Hashtable()
         {
             {"class", SaveManager.Instance.GameData.Class},
             {"equipmentColor", color.ToArray()},
@@ -408,7 +408,6 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
         ro.CleanupCacheOnLeave = false;
         ro.EmptyRoomTtl = 0;
         ro.PlayerTtl = 0;
-        ro.CleanupCacheOnLeave = false;
         TypedLobby lobby = new TypedLobby("Ranked", LobbyType.Default);
 
         PhotonNetwork.CreateRoom(null, ro, lobby);
