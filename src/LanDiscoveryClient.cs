@@ -13,11 +13,10 @@ public class LanDiscoveryClient : MonoBehaviour {
             // loop runs.
             if (receiver == null) {
                 receiver = new UdpClient(remotePort);
-                AsyncCallback callBackData = new AsyncCallback(this.ReceiveData);
-                receiver.BeginReceive(callBackData, null);
+                receiver.BeginReceive(ReceiveData, null);
             }
         }
-        catch (System.Net.Sockets.SocketException ex) {
+        catch (SocketException ex) {
             // If binding fails, receiver stays null, so a later call can try again.
             Debug.Log(ex.Message);
         }
@@ -38,7 +37,6 @@ public class LanDiscoveryClient : MonoBehaviour {
         IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
         receiver.EndReceive(result, ref from);
         // Re-arms the receive so the next packet is also picked up.
-        AsyncCallback callBackData = new AsyncCallback(this.ReceiveData);
-        receiver.BeginReceive(callBackData, null);
+        receiver.BeginReceive(ReceiveData, null);
     }
 }
