@@ -186,7 +186,7 @@ public class Inventory : MonoBehaviour {
 		}
 
 		_equipmentColorBlocks.Build (GameManager.Instance.GameSetup.ColorPickerColors);
-		var useSkinMode = (SaveManager.Instance.GameData.SkinColorMode);
+		var useSkinMode = SaveManager.Instance.GameData.SkinColorMode;
 		if (!useSkinMode) {
 			_skinColorBlocks.Build (GameManager.Instance.GameSetup.ColorPickerSkinColors);
 		} else {
@@ -286,7 +286,7 @@ public class Inventory : MonoBehaviour {
 		_accessory.RefreshItems ();
 
 		if (_character.Helmet) {
-			var helmetColor = SaveManager.Instance.GameData.EquipmentColor [0].Color;
+			var helmetColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Helmet].Color;
 			_character.Helmet.SetColor (helmetColor);
 
 			if (_character.Helmet.EquipmentData) {
@@ -302,12 +302,12 @@ public class Inventory : MonoBehaviour {
 		}
 
 		if (_character.LeftWeapon) {
-			var leftWeaponColor = SaveManager.Instance.GameData.EquipmentColor [1].Color;
+			var leftWeaponColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.LeftWeapon].Color;
 			_character.LeftWeapon.SetColor (leftWeaponColor);
 		}
 
 		if (_character.RightWeapon) {
-			var rightWeaponColor = SaveManager.Instance.GameData.EquipmentColor [2].Color;
+			var rightWeaponColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.RightWeapon].Color;
 			_character.RightWeapon.SetColor (rightWeaponColor);
 
 			if (_character.RightWeapon.EquipmentData) {
@@ -332,12 +332,12 @@ public class Inventory : MonoBehaviour {
 		}
 
 		if (_character.Armor) {
-			var armorColor = SaveManager.Instance.GameData.EquipmentColor [3].Color;
+			var armorColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Armor].Color;
 			_character.Armor.SetColor (armorColor);
 		}
 
 		if (_character.Accessory) {
-			var accColor = SaveManager.Instance.GameData.EquipmentColor [4].Color;
+			var accColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Accessory].Color;
 			_character.Accessory.SetColor (accColor);
 		}
 
@@ -396,7 +396,7 @@ public class Inventory : MonoBehaviour {
 			_accessory.Refresh ();
 			_selectedEquipmentItem = _accessory.SelectedEquipment;
 		} else if (group == 5) {
-			_selectedEquipmentGroup = 5;
+			_selectedEquipmentGroup = (int)inventoryGroup.Hair;
 			_hair.gameObject.SetActive (true);
 			_hair.Refresh ();
 			// Hair has no EquipmentData, so nothing is selected, and the upgrade panel will refuse
@@ -419,7 +419,7 @@ public class Inventory : MonoBehaviour {
 
 		if (group == inventoryGroup.Helmet) {
 			if (equipment) {
-				var helmetColor = SaveManager.Instance.GameData.EquipmentColor [0].Color;
+				var helmetColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Helmet].Color;
 				_character.Helmet.Equip (equipment, false);
 				_character.Helmet.SetColor (helmetColor);
 				_character.Helmet.EnableTrail(false);
@@ -431,7 +431,7 @@ public class Inventory : MonoBehaviour {
 			// character prefab.
 			if (_character.LeftWeapon) {
 				if (equipment) {
-					var leftWeaponColor = SaveManager.Instance.GameData.EquipmentColor [1].Color;
+					var leftWeaponColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.LeftWeapon].Color;
 					_character.LeftWeapon.Equip (equipment, false);
 					_character.LeftWeapon.SetColor (leftWeaponColor);
 					// The shield is mirrored on the preview.
@@ -443,7 +443,7 @@ public class Inventory : MonoBehaviour {
 			}
 		} else if (group == inventoryGroup.RightWeapon) {
 			if (equipment) {
-				var rightWeaponColor = SaveManager.Instance.GameData.EquipmentColor [2].Color;
+				var rightWeaponColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.RightWeapon].Color;
 				_character.RightWeapon.Equip (equipment, false);
 				_character.RightWeapon.SetColor (rightWeaponColor);
 				_character.RightWeapon.EnableTrail(false);
@@ -459,7 +459,7 @@ public class Inventory : MonoBehaviour {
 			}
 		} else if (group == inventoryGroup.Armor) {
 			if (equipment) {
-				var armorColor = SaveManager.Instance.GameData.EquipmentColor [3].Color;
+				var armorColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Armor].Color;
 				_character.Armor.Equip (equipment, false);
 				_character.Armor.SetColor (armorColor);
 			} else {
@@ -467,7 +467,7 @@ public class Inventory : MonoBehaviour {
 			}
 		} else if (group == inventoryGroup.Accessory) {
 			if (equipment) {
-				var accColor = SaveManager.Instance.GameData.EquipmentColor [4].Color;
+				var accColor = SaveManager.Instance.GameData.EquipmentColor [(int)GameSetup.equipmentArrayPosition.Accessory].Color;
 				_character.Accessory.Equip (equipment, false);
 				_character.Accessory.SetColor (accColor);
 				_character.Accessory.EnableTrail(false);
@@ -511,7 +511,7 @@ public class Inventory : MonoBehaviour {
 			var color = Color.white;
 			float slider = 0;
 
-			if (_selectedEquipmentGroup == 5) {
+			if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 				colorIndex = SaveManager.Instance.GameData.HairColor.ColorIndex;
 				slider = SaveManager.Instance.GameData.HairColor.Slider2;
 
@@ -582,8 +582,8 @@ public class Inventory : MonoBehaviour {
 			open = false;
 		
 		else {
-			var _unlocked = SaveManager.Instance.GameData.EquipmentUnlocked (_selectedEquipmentItem);
-			if (!_unlocked)
+			var unlocked = SaveManager.Instance.GameData.EquipmentUnlocked (_selectedEquipmentItem);
+			if (!unlocked)
 				open = false;
 		}
 			
@@ -788,7 +788,7 @@ public class Inventory : MonoBehaviour {
 	/// that takes a Color.
 	/// </summary>
 	public void SetColor (int colorIndex) {
-		if (_selectedEquipmentGroup == 5) {
+		if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 			SaveManager.Instance.GameData.HairColor.ColorIndex = colorIndex;
 		} else {
 			SaveManager.Instance.GameData.EquipmentColor [_selectedEquipmentGroup].ColorIndex = colorIndex;
@@ -800,7 +800,7 @@ public class Inventory : MonoBehaviour {
 	}
 
 	public void SetColor (int colorIndex, Color color) {
-		if (_selectedEquipmentGroup == 5) {
+		if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 			SaveManager.Instance.GameData.HairColor.Color = color;
 			if(colorIndex > -1)
 				SaveManager.Instance.GameData.HairColor.ColorIndex = colorIndex;
@@ -846,7 +846,7 @@ public class Inventory : MonoBehaviour {
 	/// Slider1 is only stored; unlike Slider2 it does not refresh the preview.
 	/// </summary>
 	public void SetColorSlider1 (float value) {
-		if (_selectedEquipmentGroup == 5) {
+		if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 			SaveManager.Instance.GameData.HairColor.Slider1 = value;
 		} else {
 			SaveManager.Instance.GameData.EquipmentColor [_selectedEquipmentGroup].Slider1 = value;
@@ -854,7 +854,7 @@ public class Inventory : MonoBehaviour {
 	}
 
 	public void SetColorSlider2 (float value) {
-		if (_selectedEquipmentGroup == 5) {
+		if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 			SaveManager.Instance.GameData.HairColor.Slider2 = value;
 		} else {
 			SaveManager.Instance.GameData.EquipmentColor [_selectedEquipmentGroup].Slider2 = value;
@@ -863,7 +863,7 @@ public class Inventory : MonoBehaviour {
 	}
 
 	public void SetDefaultColor () {
-		if (_selectedEquipmentGroup == 5) {
+		if (_selectedEquipmentGroup == (int)inventoryGroup.Hair) {
 			int colorIndex = GameManager.Instance.GameSetup.DefaultHairColor.BlockColorId;
 			SetColor (colorIndex, GameManager.Instance.GameSetup.ColorPickerColorList [colorIndex]);
 		} else {
