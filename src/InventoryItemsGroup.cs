@@ -43,7 +43,7 @@ public class InventoryItemsGroup : MonoBehaviour
         }
         else
         {
-            _emptyRow.Setup(this, (EquipmentData)null);
+            _emptyRow.Setup(this, null);
             var playerClass = SaveManager.Instance.GameData.Class;
             var type = SlotType();
             var itemList = new List<EquipmentData>();
