@@ -128,10 +128,10 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     public void OpenFreeChest()
     {
-        if (GameManager.Instance.ChestRewardTimeLeft == 0 && Singleton<AdsManager>.instance.IsReadyRewardedVideo())
+        if (GameManager.Instance.ChestRewardTimeLeft == 0 && AdsManager.instance.IsReadyRewardedVideo())
         {
             UFE.StopMusic();
-            Singleton<AdsManager>.instance.ShowRewardedVideo(AdRewardComplete);
+            AdsManager.instance.ShowRewardedVideo(AdRewardComplete);
         }
     }
 
@@ -361,13 +361,13 @@ public class ShopManager : MonoBehaviour, IStoreListener
                 SaveManager.Instance.AddCurrency(p.Price);
                 if (p.Price.Cost > 0)
                 {
-                    string currencyName = "You got " + p.Price.Cost + " ";
+                    string message = "You got " + p.Price.Cost + " ";
                     if (p.Price.Currency == GameSetup.currency.Gold)
-                        currencyName += "Gold";
+                        message += "Gold";
                     else if (p.Price.Currency == GameSetup.currency.Gem)
-                        currencyName += "Gems";
-                    currencyName += "!";
-                    MessagesManager.Instance.ShowMessage(currencyName);
+                        message += "Gems";
+                    message += "!";
+                    MessagesManager.Instance.ShowMessage(message);
                 }
 
                 if (p.ChestGift)
@@ -480,7 +480,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
             IAPButton button = Instantiate(GameManager.Instance.GameSetup.IapTemplate, iapParent);
 
-            string price = string.Empty + p.PurchaseCost;
+            string price = p.PurchaseCost.ToString();
             print("Display price: " + price);
 
             string[] cachedPrices = SaveManager.Instance.GlobalData.CachedIAPs;
@@ -529,8 +529,8 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
         if (_freeChestTimer)
         {
-            float mins = (float) GameManager.Instance.ChestRewardTimeLeft;
-            freeChestTimeSpan = TimeSpan.FromSeconds(mins);
+            float secondsLeft = (float) GameManager.Instance.ChestRewardTimeLeft;
+            freeChestTimeSpan = TimeSpan.FromSeconds(secondsLeft);
 
             string timerString = string.Format("{0:D2}:{1:D2}:{2:D2}",freeChestTimeSpan.Hours, freeChestTimeSpan.Minutes, freeChestTimeSpan.Seconds); 
 
