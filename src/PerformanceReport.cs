@@ -104,7 +104,7 @@ public class PerformanceReport : MonoBehaviour
 
         public ReportData(reportType type, string stage, string weather, int quality)
         {
-            // Must build the key the same way GetGameState builds mapId, or lookups never find an
+            // Must build the key the same way SwitchReport builds reportId, or lookups never find an
             // existing report.
             _id = type.ToString() + stage + weather + quality;
             _stage = stage;
@@ -178,7 +178,7 @@ public class PerformanceReport : MonoBehaviour
 
     private void UFE_OnGameBegin(CharacterInfo player1, CharacterInfo player2, StageOptions stage)
     {
-        GetGameState(ReportData.reportType.Fight);
+        SwitchReport(ReportData.reportType.Fight);
     }
     private void StateFromSave()
     {
@@ -187,10 +187,10 @@ public class PerformanceReport : MonoBehaviour
     }
     private void StateFromMap()
     {
-        GetGameState(ReportData.reportType.Map);
+        SwitchReport(ReportData.reportType.Map);
     }
 
-    private void GetGameState(ReportData.reportType reportType)
+    private void SwitchReport(ReportData.reportType reportType)
     {
         // Writes out the totals collected so far before switching to the new report.
         WriteReport();
@@ -210,8 +210,8 @@ public class PerformanceReport : MonoBehaviour
             }
         }
 
-        string mapId = reportType.ToString() + stageName + weather + quality;
-        if (!_reports.TryGetValue(mapId, out _currentReport))
+        string reportId = reportType.ToString() + stageName + weather + quality;
+        if (!_reports.TryGetValue(reportId, out _currentReport))
         {
             ReportData newReport = new ReportData(reportType, stageName, weather, quality);
             _reports.Add(newReport.Id, newReport);
@@ -412,8 +412,8 @@ public class PerformanceReport : MonoBehaviour
 
             if (_currentReport != null)
             {
-                float fpsDelta = 1.0f / deltaTime;
-                _currentReport.SetFps(fpsDelta);
+                float fps = 1.0f / deltaTime;
+                _currentReport.SetFps(fps);
             }
         }
 
