@@ -40,8 +40,7 @@ public class Debugger : MonoBehaviour
         // stands, and ActivateFps then writes the key either way.
         if (PlayerPrefs.HasKey(_fpsKey))
         {
-            var b = PlayerPrefs.GetInt(_fpsKey) == 1 ? true : false;
-            _fpsCounterEnabled = b;
+            _fpsCounterEnabled = PlayerPrefs.GetInt(_fpsKey) == 1;
         }
         ActivateFps(_fpsCounterEnabled);
 
@@ -107,7 +106,7 @@ public class Debugger : MonoBehaviour
         if (_itemTemplate)
         {
             var parent = _itemTemplate.transform.parent;
-            var parentC = _itemCrystalTemplate.transform.parent;
+            var crystalParent = _itemCrystalTemplate.transform.parent;
             // One level row per database equipment, plus a crystal row for weapons only. Clones go
             // beside their templates, and the templates are hidden afterwards so only the clones
             // show.
@@ -118,8 +117,8 @@ public class Debugger : MonoBehaviour
                 item.Setup(e);
                 if (e.Type == EquipmentData.type.Weapon)
                 {
-                    var item2 = Instantiate(_itemCrystalTemplate, parentC);
-                    item2.Setup(e);
+                    var crystalItem = Instantiate(_itemCrystalTemplate, crystalParent);
+                    crystalItem.Setup(e);
                 }
             }
             _itemTemplate.gameObject.SetActive(false);
@@ -209,7 +208,7 @@ public class Debugger : MonoBehaviour
 
         // Closing the menu also closes its sub-panels, so their flags read closed the next time it
         // opens.
-        if (_menuOpen == false)
+        if (!_menuOpen)
         {
             OpenInventory(false);
             OpenInventoryCrystal(false);
@@ -277,8 +276,7 @@ public class Debugger : MonoBehaviour
     {
         _fpsCounterEnabled = activate;
         _fpsCounter.SetActive(activate);
-        int v = _fpsCounterEnabled ? 1 : 0;
-        PlayerPrefs.SetInt(_fpsKey, v);
+        PlayerPrefs.SetInt(_fpsKey, _fpsCounterEnabled ? 1 : 0);
     }
 
     public void SwitchFps()
@@ -337,20 +335,20 @@ public class Debugger : MonoBehaviour
 
     public void DisplaySprites(bool display)
     {
-        var meshes = FindObjectsOfType<SpriteRenderer>();
-        for (int i = 0; i < meshes.Length; i++)
+        var sprites = FindObjectsOfType<SpriteRenderer>();
+        for (int i = 0; i < sprites.Length; i++)
         {
-            meshes[i].enabled = display;
+            sprites[i].enabled = display;
         }
     }
 
     public void DisplayParticles(bool display)
     {
         // Inactive ones too, so the particles hidden here are found to be shown again.
-        var meshes = FindObjectsOfType<ParticleSystem>(true);
-        for (int i = 0; i < meshes.Length; i++)
+        var particles = FindObjectsOfType<ParticleSystem>(true);
+        for (int i = 0; i < particles.Length; i++)
         {
-            meshes[i].gameObject.SetActive(display);
+            particles[i].gameObject.SetActive(display);
         }
     }
 
