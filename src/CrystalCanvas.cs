@@ -87,10 +87,10 @@ public class CrystalCanvas : MonoBehaviour
 
     public void RefreshMainPanel()
     {
-        fireCrystalAmount.text = string.Empty + SaveManager.Instance.GameData.fireCrystalAmount;
-        iceCrystalAmount.text = string.Empty + SaveManager.Instance.GameData.iceCrystalAmount;
-        poisonCrystalAmount.text = string.Empty + SaveManager.Instance.GameData.poisonCrystalAmount;
-        lightCrystalAmount.text = string.Empty + SaveManager.Instance.GameData.lightCrystalAmount;
+        fireCrystalAmount.text = SaveManager.Instance.GameData.fireCrystalAmount.ToString();
+        iceCrystalAmount.text = SaveManager.Instance.GameData.iceCrystalAmount.ToString();
+        poisonCrystalAmount.text = SaveManager.Instance.GameData.poisonCrystalAmount.ToString();
+        lightCrystalAmount.text = SaveManager.Instance.GameData.lightCrystalAmount.ToString();
     }
 
     private void RefreshTitle()
@@ -102,7 +102,7 @@ public class CrystalCanvas : MonoBehaviour
         }
         else
         {
-            windowTitle.text = string.Empty + SaveManager.Instance.GameData.GetCrystalAmount(chosenCrystal) + " " + chosenCrystal.Name;
+            windowTitle.text = SaveManager.Instance.GameData.GetCrystalAmount(chosenCrystal).ToString() + " " + chosenCrystal.Name;
             titleCrystalIcon.sprite = chosenCrystal.Icon;
             titleCrystalIcon.gameObject.SetActive(true);
         }
@@ -113,10 +113,10 @@ public class CrystalCanvas : MonoBehaviour
         // Weapon views refresh on every save from now on; this handler is never removed here.
         SaveManager.Instance.OnSave += RefreshWeapons;
 
-        var itemList = new System.Collections.Generic.List<EquipmentData>(GameManager.Instance.GameSetup.Database.Equipments);
+        var itemList = new List<EquipmentData>(GameManager.Instance.GameSetup.Database.Equipments);
         // Sorted by rank, so the lowest-ranked unlocked weapon is selected first.
         itemList.Sort((EquipmentData item1, EquipmentData item2) => item1.Rank.CompareTo(item2.Rank));
-        var toogleGroup = weaponsContainer.GetComponentInChildren<ToggleGroup>();
+        var toggleGroup = weaponsContainer.GetComponentInChildren<ToggleGroup>();
         for (int i = 0; i < itemList.Count; i++)
         {
             var item = itemList[i];
@@ -129,22 +129,22 @@ public class CrystalCanvas : MonoBehaviour
             if (item.Crystal)
                 continue;
 
-            var uIItem = Instantiate(itemTemplate, weaponsContainer);
-            uIItem.crystalCanvas = this;
-            uIItem.Setup(null, item);
-            uIItem.Toggle.group = toogleGroup;
-            uIItem.Toggle.isOn = false;
-            weapons.Add(uIItem);
+            var uiItem = Instantiate(itemTemplate, weaponsContainer);
+            uiItem.crystalCanvas = this;
+            uiItem.Setup(null, item);
+            uiItem.Toggle.group = toggleGroup;
+            uiItem.Toggle.isOn = false;
+            weapons.Add(uiItem);
 
             // Locked weapons are still built but hidden, so Refresh can update them later.
             if (!SaveManager.Instance.GameData.EquipmentUnlocked(item))
             {
-                uIItem.gameObject.SetActive(false);
+                uiItem.gameObject.SetActive(false);
             }
             else if (selectedWeapon == null)
             {
-                uIItem.Toggle.isOn = true;
-                SelectWeapon(uIItem);
+                uiItem.Toggle.isOn = true;
+                SelectWeapon(uiItem);
             }
         }
     }
