@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Random = System.Random;
 
 public class WelcomeScreen : MonoBehaviour
 {
@@ -62,7 +61,7 @@ public class WelcomeScreen : MonoBehaviour
 
     private void OnDestroy()
     {
-        SceneManager.sceneLoaded -= Clean;
+        SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     /// <summary>
@@ -82,13 +81,13 @@ public class WelcomeScreen : MonoBehaviour
         // is loaded.
         _loadingCamera = FindObjectOfType<Camera>();
 
-        SceneManager.sceneLoaded += Clean;
+        SceneManager.sceneLoaded += OnSceneLoaded;
 
         Welcomed = true;
         // The integer Range excludes its upper bound, so with 3 animations the index is 0, 1 or 2.
         // The animation is placed one unit in front of the camera.
         if (_screenAnimations.Length > 0)
-            _animatedScreen = Instantiate(_screenAnimations[UnityEngine.Random.Range(0, _screenAnimations.Length)].LoadAsset(), _loadingCamera.transform.position + _loadingCamera.transform.forward, Quaternion.identity);
+            _animatedScreen = Instantiate(_screenAnimations[Random.Range(0, _screenAnimations.Length)].LoadAsset(), _loadingCamera.transform.position + _loadingCamera.transform.forward, Quaternion.identity);
 
         // Remembered so that this scene can be unloaded after the game scene is loaded on top of
         // it.
@@ -183,7 +182,7 @@ public class WelcomeScreen : MonoBehaviour
         _progress = progress;
     }
 
-    private void Clean(Scene scene, LoadSceneMode mode)
+    private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         if (scene.name == _gameScene)
             _sceneReady = true;
