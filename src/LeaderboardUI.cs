@@ -63,7 +63,7 @@ public class LeaderboardUI : MonoBehaviour
             global.isOn = true;
             leaderboardType = LeaderboardType.Global;
 
-            StartCoroutine(WaitUntilLoggdInAndGetDataCr());
+            StartCoroutine(WaitUntilLoggedInAndGetDataCr());
         }
         else
         {
@@ -81,7 +81,7 @@ public class LeaderboardUI : MonoBehaviour
     /// arrives second triggers Show. On error the matching flag never sets, so the spinner stays
     /// up.
     /// </summary>
-    IEnumerator WaitUntilLoggdInAndGetDataCr()
+    IEnumerator WaitUntilLoggedInAndGetDataCr()
     {
         while (!PlayFabManager.Instance.IsLoggedInPlayfab)
         {
@@ -213,17 +213,17 @@ public class LeaderboardUI : MonoBehaviour
         if (leaderboardType == LeaderboardType.Player)
         { 
             // Viewport height in rows, e.g. 400/50 = 8 rows.
-            float viewportRectHeight = viewoport.rect.height / entryPrefab.rectTransform.rect.height;
+            float visibleRows = viewoport.rect.height / entryPrefab.rectTransform.rect.height;
             // Row index to put at the top so the player's row sits centred, e.g. myIndex 20, 8
             // rows: 20 - 4 + 0.5 = 16.5.
-            float desiredPositionNormalized = Mathf.Max(myIndex- viewportRectHeight / 2 + 0.5f, 0);
+            float topRow = Mathf.Max(myIndex- visibleRows / 2 + 0.5f, 0);
 
             // Everything fits, so stay at the top.
-            if (playersToShow.Count - viewportRectHeight <= 0)
+            if (playersToShow.Count - visibleRows <= 0)
             {
                 scrollRect.verticalNormalizedPosition = 1;
             }
-            else if (playersToShow.Count - viewportRectHeight < 1)
+            else if (playersToShow.Count - visibleRows < 1)
             {
                 if (myIndex < Mathf.Floor(playersToShow.Count / 2f))
                 {
@@ -243,7 +243,7 @@ public class LeaderboardUI : MonoBehaviour
             {
                 // Normalized position 1 is the top; with 100 rows and 8 visible, 16.5 / 92 gives
                 // about 0.82.
-                scrollRect.verticalNormalizedPosition = 1 - (desiredPositionNormalized / (playersToShow.Count - viewportRectHeight));
+                scrollRect.verticalNormalizedPosition = 1 - (topRow / (playersToShow.Count - visibleRows));
             }
         }
     }
