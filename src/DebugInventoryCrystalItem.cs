@@ -20,20 +20,20 @@ public class DebugInventoryCrystalItem : MonoBehaviour
     {
         _name.text = _equipment.Name;
         var crystal = SaveManager.Instance.GameData.GetEquipmentCrystal(_equipment);
-        string s = "None";
+        string crystalName = "None";
         if (crystal)
         {
-            s = crystal.Name;
+            crystalName = crystal.Name;
         }
-        _crystal.text = s;
+        _crystal.text = crystalName;
     }
 
     public void SwitchCrystal(int next)
     {
         // Steps from the current crystal's id by next, so +1 or -1 moves one place.
-        int curId = SaveManager.Instance.Database.GetCrystalId(SaveManager.Instance.GameData.GetEquipmentCrystal(_equipment));
-        curId += next;
-        ChangeCrystal(curId);
+        int crystalId = SaveManager.Instance.Database.GetCrystalId(SaveManager.Instance.GameData.GetEquipmentCrystal(_equipment));
+        crystalId += next;
+        ChangeCrystal(crystalId);
     }
 
     public void ChangeCrystal(int crystal)
