@@ -233,15 +233,15 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     byte[] SerializeMessage(object customObject)
     {
-        PNetworkMessage message = (PNetworkMessage)customObject;
+        PNetworkMessage networkMessage = (PNetworkMessage)customObject;
         using(var m = new MemoryStream())
         {
             using(var bw = new BinaryWriter(m))
             {
                 // Layout is a 4-byte timestamp, then the message bytes with no length prefix. A
                 // 10-byte message becomes 14 bytes.
-                bw.Write(message.timestamp);
-                bw.Write(message.message);
+                bw.Write(networkMessage.timestamp);
+                bw.Write(networkMessage.message);
             }
 
             return m.ToArray();
@@ -250,20 +250,20 @@ public class PhotonMultiplayerAPI : MultiplayerAPI
 
     object DeserializeMessage(byte[] serializedCustomObject)
     {
-        PNetworkMessage message = new PNetworkMessage();
+        PNetworkMessage networkMessage = new PNetworkMessage();
         using(var m = new MemoryStream(serializedCustomObject))
         {
             using(var br = new BinaryReader(m))
             {
-                message.timestamp = br.ReadInt32();
+                networkMessage.timestamp = br.ReadInt32();
                 // The rest of the buffer is the message; the read order must match
                 // SerializeMessage.
-                message.message = br.ReadBytes((int)(m.Length - m.Position));
+                networkMessage.message = br.ReadBytes((int)(m.Length - m.Position));
             }
 
         }
 
-        return message;
+        return networkMessage;
     }
 
     void JoinIndividualLobby()
