@@ -34,13 +34,13 @@ public class MultiplayerSettings : ScriptableObject
 
     public bool debugAI;
 
-    public MultiplayerSettings.Rank GetRankData(int multiplayerXP)
+    public Rank GetRankData(int multiplayerXP)
     {
-        MultiplayerSettings.Rank bestRank = null;
+        Rank bestRank = null;
 
-        for (int i = 0; i < this.ranks.Count; i++)
+        for (int i = 0; i < ranks.Count; i++)
         {
-            MultiplayerSettings.Rank rank = this.ranks[i];
+            Rank rank = ranks[i];
             // The list need not be sorted: the highest threshold not above the XP wins, and on
             // equal thresholds the earlier entry is kept. Null when XP is below every rank or the
             // list is empty.
@@ -61,12 +61,12 @@ public class MultiplayerSettings : ScriptableObject
         // Same scan as GetRankData, but returns the position in the list; when no rank qualifies
         // it returns 0 rather than signalling a miss, so callers cannot tell "below every rank"
         // from "first entry".
-        MultiplayerSettings.Rank bestRank = null;
+        Rank bestRank = null;
         int bestRankIndex = 0;
 
-        for (int i = 0; i < this.ranks.Count; i++)
+        for (int i = 0; i < ranks.Count; i++)
         {
-            MultiplayerSettings.Rank rank = this.ranks[i];
+            Rank rank = ranks[i];
             if (multiplayerXP >= rank.xp)
             {
                 if ((bestRank == null) || (rank.xp > bestRank.xp))
@@ -80,13 +80,13 @@ public class MultiplayerSettings : ScriptableObject
         return bestRankIndex;
     }
 
-    public MultiplayerSettings.Rank GetNextRankData(int multiplayerXP)
+    public Rank GetNextRankData(int multiplayerXP)
     {
-        MultiplayerSettings.Rank best = null;
+        Rank best = null;
 
-        for(int i = 0; i < this.ranks.Count; i++)
+        for(int i = 0; i < ranks.Count; i++)
         {
-            MultiplayerSettings.Rank rank = this.ranks[i];
+            Rank rank = ranks[i];
             // Picks the lowest threshold strictly above the XP, e.g. thresholds 0, 100, 250 and XP
             // 100 give 250. Null at or above the top rank.
             if(multiplayerXP < rank.xp)
