@@ -44,8 +44,4 @@ public class ProjectileChaser : MonoBehaviour
     {
         _target = _projectile.opControlsScript;
     }
-
-    void FixedUpdate()
-    {
-    }
 }
